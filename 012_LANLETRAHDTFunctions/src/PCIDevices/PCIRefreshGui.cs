@@ -1,0 +1,7 @@
+namespace LANLETRA.HDT.Functions.PCIDevices
+{
+	/// <summary>
+	/// Takes no arguments; listeners must read fresh data themselves.
+	/// </summary>
+	public delegate void PCIRefreshGui();
+}
