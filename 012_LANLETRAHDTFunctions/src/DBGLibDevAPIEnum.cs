@@ -17,6 +17,7 @@ public enum REG_WARNING_CODE : int
   , DBRDY_LOW           = (1 << 11)
   , INVALID_ACCESS_RO  = (1 << 12)
   , INVALID_ACCESS_WO  = (1 << 13)
+  , OK = ACCESS_OK, NO_ERROR = ACCESS_OK, NONE = ACCESS_OK
 };
 
 public enum REG_SUBCLASS
@@ -43,6 +44,7 @@ public enum REG_DEPENDENT
   , NODE_BASED                                   // Platform dependent. Should be set per node.
   , CORE_BASED                                  // Platform and node dependent. Should be set per core.
   , MAX
+  , MAX_DEPENDENT = MAX
 };
 
 /// <summary>
@@ -79,6 +81,7 @@ public enum REG_CLASS
     , PCI_EXT      = 9
     , COMPOUND     = 10
     , MAX          = 11
+    , SYS = SRB, MAX_CLASS = MAX
 } ;
 
 /// <summary>
@@ -91,6 +94,7 @@ public enum ACCESS_RIGHT
     , READONLY     = 1
     , WRITEONLY    = 2
     , MAX          = 3
+    , MAX_ACCESS = MAX, None = INVALID, READ_ONLY = READONLY, Read = READONLY
 } ;
 
 /// <summary>
@@ -106,6 +110,7 @@ public enum BUILD_PRIVILEGE
     , NDA          = 30
     , INTERNAL     = 50
     , MAX          = 75
+    , MAX_BUILD = MAX
 } ;
 
 /// <summary>
@@ -131,6 +136,11 @@ public enum VALUE_STATUS
     , REFRESHED    = 2
     , DIRTY        = 4
     , WRITTEN      = 8
+    , Readonly     = 16   // state hidden from the view
+    , UNSUPPORTED_INVALID = 32
+    , Initial = INITIAL, DEFAULT = INITIAL, INITIALIZED = REFRESHED
+    , Changed = DIRTY, CHANGED = DIRTY, MODIFIED = DIRTY
+    , WRITE = WRITTEN, Overwritten = WRITTEN
 } ;
 
 } // namespace LANLETRA.HDT.Functions

@@ -1,5 +1,4 @@
 using System;
-using LANLETRA.HDT.Functions.Performance;
 
 namespace LANLETRA.HDT.Functions 
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Lanletra.HDT.Exceptions;
 
 namespace LANLETRA.HDT.Functions
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Drawing;
-using LANLETRA.HDT.Functions.Jtag;
+using LANLETRA.HDT.Functions.JTAG;
 using LANLETRA.HDT.Functions.PCB;
 
 

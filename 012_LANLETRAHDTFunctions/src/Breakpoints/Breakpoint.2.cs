@@ -1,5 +1,3 @@
-using LANLETRA.HDT.Utility;
-using LANLETRA.HDT.Diagnostics;
 
 namespace LANLETRA.HDT.Functions.Breakpoints
 {

@@ -5,7 +5,6 @@ using System.Runtime.Serialization;
 using LANLETRA.HDT.Functions;
 using LANLETRA.HDT.Functions.DataType;
 using LANLETRA.HDT.Functions.DB;
-using LANLETRA.HDT.Functions.Debug;
 using LANLETRA.HDT.Functions.JTAG;
 using LANLETRA.HDT.Functions.PCB;
 using LANLETRA.HDT.Functions.Registers;

@@ -13,7 +13,8 @@ namespace LANLETRA.HDT.Functions.HDTProperties
       INTEGERTEXTBOX, 
       CHECKBOX, 
       COMBOBOX,
-	  COLOREDIT };
+	  COLOREDIT,
+      Text = TEXTBOX, Numeric = INTEGERTEXTBOX, CheckBox = CHECKBOX, ComboBox = COMBOBOX, Color = COLOREDIT };
   /// <summary>
   ///  A Property holds the name, value and the type of control corresponding to this property.
   /// </summary>

@@ -28,6 +28,14 @@ namespace LANLETRA.HDT.Functions.HTTrace
 			LDT_PORT_LDT1   = 6,
 			LDT_PORT_LDT2   = 7
 		};
+		public enum Port
+		{
+			HTC1 = PORTS.LDT_PORT_HB,
+			HTC2 = PORTS.LDT_PORT_MCT,
+			HTB0 = PORTS.LDT_PORT_LDT0,
+			HTB1 = PORTS.LDT_PORT_LDT1,
+			HTB2 = PORTS.LDT_PORT_LDT2
+		};
 		public enum TRACE_TYPE
 		{
 			CMD,          // Just the command, no data

@@ -89,7 +89,7 @@ namespace LANLETRA.HDT.Functions.IOAccess
             try
             {
                 // 34459: change from user-defined IO ports access to use HDT Read IO Port 
-                Value = JTagLib.Current.HDT_Read(m_cpuMask, (uint)AccessType.ACCESS_IO, m_portAddress, (byte)m_valueSize);
+                Value = JTagLib.Current.HDT_Read(m_cpuMask, JTagLibWrapper.ADDRTYPE_IO, m_portAddress, (byte)m_valueSize);
                 DataState = VALUE_STATUS.REFRESHED;
             }
             catch (Exception portReadExcep)
@@ -105,7 +105,7 @@ namespace LANLETRA.HDT.Functions.IOAccess
             try
             {
                 // 34459: change from user-defined IO ports access to use HDT Write IO Port 
-                JTagLib.Current.HDT_Write(m_cpuMask, (uint)AccessType.ACCESS_IO, m_portAddress, (byte)m_valueSize, Value);
+                JTagLib.Current.HDT_Write(m_cpuMask, JTagLibWrapper.ADDRTYPE_IO, m_portAddress, (byte)m_valueSize, Value);
                 DataState = VALUE_STATUS.WRITTEN;
             }
             catch (Exception portWriteExcep)

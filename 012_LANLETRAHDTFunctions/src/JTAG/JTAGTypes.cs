@@ -36,7 +36,9 @@ namespace LANLETRA.HDT.Functions.JTAG
   {
     ALL_HIGH = 0,
     ALL_LOW,
-    MIXED
+    MIXED,
+    ASSERTED = ALL_HIGH,
+    AllCoresHalted = ALL_HIGH, AllCoresNotReady = ALL_LOW, SomeCoresReady = MIXED
   };
 
   /// <summary>
@@ -69,7 +71,8 @@ namespace LANLETRA.HDT.Functions.JTAG
     POSSUM_USB_1,
     POSUM_USB_2,
     SPROCKET,
-    UNKNOWN
+    UNKNOWN,
+    Possum_USB_1_1 = POSSUM_USB_1, Possum_New = POSUM_USB_2
   };
 
   /// <summary>
@@ -118,7 +121,10 @@ namespace LANLETRA.HDT.Functions.JTAG
     FLUSH_TLB,
     WBINVD,
     EXIT_WAIT,
-    MAX
+    MAX,
+    IN_CIRCUIT_EMULATION = RESUME_IP,
+    EXITrIP = RESUME_IP, HDTRST = RESUME_RESET, HDTINIT = RESUME_INIT, HDTSMI = RESUME_SMI, HDTRSM = RESUME_RSM,
+    SINGLESTEP = SINGLE_STEP, HDTOFF = RESUME, FLUSHCACHE = WBINVD
   };
 
   /// <summary>

@@ -5,7 +5,7 @@ using System.Text;
 using LANLETRA.HDT.Functions;
 using LANLETRA.HDT.Functions.Registers;
 using LANLETRA.HDT.Functions.PCB;
-using Nirvana;
+using LANLETRA.HDT.Functions.OperatingMode;
 using System.Runtime.Serialization;
 
 namespace LANLETRA.HDT.Functions.Memory
@@ -244,7 +244,7 @@ namespace LANLETRA.HDT.Functions.Memory
 			}
                  
 			//if User checked "Auto" get memory typeS (can be more then one type) of the address region (using physical address)
-			while ((m_start_linear_addr + m_num_bytes) > ul_AddrAssigned && (m_auto_phystype && (CoreMode.RealMode >= m_core.OperatingMode.TypeOpMode || ADDRESS_TYPE.PHYSICAL == m_addr_type)))
+			while ((m_start_linear_addr + m_num_bytes) > ul_AddrAssigned && (m_auto_phystype && (OP_MODE_TYPE.LEGACY_16 >= m_core.OperatingMode.TypeOpMode || ADDRESS_TYPE.PHYSICAL == m_addr_type)))
 			{
 				//Setup memory registers lists only if needed (it takes time).
 				if (m_setupMemTypeRegs)
@@ -340,7 +340,7 @@ namespace LANLETRA.HDT.Functions.Memory
 				if (m_auto_phystype)
 				{
 					//if User checked "Auto" get memory type of the address region (using physical address)
-					while ((ADDRESS_TYPE.PHYSICAL != m_addr_type) && (CoreMode.RealMode < m_core.OperatingMode.TypeOpMode) && ul_EndAddr > ulPhysAddr)
+					while ((ADDRESS_TYPE.PHYSICAL != m_addr_type) && (OP_MODE_TYPE.LEGACY_16 < m_core.OperatingMode.TypeOpMode) && ul_EndAddr > ulPhysAddr)
 					{
 						//Setup memory registers lists only if needed (it takes time).
 						if (m_setupMemTypeRegs)

@@ -21,7 +21,8 @@ namespace LANLETRA.HDT.Functions.Memory
     /// preferences dialog.  The internal version of this enum
     /// is used by the memctldiv window boxes to record the back and
     /// forwards history.
-    NUM_ITEMS
+    NUM_ITEMS,
+    ADDRESS_PHYSICAL = PHYSICAL, PhysicalAddress = PHYSICAL, SPB_LOGICAL_ADDRESS = LOGICAL
   }; // ADDRESS_TYPE 
 
   /// <summary>

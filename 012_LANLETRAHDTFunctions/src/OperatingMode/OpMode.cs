@@ -207,7 +207,7 @@ namespace LANLETRA.HDT.Functions.OperatingMode
 
                     // Reads 8 bytes from physical memory at qwAddr and packs them into one ulong
                     // entry value; the read runs only after PHYS_TYPE has been set to 0x240.
-                    JTagLib.Current.HDT_ReadBlock (m_Core.CoreMask, (int)LANLETRA.HDT.Functions.Memory.MEM_SPACE.PHYSICAL_MSR_MEM, qwAddr, 8, Buffer);
+                    JTagLib.Current.HDT_ReadBlock (m_Core.CoreMask, JTagLibWrapper.ADDRTYPE_MEM, qwAddr, 8, Buffer);
                     entryAddr = HDTUtilities.ConvertByteArrayToUlong(Buffer);
                 }
                 else

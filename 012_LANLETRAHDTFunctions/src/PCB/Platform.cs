@@ -4,7 +4,6 @@ using LANLETRA.HDT.Functions.Registers;
 using LANLETRA.HDT.Functions.JTAG;
 using LANLETRA.HDT.Functions.DB;
 using LANLETRA.HDT.Functions.PCIDevices;
-using LANLETRA.HDT.Functions.Logging;
 
 namespace LANLETRA.HDT.Functions.PCB
 {

@@ -3,11 +3,9 @@ using System.Collections;
 using System.Data;
 using System.Runtime.CompilerServices;
 using LANLETRA.HDT.Functions.Registers;
-using LANLETRA.HDT.Functions.Interfaces;
 using LANLETRA.HDT.Functions.DB;
 using LANLETRA.HDT.Functions.JTAG;
 using LANLETRA.HDT.Functions.PCB;
-using LANLETRA.HDT.Functions.CPUFamilies;
 
 namespace LANLETRA.HDT.Functions.PCIDevices
 {

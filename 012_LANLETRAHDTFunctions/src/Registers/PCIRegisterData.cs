@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using LANLETRA.HDT.Functions.DB;
-using LANLETRA.HDT.Functions.Interfaces;
 
 namespace LANLETRA.HDT.Functions.Registers
 {

@@ -1,9 +1,8 @@
 using System;
 using System.Collections;
 using LANLETRA.HDT.Functions.Breakpoints;
-using LANLETRA.HDT.Functions.Jtag;
+using LANLETRA.HDT.Functions.JTAG;
 using LANLETRA.HDT.Functions.PCB;
-using LANLETRA.HDT.Functions.Downloads;
 using LANLETRA.HDT.Functions.Utilities;
 namespace LANLETRA.HDT.Functions.Registers
 {
