@@ -12,6 +12,8 @@ using System.Reflection;
 /// 
 /// The logging level can be read and set from the application.
 
+[assembly: log4net.Config.XmlConfigurator]
+
 namespace LANLETRA.HDT.Functions
 {
 	/// <summary>
