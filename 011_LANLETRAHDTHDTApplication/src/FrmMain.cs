@@ -3021,25 +3021,25 @@ namespace LANLETRA.HDT.HDTApplication
                 BarItem bi = (sender as BarItem);
                 bi.Checked = true;
                 if (bi.Text == biOff.Text)
-                    Logger.Enable(LogState.Off);
+                    Logger.Enable(LogState.OFF);
                 
                 if (bi.Text == biFatal.Text)
-                    Logger.Enable(LogState.Fatal);
+                    Logger.Enable(LogState.FATAL);
                 
                 if (bi.Text == biError.Text)
-                    Logger.Enable(LogState.Error);
+                    Logger.Enable(LogState.ERROR);
                 
                 if (bi.Text == biWarn.Text)
-                    Logger.Enable(LogState.Warn);
+                    Logger.Enable(LogState.WARN);
                 
                 if (bi.Text == biInfo.Text)
-                    Logger.Enable(LogState.Info);
+                    Logger.Enable(LogState.INFO);
                 
                 if (bi.Text == biDebug.Text)
-                    Logger.Enable(LogState.Debug);
+                    Logger.Enable(LogState.DEBUG);
                 
                 if (bi.Text == biAll.Text)
-                    Logger.Enable(LogState.All);
+                    Logger.Enable(LogState.ALL);
             }
         }
 
@@ -3054,37 +3054,37 @@ namespace LANLETRA.HDT.HDTApplication
             biAll.Checked = false;
             switch (Logger.EnabledState)
             {
-                case LogState.Off:
+                case LogState.OFF:
                     biOff.Checked = true;
                     break;
 
-                case LogState.Fatal:
+                case LogState.FATAL:
                     biFatal.Checked = true;
                     break;
 
-                case LogState.Error:
+                case LogState.ERROR:
                     biError.Checked = true;
                     break;
 
-                case LogState.Warn:
+                case LogState.WARN:
                     biWarn.Checked = true;
                     break;
 
-                case LogState.Info:
+                case LogState.INFO:
                     biInfo.Checked = true;
                     break;
 
-                case LogState.Debug:
+                case LogState.DEBUG:
                     biDebug.Checked = true;
                     break;
 
-                case LogState.All:
+                case LogState.ALL:
                     biAll.Checked = true;
                     break;
 
                 default:
                     biWarn.Checked = true;
-                    Logger.Enable(LogState.Warn);
+                    Logger.Enable(LogState.WARN);
                     break;
             }
 

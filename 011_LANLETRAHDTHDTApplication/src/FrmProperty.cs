@@ -5,6 +5,7 @@ using System.ComponentModel ;
 using System.Windows.Forms ;
 using System.Collections.Specialized;
 using LANLETRA.HDT.Functions;
+using HDTProperties = LANLETRA.HDT.Functions.HDTProperties;
 
 namespace LANLETRA.HDT.HDTApplication
 {

@@ -110,7 +110,7 @@ public enum BUILD_PRIVILEGE
     , NDA          = 30
     , INTERNAL     = 50
     , MAX          = 75
-    , MAX_BUILD = MAX
+    , MAX_BUILD = MAX, ENGINEERING = INTERNAL
 } ;
 
 /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using Syncfusion.Drawing;
+using Syncfusion.Windows.Forms;
 using Syncfusion.Windows.Forms.Tools;
 using Syncfusion.Windows.Forms.Grid;
 

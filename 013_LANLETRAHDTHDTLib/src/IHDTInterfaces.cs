@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 using LANLETRA.HDT.Functions;
-using LANLETRA.HDT.Functions.HDTObject;
 using System.Windows.Forms;
 using System.IO;
 using System.Drawing.Printing;
@@ -130,6 +129,13 @@ namespace LANLETRA.HDT.HDTLib
         /// </summary>
         bool SaveEnabled();
         bool SaveAsEnabled();
+    }
+
+    /// <summary>
+    /// Marks the controller class of a feature; FrmMain creates every controller as one.
+    /// </summary>
+    public interface IHDTController
+    {
     }
 
     public interface IHDTFeatureController

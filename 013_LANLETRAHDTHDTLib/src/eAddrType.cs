@@ -56,6 +56,7 @@ namespace LANLETRA.HDT.HDTLib
         DISP_80BIT=80,
         DISP_96BIT=96,
         DISP_128BIT=128,
-        DISP_NORMAL=129
+        DISP_NORMAL=129,
+        ExcludeCondense=DISP_NORMAL
     }
 }

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using LANLETRA.HDT.HDTLib;
 using LANLETRA.HDT.Functions;
+using HDTProperties = LANLETRA.HDT.Functions.HDTProperties;
 using LANLETRA.HDT.Functions.JTAG;
 using LANLETRA.HDT.Functions.PCB;
 using LANLETRA.HDT.Functions.Registers;

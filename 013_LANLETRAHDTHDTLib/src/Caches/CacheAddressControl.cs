@@ -8,6 +8,7 @@ using Syncfusion.Windows.Forms.Grid;
 using LANLETRA.HDT.Functions.PCB;
 using LANLETRA.HDT.Functions.Registers;
 using LANLETRA.HDT.Functions;
+using CacheArrays = LANLETRA.HDT.Functions.CacheArrays;
 
 namespace LANLETRA.HDT.HDTLib.Caches
 {
@@ -231,8 +232,8 @@ namespace LANLETRA.HDT.HDTLib.Caches
 
         private void SetCSrIPValue()
         {
-            Register csbase = m_core.RegisterArray.RegByID(HWR.CSBASE);
-            Register rIP = m_core.RegisterArray.RegByID(HWR.rIP);
+            Register csbase = m_core.RegisterArray.RegByID(RegIds.CSBase);
+            Register rIP = m_core.RegisterArray.RegByID(RegIds.rIP);
 
             // Both registers must be read from the target before their values are used; if either
             // read fails the physical address is left as it was.

@@ -4,15 +4,12 @@ using System.Collections;
 
 using Syncfusion.Windows.Forms.Grid;
 
-using LANLETRA.HDT.Functions.Library;
 using LANLETRA.HDT.Functions.HTTrace;
-using LANLETRA.HDT.Functions.Utility;
 using LANLETRA.HDT.Functions.Registers;
 using LANLETRA.HDT.Functions.Memory;
 using LANLETRA.HDT.Functions.BTHB;
 using LANLETRA.HDT.Functions.PCIDevices;
 using LANLETRA.HDT.Functions.PCB;
-using LANLETRA.HDT.Functions.Addressing;
 using LANLETRA.HDT.Functions.JTAG;
 
 namespace LANLETRA.HDT.HDTLib.TraceAddressControls
