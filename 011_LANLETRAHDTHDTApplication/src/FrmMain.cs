@@ -1417,7 +1417,7 @@ namespace LANLETRA.HDT.HDTApplication
 					layoutFile = layoutFile + " " + item;
 				}
 			}
-			return layoutFile;
+			return layoutFile.Trim();
 		}	
 
 		private void biFeature_Click(object sender, System.EventArgs e)
@@ -1540,7 +1540,7 @@ namespace LANLETRA.HDT.HDTApplication
                 if (bi.Text == featureTabName)
                 {
                     pbWindows.Items.Remove(bi);
-                    pbWindows.SeparatorIndices.Add(6);                    
+                    pbWindows.SeparatorIndices.Remove(6);                    
                 }
             }
         }

@@ -105,6 +105,12 @@ namespace Syncfusion.Windows.Forms.Tools.XPMenus
 			m_changed();
 		}
 
+		public void Remove(int value)
+		{
+			m_list.Remove(value);
+			m_changed();
+		}
+
 		internal bool Contains(int value)
 		{
 			return m_list.Contains(value);
