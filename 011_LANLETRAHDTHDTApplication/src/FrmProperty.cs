@@ -463,7 +463,7 @@ namespace LANLETRA.HDT.HDTApplication
                        gcProperties[row, col].Font.Size = 8;
                        col = col + 1;
                        StringCollection tmpBuff = new StringCollection();
-                       for (int i = 0; i <= p.Count; i++)
+                       for (int i = 0; i < p.Count; i++)
                        {
                            tmpBuff.Add(p[i]);
                        }

@@ -1,5 +1,10 @@
 using System;
+using System.IO;
 using System.Reflection;
+using System.Windows.Forms;
+using LANLETRA.HDT.Functions;
+using LANLETRA.HDT.Functions.HDTProperties;
+using Syncfusion.Windows.Forms.Grid;
 using LANLETRA.HDT.Functions.JTAG;
 using LANLETRA.HDT.Functions.PCB;
 using LANLETRA.HDT.HDTApplication;
@@ -70,6 +75,52 @@ namespace LANLETRA.HDT.Tests
 			m_app.Click("biDBReqDeAssert_Click");
 			Assert.False(JTagOperation.GetDBReqAsserted(core.CoreMask));
 			Assert.True(JTagOperation.IsDBReadyAssertedAll());
+		}
+	
+		[Fact]
+		public void LoggingLevelIsRewrittenInTheConfig()
+		{
+			object debug = typeof(FrmMain).GetField("biDebug", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_app.Main);
+			object warn = typeof(FrmMain).GetField("biWarn", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_app.Main);
+			try
+			{
+				m_app.Click("Logging_Click", debug);
+				Assert.Equal(LogState.DEBUG, Logger.EnabledState);
+				Assert.Contains("<level value=\"DEBUG\" />", File.ReadAllText("HDTApplication.exe.config"));
+			}
+			finally
+			{
+				m_app.Click("Logging_Click", warn);
+			}
+			Assert.Equal(LogState.WARN, Logger.EnabledState);
+		}
+
+		[Fact]
+		public void OptionsApplyWritesThePropertyFile()
+		{
+			Form options = (Form)Activator.CreateInstance(typeof(FrmProperty), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { "General" }, null);
+			TreeView tree = (TreeView)typeof(FrmProperty).GetField("tvFeatures", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(options);
+			GridControl grid = (GridControl)typeof(FrmProperty).GetField("gcProperties", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(options);
+			MethodInfo apply = typeof(FrmProperty).GetMethod("butApply_Click", BindingFlags.NonPublic | BindingFlags.Instance);
+			TreeNode general = null;
+			foreach (TreeNode node in tree.Nodes)
+				if (node.Text == "General")
+					general = node;
+			typeof(FrmProperty).GetMethod("tvFeatures_AfterSelect", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(options, new object[] { tree, new TreeViewEventArgs(general) });
+			Assert.Equal("Detect CPU Reset", grid[1, 1].Text);
+			try
+			{
+				grid[1, 2].CellValue = true;
+				apply.Invoke(options, new object[] { null, EventArgs.Empty });
+				Assert.True(PropertyPage.GetBool("General", "Detect CPU Reset"));
+				Assert.Contains("<value>True</value>", File.ReadAllText("PropertyPage.config"));
+			}
+			finally
+			{
+				grid[1, 2].CellValue = false;
+				apply.Invoke(options, new object[] { null, EventArgs.Empty });
+			}
+			Assert.False(PropertyPage.GetBool("General", "Detect CPU Reset"));
 		}
 	}
 }
