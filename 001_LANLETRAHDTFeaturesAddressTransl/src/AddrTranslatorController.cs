@@ -57,7 +57,7 @@ namespace LANLETRA.HDT.Features.AddressTranslator
             {
                 m_opModeName = opMode.NameOpMode;
                 m_opModeType = opMode.TypeOpMode;
-                opMode.GetPageInfo(ref m_pageSize, ref m_physAddrLen);
+                opMode.GetPageInfo(out m_pageSize, out m_physAddrLen);
 
                 if (addrType != ADDRESS_TYPE.Linear)
                 {

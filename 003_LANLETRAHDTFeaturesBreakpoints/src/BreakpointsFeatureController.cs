@@ -1244,6 +1244,7 @@ namespace LANLETRA.HDT.Features.Breakpoints
                         m_allGridObjects.Add(m_settings);
                         m_allGridObjects.Add(m_advanced1);
                         m_allGridObjects.Add(m_advanced2);
+                        m_allGridObjects.Add(m_conditional);
                         m_allGridObjects.Add(m_swHolder);
                         m_readerMode = true;
                     }

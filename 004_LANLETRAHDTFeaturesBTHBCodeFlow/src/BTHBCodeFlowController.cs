@@ -8,10 +8,6 @@ using LANLETRA.HDT.Functions ;
 using LANLETRA.HDT.Functions.BTHB ;
 using LANLETRA.HDT.Functions.PCB ;
 using LANLETRA.HDT.Functions.Memory ;
-using LANLETRA.HDT.FeaturesComponents;
-using LANLETRA.HDT.FeaturesComponents.Controls;
-using LANLETRA.HDT.FeaturesComponents.Dialogs;
-using LANLETRA.HDT.FeaturesComponents.Controls.Toolbars;
 using LANLETRA.HDT.HDTLib ;
 using LANLETRA.HDT.Functions.Registers ;
 
@@ -1139,7 +1135,7 @@ namespace LANLETRA.HDT.Features.BTHBCodeFlow
 			
 			// Get page information
 			ulong physAddress = memObj.PhysicalAddress((m_instrsList[row - 1] as BTHBInstructionNode).Offset) ;
-			memObj.GetPageInfo(ref pageSize, ref PALen) ;
+			memObj.GetPageInfo(out pageSize, out PALen) ;
 			
 			// Get Address
 			info = "Cursor Addr = " + GetAddrStr(row) ;

@@ -13,6 +13,7 @@ using LANLETRA.HDT.Functions;
 using LANLETRA.HDT.Functions.JTAG;
 using LANLETRA.HDT.Functions.Registers;
 using LANLETRA.HDT.HDTLib.TraceAddressControls;
+using HDTProperties = LANLETRA.HDT.Functions.HDTProperties;
 
 
 using LANLETRA.HDT.Functions.PCB;
@@ -474,7 +475,7 @@ namespace LANLETRA.HDT.Features.BTHBCodeFlow
                 int breakpointType = int.MaxValue;
                 bool entryExists = false, isBranchTaken = false;
 
-                m_controller.GetEntryInfoAtRow (row, out entryExists, out isBranchTaken, out breakpointType);
+                m_controller.GetEntryInfoAtRow (row, ref entryExists, ref isBranchTaken, ref breakpointType);
 
                 for (int col = 1; col <= gridData.Buffer.GetLength(1);col++)
                 {
@@ -860,8 +861,8 @@ namespace LANLETRA.HDT.Features.BTHBCodeFlow
         {
             if (entryList == null) return;
 
-            SmartProgressBar.SmartProgressController smartProgress;
-            smartProgress = new SmartProgressBar.SmartProgressController(entryList.Count, 1, new SmartProgressBar.WorkDelegate(AnalyzeTraceEntry), null);
+            HDTLib.SmartProgressBar.SmartProgressController smartProgress;
+            smartProgress = new HDTLib.SmartProgressBar.SmartProgressController(entryList.Count, 1, new HDTLib.SmartProgressBar.WorkDelegate(AnalyzeTraceEntry), null);
             smartProgress.ProgressTitle = "Generating code flow instructions";
             smartProgress.StartProgress();		
         }
@@ -1119,7 +1120,7 @@ namespace LANLETRA.HDT.Features.BTHBCodeFlow
             try
             {
                 int	fileIndex = -1;
-                string fileName = FormUtilities.LoadOpenFileDlg("BTHB Code Flow file (*.bcf)|*.bcf|All Files(*.*)|*.*", "", out fileIndex);
+                string fileName = FormUtilities.LoadOpenFileDlg("BTHB Code Flow file (*.bcf)|*.bcf|All Files(*.*)|*.*", "", ref fileIndex);
                 if (fileName.Length < 1)
                     return;
 

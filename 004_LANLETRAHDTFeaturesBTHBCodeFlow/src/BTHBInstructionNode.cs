@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 
 using LANLETRA.HDT.Functions.Memory;
 using LANLETRA.HDT.Functions;
-using LANLETRA.HDT.FeaturesComponents.Controls;
 
 namespace LANLETRA.HDT.Features.BTHBCodeFlow
 {

@@ -30,7 +30,7 @@ namespace LANLETRA.HDT.Features.BTHBControl
 
         public BTHBControlController()
 		{
-            PCB.Platform pcb = PCB.Platform.Current;
+            Functions.PCB.Platform pcb = Functions.PCB.Platform.Current;
 
             m_coresPerNode = pcb.CoresPerNode;
             m_readerMode = false;
@@ -48,10 +48,10 @@ namespace LANLETRA.HDT.Features.BTHBControl
                 foreach (LANLETRA.HDT.Functions.PCB.Core core in node.Cores)
                 {
                     // BTHB Registers
-                    Registers.Register baseReg = core.RegisterArray.RegByID("300C0011007");
-                    Registers.Register limitReg = core.RegisterArray.RegByID("300C0011009");
-                    Registers.Register ptrReg = core.RegisterArray.RegByID("300C0011008");
-                    Registers.Register trafficReg = core.RegisterArray.RegByID("300C0011011");
+                    Functions.Registers.Register baseReg = core.RegisterArray.RegByID("300C0011007");
+                    Functions.Registers.Register limitReg = core.RegisterArray.RegByID("300C0011009");
+                    Functions.Registers.Register ptrReg = core.RegisterArray.RegByID("300C0011008");
+                    Functions.Registers.Register trafficReg = core.RegisterArray.RegByID("300C0011011");
 
                     // The order of these adds fixes the indices used by UpdateLimitRegister and
                     // SetupForCodeFlow. Equals also compares objects position by position, so
@@ -65,13 +65,13 @@ namespace LANLETRA.HDT.Features.BTHBControl
                     coreBTHB.Add(AddRegister(trafficReg));
 
                     // CTL Register
-                    Registers.Register ctlReg = core.RegisterArray.RegByID("300C0011010");
+                    Functions.Registers.Register ctlReg = core.RegisterArray.RegByID("300C0011010");
 
                     HDTGridTextBoxObject ctlObj = AddRegister(ctlReg);
                     coreBTHB.Add(ctlObj);
 
                     // Add the single-bit registers
-                    foreach (Registers.RegisterField field in ctlReg.RegisterFields)
+                    foreach (Functions.Registers.RegisterField field in ctlReg.RegisterFields)
                     {
                         // Every 1-bit field of the control register becomes a check box. The
                         // multi-bit fields that follow are added by name as combo boxes.
@@ -119,7 +119,7 @@ namespace LANLETRA.HDT.Features.BTHBControl
         /// </summary>
         /// <param name="register"></param>
         /// <returns></returns>
-        private HDTGridTextBoxObject AddRegister(Registers.Register register)
+        private HDTGridTextBoxObject AddRegister(Functions.Registers.Register register)
         {
             HDTGridTextBoxObject registerObj = new HDTGridTextBoxObject(register);
             // The subscription stays in place until Dispose removes it. Removing works because
@@ -131,7 +131,7 @@ namespace LANLETRA.HDT.Features.BTHBControl
             return registerObj;
         }
 
-        private HDTGridComboBoxObject AddComboBox(Registers.RegisterField regField, HDTGridTextBoxObject regObject)
+        private HDTGridComboBoxObject AddComboBox(Functions.Registers.RegisterField regField, HDTGridTextBoxObject regObject)
         {
             HDTGridComboBoxObject registerObj = new HDTGridComboBoxObject(regField, regObject);
             regObject.AddSubField(registerObj);
@@ -164,8 +164,8 @@ namespace LANLETRA.HDT.Features.BTHBControl
             // Runs when either base or limit holds a valid value, so the other one may still be
             // unread. Convert.ToUInt64 with base 16 throws on text that is not hex, which stops
             // the write that called this method.
-            if (m_gridObjects[node][core][BTHBBaseIndex].DataState == VALUE_STATUS.VALID
-                || m_gridObjects[node][core][BTHBLimitIndex].DataState == VALUE_STATUS.VALID)
+            if (m_gridObjects[node][core][BTHBBaseIndex].DataState != VALUE_STATUS.Invalid
+                || m_gridObjects[node][core][BTHBLimitIndex].DataState != VALUE_STATUS.Invalid)
             {
                 ulong baseVal = Convert.ToUInt64(m_gridObjects[node][core][BTHBBaseIndex].Data, 16);
                 ulong limitVal = Convert.ToUInt64(m_gridObjects[node][core][BTHBLimitIndex].Data, 16);
@@ -383,7 +383,7 @@ namespace LANLETRA.HDT.Features.BTHBControl
         #region Dispose
         public void Dispose()
         {
-            foreach (Registers.Register key in m_BTHBData.Keys)
+            foreach (Functions.Registers.Register key in m_BTHBData.Keys)
                 key.OnRegisterWrite -= new LANLETRA.HDT.Functions.Registers.Register.RegisterWriteDelegate(OnRegisterChanged);
             Console.WriteLine("Dispose controller");
         }

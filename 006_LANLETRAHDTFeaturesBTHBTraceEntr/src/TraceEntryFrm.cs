@@ -20,6 +20,8 @@ using LANLETRA.HDT.Functions;
 
 namespace LANLETRA.HDT.Features.BTHBTraceEntry
 {
+  using BTHBTraceEntry = LANLETRA.HDT.Functions.BTHB.BTHBTraceEntry;
+
   public class TraceEntryFrm : System.Windows.Forms.Form, IHDTForm, IHDTPrintable, IHDTSaveable,IHDTFeatureController
   {
     private HDTFeatureController hdtFeatureController1;

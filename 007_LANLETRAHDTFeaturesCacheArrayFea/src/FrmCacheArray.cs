@@ -1243,7 +1243,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
       {
         indexCount = m_controller.MaxIndex;
         gcIndexCount[1,1].CellValue = indexCount.ToString("X");
-        MessageBox.Show("Start Index must be equal or less then 0x" + indexCount.ToString("X"), "Error");
+        MessageBox.Show("Number of Indexes must be equal or less then 0x" + indexCount.ToString("X"), "Error");
       }
     }
 

@@ -11,6 +11,8 @@ using LANLETRA.HDT.HDTLib;
 using LANLETRA.HDT.Functions.CacheArrays;
 using LANLETRA.HDT.Functions;
 using LANLETRA.HDT.Functions.PCB;
+using Memory = LANLETRA.HDT.Functions.Memory;
+using HDTProperties = LANLETRA.HDT.Functions.HDTProperties;
 
 
 namespace LANLETRA.HDT.Features.CacheArrayFeature

@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Resources;
 
 using LANLETRA.HDT.HDTLib;
-using LANLETRA.HDT.HDTLib.GUI;
 using LANLETRA.HDT.HDTLib.SmartProgressBar;
 using LANLETRA.HDT.Functions;
 using LANLETRA.HDT.Functions.JTAG;
@@ -469,7 +468,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
 		/// </summary>
 		private void WriteCacheDelegate(ProgressEventArgs e)
 		{
-			if (!e.WorkIsCancelled || !e.WorkIsDone)
+			if (!e.WorkIsCancelled && !e.WorkIsDone)
 			{
 				int indexIncrement = m_workIncrement;
 				// The last chunk may be short. With 12 entries, chunk 2 starts at offset 10 and
@@ -1039,7 +1038,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
 		/// </summary>
 		private void WriteCacheDelegate(ProgressEventArgs e)
 		{
-			if (!e.WorkIsCancelled || !e.WorkIsDone)
+			if (!e.WorkIsCancelled && !e.WorkIsDone)
 			{
 				// Empty lists still produce a BatchWrite call for that array.
 				m_cacheArray[m_node][m_core][e.OverallCompletedWork % m_writeData.Length].BatchWrite(m_writeData[e.OverallCompletedWork % m_writeData.Length]);

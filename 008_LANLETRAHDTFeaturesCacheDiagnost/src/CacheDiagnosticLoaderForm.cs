@@ -10,6 +10,7 @@ namespace LANLETRA.HDT.Features.CacheDiagnosticLoader {
     using LANLETRA.HDT.Functions.JTAG;
     using LANLETRA.HDT.Functions.PCB;
     using LANLETRA.HDT.Functions.Registers;
+    using HDTProperties = LANLETRA.HDT.Functions.HDTProperties;
 
 	public class CacheDiagnosticLoaderForm : System.Windows.Forms.Form, IHDTForm {
         private System.Windows.Forms.TextBox tbDiagPath;

@@ -7,7 +7,6 @@ using LANLETRA.HDT.HDTLib;
 using LANLETRA.HDT.Functions;
 using LANLETRA.HDT.Functions.Memory;
 using LANLETRA.HDT.Features.MemoryDump;
-using LANLETRA.HDT.Features.MemoryDump.MDController;
 using Syncfusion.Windows.Forms.Grid;
 
 
@@ -107,7 +106,7 @@ namespace LANLETRA.HDT.Features.Disassembly
             : base(featureName, controller)
         {
             if (featureName == FeatureNames.DisassemblyForm) {
-                this.chkBoxAutoTrack.Checked = HDTProperties.PropertyPage.GetBool(featureName, "Auto Track rIP");
+                this.chkBoxAutoTrack.Checked = Functions.HDTProperties.PropertyPage.GetBool(featureName, "Auto Track rIP");
                 // Called directly because setting Checked to its current value raises no
                 // CheckedChanged event. This makes sure the menu state and the grid always match
                 // the stored setting.
@@ -332,10 +331,10 @@ namespace LANLETRA.HDT.Features.Disassembly
         protected void SetupGridBuf(GridDataBuffer gridData, DisasmController controller)
         {
             UInt64 csripAddress;
-            UInt64 runAddress;
-            UInt64 ripAddress;
+            UInt64 runAddress = 0;
+            UInt64 ripAddress = 0;
 
-            csripAddress = controller.GetCSrIPAddress(m_controller.AddressType, out runAddress, out ripAddress);
+            csripAddress = controller.GetCSrIPAddress(m_controller.AddressType, ref runAddress, ref ripAddress);
 
             // Grid row 0 is the header, so data starts at TopRow + 1. Buffer columns are 1-based
             // here and 0-based in the buffer.
@@ -391,7 +390,7 @@ namespace LANLETRA.HDT.Features.Disassembly
 
                         // Only the returned status is used, to color the mnemonic text. The
                         // warning string is discarded.
-                        VALUE_STATUS dataValid = controller.GetHexDataStr(r, 3, out strWarning);
+                        VALUE_STATUS dataValid = controller.GetHexDataStr(r, 3, ref strWarning);
                         SetTextColor(cell, dataValid);
 
                         if(m_maxMnemonicTextLen < (cell.CellValue as string).Length) {
@@ -410,7 +409,7 @@ namespace LANLETRA.HDT.Features.Disassembly
                         cell.ReadOnly = true;
                         cell.BackColor = Color.FromKnownColor(KnownColor.InactiveBorder);
 
-                        VALUE_STATUS dataValid = controller.GetHexDataStr(r, 3, out strWarning);
+                        VALUE_STATUS dataValid = controller.GetHexDataStr(r, 3, ref strWarning);
                         SetTextColor(cell, dataValid);
 
                         if(m_maxCodeTextLen < (cell.CellValue as string).Length) {
@@ -535,7 +534,7 @@ namespace LANLETRA.HDT.Features.Disassembly
                 this.m_miEnableSWBP.Click -= this.m_DisableSwBpEvent;
 
                 // - hw bp
-                if(m_controller.IsHwBpSet(m_bpRow, out isEnabled)) {
+                if(m_controller.IsHwBpSet(m_bpRow, ref isEnabled)) {
                     this.m_miInsertHWBP.Enabled = true;
                     this.m_miInsertHWBP.Text = "Remove HW Breakpoint";
                     this.m_miInsertHWBP.Shortcut = Shortcut.F9;
@@ -565,7 +564,7 @@ namespace LANLETRA.HDT.Features.Disassembly
                 }
 
                 // - sw bp
-                if(m_controller.IsSwBpSet(m_bpRow, out isEnabled)) {
+                if(m_controller.IsSwBpSet(m_bpRow, ref isEnabled)) {
                     this.m_miInsertSWBP.Enabled = true;
                     this.m_miInsertSWBP.Text = "Remove SW Breakpoint";
                     this.m_miInsertSWBP.Shortcut = Shortcut.ShiftF9;

@@ -143,7 +143,7 @@ namespace LANLETRA.HDT.Features.Disassembly
 		public int ReadTarget(int node, int core, ulong address, ulong numlines)
 		{
             ArrayList cacheData = new ArrayList();
-            bool displayL2Cache = HDTProperties.PropertyPage.GetBool(FeatureNames.ICacheDisassemblyForm, "Display L2Cache");
+            bool displayL2Cache = Functions.HDTProperties.PropertyPage.GetBool(FeatureNames.ICacheDisassemblyForm, "Display L2Cache");
 
             //loop through all of the cache lines needed to disassemble all bytes.
             ulong tag = HDTUtilities.GetBitsValue(address, m_icTagA[node][core].GetField("Tag").StartBit,
@@ -279,7 +279,7 @@ namespace LANLETRA.HDT.Features.Disassembly
 				if (value is ICacheDisasmControllerData)
 				{
 					if (!m_controllerData.Equals(value))
-						m_controllerData.m_readerMode = true;
+						((ICacheDisasmControllerData)value).m_readerMode = true;
 					m_controllerData = value as ICacheDisasmControllerData;
 					for (int p = 0; p < m_controllerData.m_coresPerNode.Length; ++p)
 						for (int c = 0; c < m_controllerData.m_coresPerNode[p]; ++c)

@@ -965,8 +965,8 @@ namespace LANLETRA.HDT.Features.EventsTrigger
 			{
                 // Address types 2 and above are shown as segment:offset. Each part is padded to
                 // the size of a register read from the core's register array.
-                ulong logicalMaxWidth = ((DisasmDataObj)memObj).core.RegisterArray.RegByID("200000000E1").ValueSizeInBits;
-                ulong offsetMaxWidth = ((DisasmDataObj)memObj).core.RegisterArray.RegByID("10000000000").ValueSizeInBits;
+                int logicalMaxWidth = ((DisasmDataObj)memObj).core.RegisterArray.RegByID("200000000E1").ValueSizeInBits;
+                int offsetMaxWidth = ((DisasmDataObj)memObj).core.RegisterArray.RegByID("10000000000").ValueSizeInBits;
                 String logicalString = Convert.ToString((Int64)memObj.Segment, 16);
 				logicalString = HDTMaskEdit.MaskData(logicalString, HDTMaskEdit.GetHexMask(logicalMaxWidth));
                 String offsetString = Convert.ToString((Int64)((DisasmDataObj)memObj).StartAddress, 16);

@@ -8,8 +8,6 @@ using System.Collections;
 using LANLETRA.HDT.Functions.Registers;
 using LANLETRA.HDT.Functions.Breakpoints;
 using LANLETRA.HDT.Functions.PCB;
-using LANLETRA.HDT.Functions.DataCache;
-using LANLETRA.HDT.Functions.TLB;
 using LANLETRA.HDT.Functions.IOAccess;
 using LANLETRA.HDT.Functions.Memory;
 using LANLETRA.HDT.Functions.JTAG;
@@ -363,6 +361,10 @@ namespace LANLETRA.HDT.Features.EventsTrigger {
 			m_countersVal[nCounterNum] = nValue;
 		}
 
+		public void IncrementCounter(int nCounterNum) {
+			SetCounterValue(nCounterNum, CounterValue(nCounterNum) + 1);
+		}
+
 		public void ResetCounter(int nCounterNum) {
 			if ((nCounterNum < 0) || (nCounterNum >= ETConstants.NUM_COUNTERS)) return;
 			m_countersVal[nCounterNum] = 0;
@@ -613,7 +615,7 @@ namespace LANLETRA.HDT.Features.EventsTrigger {
 					if (((Register)obj).ReadTarget()) {
 						value = ((Register)obj).Value;
 					}
-					else if(((Register)obj).WarningCode == WarningCode.DBRDY_LOW) {
+					else if(((Register)obj).WarningCode == Functions.REG_WARNING_CODE.DBRDY_LOW) {
 						dbRdyLow = true;
 					}
 				}
@@ -834,5 +836,18 @@ namespace LANLETRA.HDT.Features.EventsTrigger {
 
 
 		#endregion
+	}
+
+	/// <summary>
+	/// Controller data of the Events Analyzer: the platform identity kept by ControllerData.
+	/// </summary>
+	[Serializable]
+	public class ETControllerData : ControllerData {
+		public ETControllerData() : base() {
+		}
+
+		public ETControllerData(System.Runtime.Serialization.SerializationInfo info,
+			System.Runtime.Serialization.StreamingContext context) : base(info, context) {
+		}
 	}
 }

@@ -1,11 +1,5 @@
 using System.Windows.Forms;
 
-using LANLETRA.HDT.Common;
-using LANLETRA.HDT.Core.Features;
-using LANLETRA.HDT.Utility;
-using Keys = LANLETRA.HDT.Utility.Keys;
-using LANLETRA.HDT.Utility.ScriptConsole.Core.Evaluation;
-using LANLETRA.HDT.Utility.ScriptConsole;
 
 namespace LANLETRA.HDT.Features.EventsTrigger
 {

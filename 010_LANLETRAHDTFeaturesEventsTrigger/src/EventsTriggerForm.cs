@@ -221,7 +221,8 @@ namespace LANLETRA.HDT.Features.EventsTrigger
             string test = gridStates[nRow - 1, (int)COL.IF_THEN_BUTTON].Description;
             GridRangeInfo coveredRange = gridStates.CoveredRanges.FindRange(nRow - 1, (int)COL.IF_THEN_BUTTON);
             
-            if (test.IndexOf("If", 0, test.Length) >= 0 || coveredRange != GridRangeInfo.Empty)
+            // (a state title row is covered too, but it never merges with the If button)
+            if (test.IndexOf("If", 0, test.Length) >= 0 || (coveredRange != GridRangeInfo.Empty && !(gridStates[nRow - 1, 1].Tag is State)))
             {
                 if (coveredRange != GridRangeInfo.Empty)
                 {

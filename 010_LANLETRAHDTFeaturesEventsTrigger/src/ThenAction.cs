@@ -71,8 +71,8 @@ namespace LANLETRA.HDT.Features.EventsTrigger
 		}
         public string GetActionStr()
         {
-            string nodeStr;
-            string coreStr;
+            string nodeStr = "";
+            string coreStr = "";
             string actionStr;
             string retStr = "";
 
@@ -88,7 +88,7 @@ namespace LANLETRA.HDT.Features.EventsTrigger
 
             // The node/core suffix is added only when the controller returns a non-empty node
             // string.
-            ETController.GetNodeCoreStr(m_node, m_core, out nodeStr, out coreStr);
+            ETController.GetNodeCoreStr(m_node, m_core, ref nodeStr, ref coreStr);
             if (nodeStr.Length > 0)
                 retStr = actionStr + " (Node = " + nodeStr + ", Core = " + coreStr + ")";
             else
@@ -103,7 +103,7 @@ namespace LANLETRA.HDT.Features.EventsTrigger
             int nextState = -1;
             bool retVal = true;
             bool createRestoreEntry = false;
-            ulong[] regArray;
+            RegisterList regArray;
 
             if (Controller == null)
                 return false;
@@ -114,7 +114,7 @@ namespace LANLETRA.HDT.Features.EventsTrigger
             // initializers have no effect.
             int node = m_node;
             int core = m_core;
-            Controller.GetNodeCoreIndex(out node, out core);
+            Controller.GetNodeCoreIndex(ref node, ref core);
 
             if ("Increment Counter" == m_action)
             {
@@ -196,7 +196,7 @@ namespace LANLETRA.HDT.Features.EventsTrigger
                 else
                     regObj = m_actionObj as Register;
 
-                dataVal = Controller.GetOperandValue(m_node, m_core, m_dataItem, m_dataRegAddr, dataObj, false, out createRestoreEntry);
+                dataVal = Controller.GetOperandValue(m_node, m_core, m_dataItem, m_dataRegAddr, dataObj, false, ref createRestoreEntry);
                 regVal = dataVal;
                 // With a partial mask, the current register value is read first so that only the
                 // masked bits change. A full mask writes dataVal directly with no read.
@@ -217,7 +217,7 @@ namespace LANLETRA.HDT.Features.EventsTrigger
                 // The register accepted the value but the target cannot take the write now. This
                 // counts as success, and like the early return above it bypasses the next-state
                 // assignment.
-                if (!retVal && regObj.WarningCode == LANLETRA.HDT.Functions.Registers.REG_WARNING_CODE.WRITE_CURRENTLY_UNAVAILABLE)
+                if (!retVal && regObj.WarningCode == LANLETRA.HDT.Functions.REG_WARNING_CODE.WRITE_CURRENTLY_UNAVAILABLE)
                 {
                     createRestoreEntry = true;
                     return true;
@@ -233,7 +233,7 @@ namespace LANLETRA.HDT.Features.EventsTrigger
                 uint ioMask;
                 int  size;
 
-                ioValue = Controller.GetOperandValue(m_node, m_core, m_dataItem, m_dataRegAddr, m_dataObj, false, out createRestoreEntry);
+                ioValue = Controller.GetOperandValue(m_node, m_core, m_dataItem, m_dataRegAddr, m_dataObj, false, ref createRestoreEntry);
                
                 if (createRestoreEntry)
                     return true;
@@ -298,12 +298,12 @@ namespace LANLETRA.HDT.Features.EventsTrigger
                 {
                    // This path does not check createRestoreEntry, so a memory-sourced value goes
                    // on to the write regardless.
-                   byteArr = Controller.GetMemoryData(dataObj as SPBMemDisasmObj, out createRestoreEntry);
+                   byteArr = Controller.GetMemoryData(dataObj as SPBMemDisasmObj, ref createRestoreEntry);
                    memValue = HDTUtilities.ConvertByteArrayToUlong(byteArr);
                 }
                 else
                 {
-                    memValue = Controller.GetOperandValue(m_node, m_core, m_dataItem, m_dataRegAddr, dataObj, false, out createRestoreEntry);
+                    memValue = Controller.GetOperandValue(m_node, m_core, m_dataItem, m_dataRegAddr, dataObj, false, ref createRestoreEntry);
                     if (createRestoreEntry)
                         return true;
                 }

@@ -202,7 +202,7 @@ namespace LANLETRA.HDT.HDTLib
         /// This marks a cell as an HDT view cell that shows the object in its Tag, right-aligned in
         /// a fixed-width font so that hex digits line up.
         /// </summary>
-        public static void SetCellProperties(GridStyleInfo cell, HDTGridObject dataObject)
+        public static void SetCellProperties(GridStyleInfo cell, HDTGridObject dataObject = null)
         {
             cell.CellType = "HDTViewCell";
             cell.Tag = dataObject;

@@ -17,6 +17,7 @@ using LANLETRA.HDT.Functions.PCB;
 using LANLETRA.HDT.HDTLib;
 using LANLETRA.HDT.HDTLib.TraceAddressControls;
 using LANLETRA.HDT.HDTLib.HTTrace;
+using HDTProperties = LANLETRA.HDT.Functions.HDTProperties;
 
 namespace LANLETRA.HDT.Features.HTTraceAnalyzer
 {

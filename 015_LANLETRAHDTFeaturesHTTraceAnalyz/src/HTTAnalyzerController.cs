@@ -564,7 +564,7 @@ namespace LANLETRA.HDT.Features.HTTraceAnalyzer
                 return -1;
             }
 
-            tsLow = entries[i].Timestamp;
+            tsLow = (long)entries[i].Timestamp;
             tsLow -= timeDiffs[i];
             HTTraceEntry entry;
 
@@ -573,7 +573,7 @@ namespace LANLETRA.HDT.Features.HTTraceAnalyzer
                 entry = entries[j];
                 if (entry != null)
                 {
-                    tsNext = entry.Timestamp;
+                    tsNext = (long)entry.Timestamp;
                     tsNext -= timeDiffs[j];
                     // On a tie, the node taken last time wins, so runs from one node stay
                     // together. Other ties go to the lowest index.

@@ -19,7 +19,6 @@ using LANLETRA.HDT.Functions.JTAG;
 using LANLETRA.HDT.Functions.HDTProperties;
 using LANLETRA.HDT.Functions.HTTrace;
 using Syncfusion.Windows.Forms.Grid;
-using LANLETRA.HDT.Functions.Processor;
 #endregion
 
 namespace LANLETRA.HDT.Features.HTTraceDefinition

@@ -7,11 +7,10 @@ using System.Collections.Specialized;
 using LANLETRA.HDT.HDTLib;
 using LANLETRA.HDT.Functions;
 using LANLETRA.HDT.Functions.Registers;
-using LANLETRA.HDT.Functions.Nodes;
 using LANLETRA.HDT.Functions.PCB;
 using LANLETRA.HDT.Functions.JTAG;
-using LANLETRA.HDT.Functions.StringFilter;
 using LANLETRA.HDT.Functions.HTTrace;
+using PCIDevices = LANLETRA.HDT.Functions.PCIDevices;
 
 namespace LANLETRA.HDT.Features.HTTraceDefinition
 {

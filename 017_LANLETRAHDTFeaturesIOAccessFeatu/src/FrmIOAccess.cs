@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Syncfusion.Windows.Forms.Grid;
 using LANLETRA.HDT.HDTLib;
-using LANLETRA.HDT.HDTFunctions;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
@@ -514,7 +513,7 @@ namespace LANLETRA.HDT.Features.IOAccessFeature
                 return;
             }
 
-            IOPortData data = m_ioAccessController.HistoryList[m_ioAccessController.HistoryList.Count - e.RowIndex];
+            IOPortData data = (IOPortData)m_ioAccessController.HistoryList[m_ioAccessController.HistoryList.Count - e.RowIndex];
 
             // Set the Hex Port field data
             gcIOHistory.Selections.SelectRange(GridRangeInfo.Row(e.RowIndex), true);

@@ -6,9 +6,7 @@ using LANLETRA.HDT.HDTLib;
 using LANLETRA.HDT.HDTLib.SmartProgressBar;
 using LANLETRA.HDT.Functions;
 using LANLETRA.HDT.Functions.PCB;
-using LANLETRA.HDT.Functions.FunctionDecode;
 using LANLETRA.HDT.Functions.Registers;
-using LANLETRA.HDT.Functions.OpDecode;
 using LANLETRA.HDT.Functions.IOApicDevices;
 
 

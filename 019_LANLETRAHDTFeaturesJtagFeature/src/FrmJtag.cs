@@ -6,12 +6,8 @@ using Syncfusion.Windows.Forms.Grid;
 using LANLETRA.HDT.HDTLib;
 using LANLETRA.HDT.Functions;
 using LANLETRA.HDT.Functions.PCB;
-using LANLETRA.HDT.Functions.PPM;
 using LANLETRA.HDT.Functions.JTAG;
-using LANLETRA.HDT.Functions.Msr;
 using LANLETRA.HDT.Functions.HDTProperties;
-using LANLETRA.HDT.Functions.UIMessages;
-using LANLETRA.HDT.Functions.DFX.Objects;
 using Syncfusion.Windows.Forms.Tools;
 using System.Diagnostics;
 

@@ -3,7 +3,6 @@ using System.Collections;
 using System.IO;
 using System.Runtime.Serialization;
 using LANLETRA.HDT.Functions;
-using LANLETRA.HDT.Functions.Instructions;
 using LANLETRA.HDT.Functions.Memory;
 using LANLETRA.HDT.Functions.PCB;
 using LANLETRA.HDT.HDTLib;
@@ -382,7 +381,7 @@ namespace LANLETRA.HDT.Features.MemoryDump
             ushort              pageSize            = 0;
             ushort              numOfBits           = 0;
             ulong               physAddress         = m_memObj.PhysicalAddress(offset);
-            m_memObj.GetPageInfo(ref pageSize, ref numOfBits);
+            m_memObj.GetPageInfo(out pageSize, out numOfBits);
             string              tmpStr              = "Cursor Addr = " + addrStr;
             if (m_memObj.AddressType != ADDRESS_TYPE.Physical)
             {

@@ -292,14 +292,14 @@ namespace LANLETRA.HDT.Features.MemoryDump
 			{
 				if (MemAddrInput.AddrType != ADDRESS_TYPE.LINEAR)
 				{
-					opmode.LogicalToLinear(MemAddrInput.SegValue, MemAddrInput.SegOffsetValue, out linearAddr);
+					opmode.LogicalToLinear(MemAddrInput.SegValue, MemAddrInput.SegOffsetValue, ref linearAddr);
 				}
 				else
 				{
 					linearAddr = MemAddrInput.SegOffsetValue;
 				}
 				
-				opmode.LinearToPhysical(linearAddr, out physAddr);
+				opmode.LinearToPhysical(linearAddr, ref physAddr);
 			}
 			catch (Exception e)
 			{
@@ -552,7 +552,7 @@ namespace LANLETRA.HDT.Features.MemoryDump
 			try
 			{
 				int idx=-1;
-				string fileName = FormUtilities.LoadOpenFileDlg("Memory Dump file - all (*.md)|*.md|Memory Dump file - buffer only (*.bin)|*.bin|All Files(*.*)|*.*", "", out idx);
+				string fileName = FormUtilities.LoadOpenFileDlg("Memory Dump file - all (*.md)|*.md|Memory Dump file - buffer only (*.bin)|*.bin|All Files(*.*)|*.*", "", ref idx);
 				if (fileName.Length < 1) return;
 				if (idx == 1)
 				{

@@ -401,15 +401,15 @@ namespace LANLETRA.HDT.Features.PCIDeviceSearch
                     if (found == 2)
                     {
                         HTTraceUtilities.SetAddressPointerToBase(baseLimit, baseCtrl,
-                                                                    out addrPtr,
-                                                                    out addrLimit);
+                                                                    ref addrPtr,
+                                                                    ref addrLimit);
                     }
                     else
                     {
                         // Update Local TCB Base adderss and determine TCB size for each node
                         HTTraceUtilities.SetAddressPointerToBase(tapNode, HTTraceUtilities.FIRST_HT_DEVICE + i,
-                                                                    out addrPtr,
-                                                                    out addrLimit);
+                                                                    ref addrPtr,
+                                                                    ref addrLimit);
                     }
 
                     // Set the value into the registers

@@ -11,7 +11,6 @@ using Syncfusion.Windows.Forms;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Tools;
 
-using LANLETRA.HDT.Utility.UI;
 using LANLETRA.HDT.HDTLib;
 using LANLETRA.HDT.Functions;
 using LANLETRA.HDT.Functions.JTAG;
@@ -1409,7 +1408,7 @@ namespace LANLETRA.HDT.Features.Registers
 					HDTGridControl g = (c as HDTGridControl);
 					for (int i = 1; i <= g.RowCount; i++)
 						for (int k = 1; k <= g.ColCount; k++)
-							if (g[i,k].Tag is HDTGridObject && (g[i,k].Tag as HDTGridObject).DataState == VALUE_STATUS.INITIAL_VALUE && (g[i,k].Tag as HDTGridObject).AccessPriv != ACCESS_RIGHT.READ_WRITE)
+							if (g[i,k].Tag is HDTGridObject && (g[i,k].Tag as HDTGridObject).DataState == VALUE_STATUS.INITIAL_VALUE && (g[i,k].Tag as HDTGridObject).AccessPriv == ACCESS_RIGHT.READ_WRITE)
 								return true;
 				}
 			foreach (System.Windows.Forms.Control c in this.panel2.Controls)
@@ -1418,7 +1417,7 @@ namespace LANLETRA.HDT.Features.Registers
 					HDTGridControl g = (c as HDTGridControl);
 					for (int i = 1; i <= g.RowCount; i++)
 						for (int k = 1; k <= g.ColCount; k++)
-							if (g[i,k].Tag is HDTGridObject && (g[i,k].Tag as HDTGridObject).DataState == VALUE_STATUS.INITIAL_VALUE && (g[i,k].Tag as HDTGridObject).AccessPriv != ACCESS_RIGHT.READ_WRITE)
+							if (g[i,k].Tag is HDTGridObject && (g[i,k].Tag as HDTGridObject).DataState == VALUE_STATUS.INITIAL_VALUE && (g[i,k].Tag as HDTGridObject).AccessPriv == ACCESS_RIGHT.READ_WRITE)
 								return true;
 				}
 			foreach (System.Windows.Forms.Control c in this.panel3.Controls)
@@ -1427,7 +1426,7 @@ namespace LANLETRA.HDT.Features.Registers
 					HDTGridControl g = (c as HDTGridControl);
 					for (int i = 1; i <= g.RowCount; i++)
 						for (int k = 1; k <= g.ColCount; k++)
-							if (g[i,k].Tag is HDTGridObject && (g[i,k].Tag as HDTGridObject).DataState == VALUE_STATUS.INITIAL_VALUE && (g[i,k].Tag as HDTGridObject).AccessPriv != ACCESS_RIGHT.READ_WRITE)
+							if (g[i,k].Tag is HDTGridObject && (g[i,k].Tag as HDTGridObject).DataState == VALUE_STATUS.INITIAL_VALUE && (g[i,k].Tag as HDTGridObject).AccessPriv == ACCESS_RIGHT.READ_WRITE)
 								return true;
 				}
 			return false;

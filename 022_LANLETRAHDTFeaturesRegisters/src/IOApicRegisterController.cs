@@ -256,7 +256,7 @@ namespace LANLETRA.HDT.Features.Registers
         }
         public void SetMask(int node, int core)
         {
-            CpuRegisters cr = pCurPlatform[node, core];
+            Functions.PCB.Core cr = pCurPlatform[node, core];
             ulong cpuMask = cr.CoreMask;
             foreach (HDTGridTextBoxObject r in this.registers1[0][0])
             {

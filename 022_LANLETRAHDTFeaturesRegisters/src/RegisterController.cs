@@ -5,7 +5,6 @@ using System.Collections;
 using LANLETRA.HDT.HDTLib;
 using LANLETRA.HDT.Functions.Registers;
 using LANLETRA.HDT.Functions;
-using LANLETRA.HDT.Functions.Exceptions;
 using System.Runtime.Serialization;
 
 namespace LANLETRA.HDT.Features.Registers
@@ -22,7 +21,7 @@ namespace LANLETRA.HDT.Features.Registers
         /// built views follow the platform current at that time.
         /// </summary>
         [NonSerialized]
-        protected static PCB.Platform pCurPlatform = PCB.Platform.Current;
+        protected static Functions.PCB.Platform pCurPlatform = Functions.PCB.Platform.Current;
 
 
         /// <summary>
@@ -279,7 +278,7 @@ namespace LANLETRA.HDT.Features.Registers
                             // Only rFLAG gets a sub-field row. Its field cells and the
                             // whole-register cell are linked both ways, so an edit in either one
                             // reaches the other.
-                            if (r.Name == "rFLAG")
+                            if (r.Name == "rFLAGS")
                             {
                                 registers2[n][c] = new HDTGridTextBoxObject[r.RegisterFields.Count];
                                 for (int j = 0; j < registers2[n][c].Length; j++)

@@ -1160,6 +1160,18 @@ namespace LANLETRA.HDT.Features.SaveTextReportsFeature
 
 			// Called when creating data obj from this form's data.  Called in FormData get accessor.
 			public SaveTextReportsData(System.Windows.Forms.Form f) : base(((FrmSaveTextReports)f).featureName, f.Name){}
+
+			// constructor for serialization
+			public SaveTextReportsData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context)
+			{
+				data = (SaveTextReportsController)info.GetValue("data", typeof(SaveTextReportsController));
+			}
+
+			public override void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+			{
+				base.GetObjectData(info, context);
+				info.AddValue("data", data);
+			}
 		}
 		#endregion		
 	}

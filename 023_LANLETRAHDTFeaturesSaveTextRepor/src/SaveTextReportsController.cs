@@ -45,6 +45,7 @@ namespace LANLETRA.HDT.Features.SaveTextReportsFeature
 		private int PCIBusLow = 0;       // pci low bus number
 		private int PCIBusHi = 255;        // pci hi bus number
 
+		[NonSerialized]
 		private System.IO.StreamWriter pciStream;
 		private string fileName;
 		private int[] nodecores;

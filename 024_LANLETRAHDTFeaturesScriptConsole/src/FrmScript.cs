@@ -536,6 +536,8 @@ namespace LANLETRA.HDT.Features.ScriptConsole
 			{
 				// The just-entered line must hold more than the ">" prompt to be executed; an
 				// empty line only gets a new prompt.
+				// Mono's RichTextBox raises KeyPress before it inserts the line break; add it here.
+				if (!tbScript.Text.EndsWith("\n")) { tbScript.AppendText(Environment.NewLine); e.Handled = true; }
 				if (tbScript.Lines[tbScript.Lines.Length - 2].Length > 1)
 				{
 					this.ExecuteCommandString();
@@ -740,7 +742,7 @@ namespace LANLETRA.HDT.Features.ScriptConsole
 		private void tcScript_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
 			if (e.KeyCode != Keys.Left && e.KeyCode != Keys.Right &&
-				e.KeyCode != Keys.Tab && this.tcScript.TabIndex == 0)
+				e.KeyCode != Keys.Tab && this.tcScript.SelectedIndex == 0)
 			{
 				this.ActiveControl = tbScript;
 			}
@@ -901,7 +903,7 @@ namespace LANLETRA.HDT.Features.ScriptConsole
 
 		public void PasteScriptText()
 		{
-			if (this.tcScript.TabIndex == 0 && tbScript.ReadOnly == false)
+			if (this.tcScript.SelectedIndex == 0 && tbScript.ReadOnly == false)
 			{
 				IDataObject data = Clipboard.GetDataObject();
 				string pasteText = (string)data.GetData(System.Windows.Forms.DataFormats.Text);
@@ -998,17 +1000,17 @@ namespace LANLETRA.HDT.Features.ScriptConsole
 
 		public void SaveFormAs()
 		{
-			if (this.tbScript.TabIndex == 0)
+			if (this.tcScript.SelectedIndex == 0)
 				this.miConsoleSaveAs_Click(null,null);
-			else if (this.tbScript.TabIndex == 1)
+			else if (this.tcScript.SelectedIndex == 1)
 				this.miHistorySaveAs_Click(null,null);
 		}
 
 		public void SaveForm()
 		{
-			if (this.tbScript.TabIndex == 0)
+			if (this.tcScript.SelectedIndex == 0)
 				this.miConsoleSave_Click(null,null);
-			else if (this.tbScript.TabIndex == 1)
+			else if (this.tcScript.SelectedIndex == 1)
 				this.miHistorySave_Click(null,null);
 		}
 

@@ -16,5 +16,20 @@ namespace LANLETRA.HDT.Features.ScriptConsole
 		public string fileName;
 		public string title;
 		public FrmScriptData(Form f) : base("Script Console", f.Name) {}
+		public FrmScriptData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context)
+			{
+			history = (string[])info.GetValue("history", typeof(string[]));
+			console = (string[])info.GetValue("console", typeof(string[]));
+			fileName = info.GetString("fileName");
+			title = info.GetString("title");
+			}
+		public override void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+			{
+			base.GetObjectData(info, context);
+			info.AddValue("history", history);
+			info.AddValue("console", console);
+			info.AddValue("fileName", fileName);
+			info.AddValue("title", title);
+			}
 		}
 	}

@@ -837,12 +837,12 @@ namespace LANLETRA.HDT.Features.SingleMSR
 				singleMSRGrid [1, 2].Text = update.Address;
 				singleMSRGrid [2, 2].Text = update.Name;
 				singleMSRGrid [3, 2].Text = update.Description;
-				singleMSRGrid [4, 2].Text = update.AccessRight;
-				singleMSRGrid [5, 2].Text = update.SizeInBits;
+				singleMSRGrid [4, 2].Text = update.SizeInBits;
+				singleMSRGrid [5, 2].Text = update.AccessRight;
 				
 				foreach (Register reg in msrList)
 				{
-					if (reg.ID == "3SM" + address.PadLeft(16, '0'))
+					if (string.Compare(reg.ID, "3SM" + address.PadLeft(16, '0'), true) == 0)
 					{
 						// The old register is removed from the node/core register array and added
 						// again with the edited fields. The break below ends the loop right after

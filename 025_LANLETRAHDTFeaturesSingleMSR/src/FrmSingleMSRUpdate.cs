@@ -79,7 +79,7 @@ namespace LANLETRA.HDT.Features.SingleMSR
             singleMSRGrid[5, 2].ChoiceList.Add("64");
 
             // These defaults are entries from the choice lists filled above.
-            singleMSRGrid[4, 2].Text = ACCESS_RIGHT.ACCESS_READ_ONLY.ToString();
+            singleMSRGrid[4, 2].Text = ACCESS_RIGHT.READONLY.ToString();
             singleMSRGrid[5, 2].Text = "32";
         }
 

@@ -6,7 +6,6 @@ using System.IO;
 using LANLETRA.HDT.HDTLib;
 using LANLETRA.HDT.Functions.PCB;
 using LANLETRA.HDT.Functions.Memory;
-using LANLETRA.HDT.Functions.Disasm;
 
 //--------------------------------------------------------------------------
 namespace LANLETRA.HDT.Features.TargetMemorySearch

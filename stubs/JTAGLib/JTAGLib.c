@@ -202,7 +202,10 @@ static void sim_init(void)
 			put32(p + 8, 0x06000000);		/* host bridge */
 			if (f == 0) put32(p + 0x0C, 0x00800000);	/* multi-function */
 			if (f == 0) put32(p + 0x60, n | (nnodes - 1) << 4);	/* node id, node count */
+			if (f == 0) put32(p + 0x98, 0x6);	/* link 0: init complete, noncoherent */
 			if (f == 3) put32(p + 0xE8, (ncores - 1) << 12);	/* cores per node */
+			if (f == 1) for (int k = 0; k < nnodes; k++) {	/* DRAM range k: 512 MB on node k, read/write enabled */
+				put32(p + 0x40 + 8 * k, k * 0x20u << 16 | 3); put32(p + 0x44 + 8 * k, (k * 0x20u + 0x1F) << 16 | k); }
 		}
 	/* flat GDT at 0x1000: null, 4 GB code, 4 GB data */
 	uint64_t gdt[3] = { 0, 0x00CF9B000000FFFFULL, 0x00CF93000000FFFFULL };
@@ -221,6 +224,20 @@ static void halt(int c)
 	cpu[c].halted = 1;
 }
 
+/* Cache-array access pairs (address MSR, data MSRs): an address write with W (bit 31) stores the data MSRs under
+ * that address, one without W loads them; the store is per core, keyed by the address without W. */
+static const uint32_t ca_pair[3][3] = { { 0xC00121A0, 0xC00121A2, 0xC00121A2 }, { 0xC00121D4, 0xC00121BF, 0xC00121D2 },
+	{ 0xC0012168, 0xC0012169, 0xC0012169 } };
+static int ca_access(int c, uint32_t a, uint64_t v)
+{
+	int rc = 0;
+	for (int p = 0; p < 3; p++)
+		for (int d = 1; d < 3 && a == ca_pair[p][0] && !rc; d++)
+			rc = v >> 31 & 1 ? reg_set(c, 8 + 2 * p + d, (uint32_t)v & 0x7FFFFFFF, reg_get(c, MSR, ca_pair[p][d]))
+				: reg_set(c, MSR, ca_pair[p][d], reg_get(c, 8 + 2 * p + d, (uint32_t)v & 0x7FFFFFFF));
+	return rc;
+}
+
 static int access1(int c, int t, uint64_t a, int bits, uint64_t *v, int wr)
 {
 	int n = (bits + 7) / 8, rc = 0;
@@ -235,6 +252,7 @@ static int access1(int c, int t, uint64_t a, int bits, uint64_t *v, int wr)
 		if (t == SR) a = sr_canon((uint32_t)a);
 		if (!wr) { *v = reg_get(c, t, (uint32_t)a) & m; return 0; }
 		rc = reg_set(c, t, (uint32_t)a, *v & m);
+		if (!rc && t == MSR) rc = ca_access(c, (uint32_t)a, *v & m);
 		if (!rc && t == MSR && a == 0xC0010020) {	/* patch loader: the patch id is the dword at +4 */
 			uint64_t id = 0;
 			for (int i = 3; i >= 0; i--) id = id << 8 | mem_rd((*v & m) + 4 + i);

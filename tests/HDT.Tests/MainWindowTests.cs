@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using LANLETRA.HDT.Functions;
@@ -121,6 +122,37 @@ namespace LANLETRA.HDT.Tests
 				apply.Invoke(options, new object[] { null, EventArgs.Empty });
 			}
 			Assert.False(PropertyPage.GetBool("General", "Detect CPU Reset"));
+		}
+	
+		[Fact]
+		public void LayoutSavedAndLoadedBringsBackItsFeatures()
+		{
+			string layout = Path.Combine(Path.GetTempPath(), "HDT test layout.hdtcfg");
+			Form memory = m_app.Main.CreateFeature("Memory Dump", true);
+			Assert.NotNull(memory);
+			string name = memory.Name;
+			Invoke("SaveLayout", layout, false);
+			m_app.Click("biCloseAllFeatures_Click");
+			Assert.DoesNotContain(name, OpenFeatures());
+
+			Invoke("LoadLayout", layout, true);
+			Assert.Contains(name, OpenFeatures());
+
+			// a file that is not a layout changes nothing
+			File.WriteAllText(layout, "not a layout");
+			Invoke("LoadLayout", layout, true);
+			Assert.Contains(name, OpenFeatures());
+			m_app.Click("biCloseAllFeatures_Click");
+		}
+
+		string[] OpenFeatures()
+		{
+			return m_app.Main.GetFeatures().Cast<Form>().Select(f => f.Name).ToArray();
+		}
+
+		void Invoke(string method, params object[] args)
+		{
+			typeof(FrmMain).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(m_app.Main, args);
 		}
 	}
 }

@@ -371,6 +371,19 @@ namespace LANLETRA.HDT.Functions.BTHB
         public static byte LDTR_REG_ENCODING = 2;
         public static byte CR3_REG_ENCODING = 3;
 
+        /// <summary>
+        /// Tag names used by the code-flow analysis, on the tag numbers of BTHB_ENTRY_TAG: the bit map is the
+        /// runstamp, tag 2 (JMP, CALL, RET, SYSCALL, SYSRET) and IRET give the destination of an indirect
+        /// transfer, 8 and above (register load, user label, TSC, data breakpoint, reserved) carry no code
+        /// flow. A direct branch and the IFU/NOP entries have no tag in this buffer, so lie past the 4 bits.
+        /// </summary>
+        public enum TAG_ENTRY
+        {
+            TAG_RUNSTAMP = 1, TAG_CALL_IND = 2, TAG_EXCEPTION = 3, TAG_GPFAULT = 3, TAG_INT = 4, TAG_RET_IND = 5,
+            TAG_EXTERNAL_INT = 6, TAG_BRANCH_IND = 7, TAG_BINARY_TRANSLATION = 8, TAG_DB_ENTRY = 11,
+            TAG_BRANCH_DIR = 16, TAG_FROM_IFU = 17, TAG_NOP = 18
+        }
+
         public bool flagPG = false;
         public bool flagPE = false;
         public bool flagD = false;

@@ -37,8 +37,10 @@ namespace LANLETRA.HDT.Functions.JTAG
     ALL_HIGH = 0,
     ALL_LOW,
     MIXED,
-    ASSERTED = ALL_HIGH,
-    AllCoresHalted = ALL_HIGH, AllCoresNotReady = ALL_LOW, SomeCoresReady = MIXED
+    ASSERTED = ALL_HIGH, Asserted = ALL_HIGH,
+    AllCoresHalted = ALL_HIGH, AllCoresNotReady = ALL_LOW, SomeCoresReady = MIXED, Warning = ALL_HIGH, OK = ALL_LOW,
+    ASSERT = ALL_HIGH, StartForegroundCountDown = ALL_HIGH,
+    AllEntered = ALL_HIGH, AllExited = ALL_LOW
   };
 
   /// <summary>
@@ -124,7 +126,9 @@ namespace LANLETRA.HDT.Functions.JTAG
     MAX,
     IN_CIRCUIT_EMULATION = RESUME_IP,
     EXITrIP = RESUME_IP, HDTRST = RESUME_RESET, HDTINIT = RESUME_INIT, HDTSMI = RESUME_SMI, HDTRSM = RESUME_RSM,
-    SINGLESTEP = SINGLE_STEP, HDTOFF = RESUME, FLUSHCACHE = WBINVD
+    SINGLESTEP = SINGLE_STEP, HDTOFF = RESUME, FLUSHCACHE = WBINVD, HDTOUT = RESUME,
+    EXIT_DEBUGGER = RESUME, PC = RESUME_IP,
+    ExitRip = RESUME_IP, ExitHDT = RESUME, SingleStep = SINGLE_STEP
   };
 
   /// <summary>

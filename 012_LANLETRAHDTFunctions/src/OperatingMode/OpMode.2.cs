@@ -313,6 +313,7 @@ namespace LANLETRA.HDT.Functions.OperatingMode
                 ((Register)m_RegList["20000000000"]).GetFieldValue("CR0_PG") < 1
                 )
             {   // Real mode and flat mode are all IDENTICAL.
+                qwTblUpBoundLinAddr = qwLinearAddr | 0xFFF;
                 qwPhysAddr = qwLinearAddr;
                 return (new NoPage());
             }

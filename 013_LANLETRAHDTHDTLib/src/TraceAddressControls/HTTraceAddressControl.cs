@@ -27,7 +27,8 @@ namespace LANLETRA.HDT.HDTLib.TraceAddressControls
             TRACE_BUFFER_PLUS = 4,
             TRACE_BUFFER_MINUS = 5,
             TRACE_CACHE_BUFFER = 6,
-            INVALID = -1
+            INVALID = -1,
+            LIBRA_TRACE_TRIGGER = TRACE_CACHE_BUFFER
         }
 
         private Register	m_regControl = null;

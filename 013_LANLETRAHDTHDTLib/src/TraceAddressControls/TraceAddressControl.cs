@@ -599,6 +599,8 @@ namespace LANLETRA.HDT.HDTLib.TraceAddressControls
                         m_errorMsg = (newObj as SPBMemDisasmObj).ErrorMessage;
                     }
                 }
+                if (!objCreated)
+                    m_errorMsg = newObj.ErrorMessage;
                 return objCreated;
             }
             catch (Exception)

@@ -180,6 +180,17 @@ namespace Syncfusion.Windows.Forms.Grid
 			OnControlGotFocus();
 		}
 
+		/// <summary>Leaving the grid ends the current cell's edit and reports it deactivated (a one-cell grid has no other cell to move to).</summary>
+		protected override void OnLeave(EventArgs e)
+		{
+			base.OnLeave(e);
+			if (m_currentCell.HasCurrentCell)
+			{
+				m_currentCell.EndEdit();
+				RaiseCurrentCellDeactivated();
+			}
+		}
+
 		// ---- model notifications ----
 
 		internal void OnModelChanged()
@@ -296,7 +307,7 @@ namespace Syncfusion.Windows.Forms.Grid
 			int limit = rows ? ClientSize.Height - (m_hsb.Visible ? m_hsb.Height : 0) : ClientSize.Width - (m_vsb.Visible ? m_vsb.Width : 0);
 			int fit = FitFromEnd(rows, limit), scrollable = count - frozen;
 			bool allowed = (rows ? m_vScroll : m_hScroll) && (rows ? m_vMode : m_hMode) != GridScrollbarMode.Disabled;
-			bool need = scrollable > fit;
+			bool need = scrollable > Math.Max(fit, 1);	// one row/column that cannot fit gains nothing from a scroll bar
 			if (!need)
 			{
 				if (rows) m_topRow = frozen + 1; else m_leftCol = frozen + 1;
@@ -335,7 +346,7 @@ namespace Syncfusion.Windows.Forms.Grid
 		/// <summary>The client rectangle a range covers in the current view (empty when not shown).</summary>
 		public Rectangle RangeInfoToRectangle(GridRangeInfo range)
 		{
-			return RangeRect(range, RowLines, ColLines);
+			return RangeRect(range, Layout(true, m_topRow, int.MaxValue), Layout(false, m_leftCol, int.MaxValue));	// the whole range, also past the visible area
 		}
 
 		internal Rectangle RangeRect(GridRangeInfo range, List<Line> rows, List<Line> cols)

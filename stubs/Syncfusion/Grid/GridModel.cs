@@ -525,7 +525,7 @@ namespace Syncfusion.Windows.Forms.Grid
 			s.m_model = this;
 			AddBase(s, "Standard", 0);
 			s.MergeFrom(m_tableStyle);
-			GridStyleInfo colStyle = ColStyles.Find(col), rowStyle = RowStyles.Find(row), cell = m_data.Find(row, col);
+			GridStyleInfo colStyle = ColStyles.Find(col) ?? m_data.Find(-1, col), rowStyle = RowStyles.Find(row), cell = m_data.Find(row, col);
 			string baseName = row == 0 ? "Column Header" : col == 0 ? "Row Header" : null;
 			foreach (GridStyleInfo layer in new GridStyleInfo[] { colStyle, rowStyle, cell })
 				if (layer != null && layer.BaseStyle != null)

@@ -3,6 +3,7 @@
 // that these types convert from, serialize as and read back.
 //   GridData:  one item a line: "RowCount=n", "ColCount=n", or "row,col: Property=value; ..." where
 //              Property is a GridStyleInfo property (Text, CellType, BaseStyle, ReadOnly, ...).
+//              Row -1 holds column styles ("-1,col: CellType=PushButton"), used where ColStyles has none.
 //   sizes:     "index=size, index=size, ..."     hidden rows/cols: "index, index, ..."
 using System;
 using System.Collections.Generic;
@@ -74,7 +75,7 @@ namespace Syncfusion.Windows.Forms.Grid
 						int eq = setting.IndexOf('=');
 						PropertyInfo property = typeof(GridStyleInfo).GetProperty(setting.Substring(0, eq).Trim());
 						string value = setting.Substring(eq + 1).Trim();
-						property.SetValue(style, TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(value), null);
+						property.SetValue(style, property.PropertyType == typeof(object) ? value : TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(value), null);
 					}
 				}
 			}

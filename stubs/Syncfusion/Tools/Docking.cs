@@ -370,6 +370,9 @@ namespace Syncfusion.Windows.Forms.Tools
 			Manager = manager;
 			Control = control;
 			m_label = control.Text;
+			// Mono counts a child stretched by its anchors into an auto-scroll canvas, so a docked form that gets smaller
+			// keeps its larger canvas (scroll bars, bottom controls out of view): the canvas is renewed after each resize
+			control.Resize += delegate { ScrollableControl s = control as ScrollableControl; if (s != null && s.AutoScroll) { s.AutoScroll = false; s.AutoScroll = true; } };
 		}
 
 		internal bool IsMdiChild
@@ -470,9 +473,11 @@ namespace Syncfusion.Windows.Forms.Tools
 			m_panel = new Panel();
 			m_panel.Text = m_label;
 			m_panel.Dock = style == DockingStyle.Left ? DockStyle.Left : style == DockingStyle.Right ? DockStyle.Right : style == DockingStyle.Top ? DockStyle.Top : DockStyle.Bottom;
-			if (SideBySide)
+			m_panel.Size = Control.Size;	// not smaller than the control until the host lays it out (extent 0: sized later): Mono keeps an anchor clamped by a smaller parent
+			m_panel.MinimumSize = new Size(3 * CaptionHeight, 3 * CaptionHeight);	// Mono loops mapping a form squeezed to a height of a few pixels
+			if (extent > 0 && SideBySide)
 				m_panel.Width = extent;
-			else
+			else if (extent > 0)
 				m_panel.Height = extent;
 
 			Panel caption = new Panel();

@@ -400,7 +400,8 @@ namespace Syncfusion.Windows.Forms.Tools.XPMenus
 			m_strip.Name = BarName;
 			m_strip.Text = BarName;
 			m_strip.Dock = DockStyle.Top;
-			if ((BarStyle & BarStyle.MultiLine) != 0)
+			// Tool bars wrap rather than overflow: Mono draws overflowing items over the first ones.
+			if (!menu || (BarStyle & BarStyle.MultiLine) != 0)
 				m_strip.LayoutStyle = ToolStripLayoutStyle.Flow;
 			m_strip.GripStyle = (BarStyle & BarStyle.DrawDragBorder) != 0 ? ToolStripGripStyle.Visible : ToolStripGripStyle.Hidden;
 			Fill();

@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+using System.Reflection;
+using LANLETRA.HDT.Features.AddressTranslator;
+using LANLETRA.HDT.Functions.JTAG;
+using LANLETRA.HDT.Functions.Memory;
+using LANLETRA.HDT.Functions.PCB;
+using LANLETRA.HDT.Functions.Registers;
+using LANLETRA.HDT.HDTLib;
+using Xunit;
+
+namespace LANLETRA.HDT.Tests
+{
+	/// <summary>
+	/// Part 001 Address Translator through its controller and form as the program creates them.
+	/// </summary>
+	public class Feature001AddressTranslatorTests
+	{
+		static void SetReg(string id, ulong value)
+		{
+			Register reg = Platform.Current[0, 0].RegisterArray.RegByID(id);
+			reg.Value = value;
+			reg.WriteTarget();
+		}
+
+		static void Read(FrmAddrTranslator frm)
+		{
+			HDTFeatureControllerArgs e = new HDTFeatureControllerArgs();
+			e.currentNode = 0;
+			e.currentCore = 0;
+			typeof(FrmAddrTranslator).GetMethod("hdtFeatureController_ReadClick", BindingFlags.NonPublic | BindingFlags.Instance)
+				.Invoke(frm, new object[] { null, e });
+		}
+
+		static MemoryAddressInput Input(FrmAddrTranslator frm)
+		{
+			return (MemoryAddressInput)typeof(FrmAddrTranslator).GetField("memoryAddressInput", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(frm);
+		}
+
+		[Fact]
+		public void LinearAddressWalksTheFourKPageTablesAndIsSavedAndPrinted()
+		{
+			JTagOperation.EnterHDTDebugModeAll();
+			ulong core0 = JTagLib.Current.GetCpuMask(0, 0);
+			// Page directory at 0x10000, page table at 0x11000: 0x00401234 -> page 0x12345000.
+			JTagLib.Current.HDT_Write(core0, 4, 0x10004, 32, 0x11003);
+			JTagLib.Current.HDT_Write(core0, 4, 0x11004, 32, 0x12345003);
+			SetReg("2000000010A", 0x10000);
+			SetReg("20000000000", 0x80000011);
+			try
+			{
+				AddrTranslatorController ctrl = new AddrTranslatorController();
+				using (FrmAddrTranslator frm = new FrmAddrTranslator("Address Translator", ctrl))
+				{
+					Input(frm).AddrType = ADDRESS_TYPE.Linear;
+					Input(frm).SegOffsetValue = 0x401234;
+					Read(frm);
+					Assert.Null(ctrl.ErrorMessage);
+					Assert.Equal("0000000000401234 (Linear) = 0000000012345234 (Physical)", ctrl.TranslationAddresses);
+					Assert.Equal(3, ctrl.NumberOfTranslationLevels);
+					Assert.Equal("0000000012345234  (Phys Addr)", ctrl.GetTranslationRowInfo(2)[3]);
+					Assert.Equal(1ul, ctrl.m_translationBits["CR0.PG"]);
+
+					MemoryStream file = new MemoryStream();
+					StreamWriter writer = new StreamWriter(file);
+					Assert.True(ctrl.SaveToTextFile(0, 0, writer));
+					writer.Flush();
+					Assert.Contains(ctrl.TranslationAddresses, System.Text.Encoding.UTF8.GetString(file.ToArray()));
+					Assert.NotNull(frm.GetPrintDocument());
+				}
+			}
+			finally
+			{
+				SetReg("20000000000", 0);
+				SetReg("2000000010A", 0);
+			}
+		}
+
+		[Fact]
+		public void PhysicalAddressIsNotTranslated()
+		{
+			JTagOperation.EnterHDTDebugModeAll();
+			AddrTranslatorController ctrl = new AddrTranslatorController();
+			using (FrmAddrTranslator frm = new FrmAddrTranslator("Address Translator", ctrl))
+			{
+				Input(frm).AddrType = ADDRESS_TYPE.Physical;
+				Assert.Equal("Physical to Linear Translation currently not supported.", Feature022RegistersTests.MessageOf(() => Read(frm)));
+			}
+		}
+	}
+}
