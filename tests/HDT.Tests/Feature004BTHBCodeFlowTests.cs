@@ -103,7 +103,6 @@ namespace LANLETRA.HDT.Tests
 				Assert.Equal("1000:0000000000000060", ctrl.GetAddrStr(8));
 				Assert.Equal("EB1C", ctrl.GetHexDataStr(3));
 				Assert.Equal("ret", ctrl.GetMnemonicOpStr(5).Trim());
-				for (int r = 1; r <= ctrl.NumInstructions; r++) Console.WriteLine("ROW " + ctrl.GetAddrStr(r) + "|" + ctrl.GetHexDataStr(r) + "|" + ctrl.GetMnemonicOpStr(r) + "|" + ctrl.GetMnemonicCodeStr(r) + "|" + ctrl.GetCodeSize(r) + "|" + ctrl.DisplayEntryOffset(r) + "|" + ctrl.LoopCount(r));
 				Assert.Equal(16, ctrl.GetCodeSize(1));
 				Assert.True(ctrl.IsNewTraceStart(1));
 

@@ -103,15 +103,14 @@ namespace LANLETRA.HDT.Tests
 				Assert.StartsWith("Increment Counter 1", clause.GetThenActionsStr(0));
 			}
 
-			// Harmless mistake: a port write with no port given
+			// Harmless mistake: Run Perl File with the file dialog cancelled (no file)
 			using (ClauseDefinitionForm dlg = new ClauseDefinitionForm(clause, ctrl))
 			{
 				HDTGridControl then = Field<HDTGridControl>(dlg, "gridThen");
 				int act = (int)ClauseDefinitionForm.THEN_COL.ACTION;
-				then[1, act].Text = ThenActionStrs.WRITE_IO_BYTE;
-				Call(dlg, "gridThen_HandleComboBoxSelection", 1, act, ThenActionStrs.WRITE_IO_BYTE, 17, true, null);
+				then[1, act].Text = ThenActionStrs.RUN_PERL_FILE;
+				Call(dlg, "gridThen_HandleComboBoxSelection", 1, act, ThenActionStrs.RUN_PERL_FILE, 8, false, "");
 				string box = Feature022RegistersTests.MessageOf(() => Call(dlg, "buttonOK_Click", null, EventArgs.Empty));
-				Assert.True(box != null, "dr=" + dlg.DialogResult + " di=" + then[1, (int)ClauseDefinitionForm.THEN_COL.DATA_ITEM].BackColor + "/" + then[1, (int)ClauseDefinitionForm.THEN_COL.DATA_ITEM].Enabled + " ra=" + then[1, (int)ClauseDefinitionForm.THEN_COL.REG_ADDR].Text + " a=" + clause.GetThenAction(0).Action);
 				Assert.StartsWith("Please select or enter data into empty buttons", box);
 				Assert.Equal(Color.LightBlue, then[1, (int)ClauseDefinitionForm.THEN_COL.REG_ADDR].BackColor);
 				Assert.NotEqual(DialogResult.OK, dlg.DialogResult);

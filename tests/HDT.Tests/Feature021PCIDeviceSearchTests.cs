@@ -171,6 +171,7 @@ namespace LANLETRA.HDT.Tests
 			JTagOperation.EnterHDTDebugModeAll();
 			SetConfig(24, 2, 0x80, 0x00500040);	// trace buffer base 0x40 << 24, limit 0x50 << 24
 			SetConfig(24, 2, 0x94, 0x10);		// Trace Start
+			SetConfig(24, 2, 0x98, 0);			// Trace Stop
 			HTTRegisterController ctrl = new HTTRegisterController();
 			using (FrmHTTRegisters frm = new FrmHTTRegisters(FeatureNames.HTTraceRegistersForm, ctrl))
 			{

@@ -65,7 +65,7 @@ namespace Syncfusion.Windows.Forms.Grid
 					Set(kv.Key, kv.Value);
 		}
 
-		public object CellValue { get { return Get("CellValue", (object)null); } set { Set("CellValue", value); } }
+		public object CellValue { get { return Get("CellValue", (object)""); } set { Set("CellValue", value); } }	// unset: an empty text (callers read it as a string)
 		public string Text
 		{
 			get { object v = CellValue; return v == null ? "" : Convert.ToString(v); }

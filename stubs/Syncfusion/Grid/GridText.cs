@@ -94,7 +94,7 @@ namespace Syncfusion.Windows.Forms.Grid
 				{
 					PropertyInfo property = typeof(GridStyleInfo).GetProperty(name);
 					object value = property == null ? null : property.GetValue(kv.Value, null);
-					if (value != null && !(value is string && ((string)value).Length == 0))
+					if (value != null && !(value is string && ((string)value).Length == 0 && name != "CellValue"))
 						text.AppendFormat(" {0}={1};", name, TypeDescriptor.GetConverter(property.PropertyType).ConvertToInvariantString(value));
 				}
 				text.Append('\n');
