@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using LANLETRA.HDT.Functions;
 using LANLETRA.HDT.Functions.JTAG;
+using LANLETRA.HDT.Functions.Memory;
 using LANLETRA.HDT.Functions.PCB;
 using LANLETRA.HDT.Functions.Registers;
 using LANLETRA.HDT.HDTLib;
@@ -56,6 +57,34 @@ namespace LANLETRA.HDT.Tests
 
 			HDTGridObject.WriteAll(grids, 0, 0);
 			Assert.Equal(0x1111ul, JTagLib.Current.HDT_Read(core.CoreMask, (byte)dr0.RegisterType, dr0.Address, 64));
+		}
+
+		[Fact]
+		public void AddressInputReadsMemoryAtAPhysicalAndALogicalAddress()
+		{
+			Assert.True(JTagOperation.EnterHDTDebugModeAll());
+			Core core = Platform.Current[0, 0];
+			for (uint i = 0; i < 0x10; i++)
+				JTagLib.Current.HDT_Write(core.CoreMask, 4, 0x64000 + i, 8, 0xA0 + i);
+			using (MemoryAddressInput input = new MemoryAddressInput())
+			{
+				input.Init(core, false);
+				input.AddrType = ADDRESS_TYPE.PHYSICAL;
+				input.SegOffsetValue = 0x64004;
+				input.NumOfBytes = 4;
+				SPBMemDisasmObj mem = input.CreateMemObj(false);
+				Assert.True(mem.ReadTarget());
+				Assert.Equal(new byte[] { 0xA4, 0xA5, 0xA6, 0xA7 }, mem.GetMemBytes(0, 4));
+
+				// Selector 8 is the simulated target's flat code segment.
+				input.AddrType = ADDRESS_TYPE.LOGICAL;
+				input.SegValue = 8;
+				input.SegOffsetValue = 0x6400C;
+				mem = input.CreateMemObj(false);
+				Assert.True(mem.ReadTarget());
+				Assert.Equal(0x6400Cul, mem.PhysicalAddress(0));
+				Assert.Equal(new byte[] { 0xAC, 0xAD, 0xAE, 0xAF }, mem.GetMemBytes(0, 4));
+			}
 		}
 
 		[Fact]
