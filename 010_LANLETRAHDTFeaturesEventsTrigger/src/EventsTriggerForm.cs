@@ -221,8 +221,7 @@ namespace LANLETRA.HDT.Features.EventsTrigger
             string test = gridStates[nRow - 1, (int)COL.IF_THEN_BUTTON].Description;
             GridRangeInfo coveredRange = gridStates.CoveredRanges.FindRange(nRow - 1, (int)COL.IF_THEN_BUTTON);
             
-            // (a state title row is covered too, but it never merges with the If button)
-            if (test.IndexOf("If", 0, test.Length) >= 0 || (coveredRange != GridRangeInfo.Empty && !(gridStates[nRow - 1, 1].Tag is State)))
+            if (test.IndexOf("If", 0, test.Length) >= 0 || coveredRange != GridRangeInfo.Empty)
             {
                 if (coveredRange != GridRangeInfo.Empty)
                 {

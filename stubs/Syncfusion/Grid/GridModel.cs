@@ -200,7 +200,7 @@ namespace Syncfusion.Windows.Forms.Grid
 					GridStyleInfo s = m_model[r, c];
 					string text = s.CellType == "CheckBox" ? s.Description : s.Text;
 					Size sz = TextRenderer.MeasureText(text.Length == 0 ? " " : text, s.GetFont(m_model.DefaultFont));
-					int v = m_rows ? sz.Height + 6 : sz.Width + 8 + (s.CellType == "ComboBox" ? 18 : 0);
+					int v = m_rows ? sz.Height + 6 : sz.Width + 8 + (s.CellType == "ComboBox" || s.CellType == "CheckBox" ? 18 : 0);
 					int idx = m_rows ? r : c, cur;
 					if (!need.TryGetValue(idx, out cur) || v > cur)
 						need[idx] = v;
@@ -273,6 +273,11 @@ namespace Syncfusion.Windows.Forms.Grid
 		{
 			if (r == null || r.IsEmpty || m_list.Contains(r))
 				return;
+			// a cell lies in one covered range at most: a range over a covered cell is refused
+			for (int i = r.Top; i <= r.Bottom; i++)
+				for (int j = r.Left; j <= r.Right; j++)
+					if (m_byCell.ContainsKey(GridData.Key(i, j)))
+						return;
 			m_list.Add(r);
 			for (int i = r.Top; i <= r.Bottom; i++)
 				for (int j = r.Left; j <= r.Right; j++)
@@ -612,6 +617,7 @@ namespace Syncfusion.Windows.Forms.Grid
 			foreach (KeyValuePair<int, GridStyleInfo> kv in styles.m_styles)
 				if (move(kv.Key) >= 0) newStyles[move(kv.Key)] = kv.Value;
 			styles.m_styles = newStyles;
+			List<GridRangeInfo> moved = new List<GridRangeInfo>();
 			foreach (GridRangeInfo r in new List<GridRangeInfo>(CoveredRanges.Ranges))
 			{
 				int a = move(rows ? r.Top : r.Left), b = move(rows ? r.Bottom : r.Right);
@@ -619,8 +625,9 @@ namespace Syncfusion.Windows.Forms.Grid
 					continue;
 				CoveredRanges.Remove(r);
 				if (a >= 0 && b >= 0)
-					CoveredRanges.Add(rows ? GridRangeInfo.Cells(a, r.Left, b, r.Right) : GridRangeInfo.Cells(r.Top, a, r.Bottom, b));
+					moved.Add(rows ? GridRangeInfo.Cells(a, r.Left, b, r.Right) : GridRangeInfo.Cells(r.Top, a, r.Bottom, b));
 			}
+			CoveredRanges.AddRange(moved.ToArray());
 			if (rows) m_data.m_rowCount = Math.Max(0, m_data.m_rowCount + delta);
 			else m_data.m_colCount = Math.Max(0, m_data.m_colCount + delta);
 			Changed();
