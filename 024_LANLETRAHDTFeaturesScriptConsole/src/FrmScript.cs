@@ -486,7 +486,7 @@ namespace LANLETRA.HDT.Features.ScriptConsole
 		private void cmScript_Popup(object sender, System.EventArgs e)
 		{
 			IDataObject data = Clipboard.GetDataObject();
-			miScriptPaste.Enabled = data.GetDataPresent(DataFormats.Text);
+			miScriptPaste.Enabled = data != null && data.GetDataPresent(DataFormats.Text);	// Mono gives null for an empty clipboard
 			if (tbScript.SelectionLength == 0)
 			{
 				miScriptCopy.Enabled = false;

@@ -136,6 +136,34 @@ namespace LANLETRA.HDT.Tests
 		}
 
 		[Fact]
+		public void StopEndsARunningCommandOnceConfirmed()
+		{
+			using (FrmScript frm = Open())
+			{
+				RichTextBox tb = Field<RichTextBox>(frm, "tbScript");
+				tb.AppendText("for (1..100) { print \"tick $_\\n\"; select(undef, undef, undef, 0.05) }");
+				Call(frm, "tbScript_KeyPress", tb, new KeyPressEventArgs('\r'));
+				for (int i = 0; i < 500 && !tb.Text.Contains("tick 3"); i++) { Application.DoEvents(); Thread.Sleep(10); }
+				System.Windows.Forms.Timer ok = new System.Windows.Forms.Timer { Interval = 100 };
+				ok.Tick += delegate
+				{
+					foreach (Form f in new System.Collections.ArrayList(Application.OpenForms))
+						if (f.GetType().Name == "MessageBoxForm") f.DialogResult = DialogResult.OK;
+				};
+				ok.Start();
+				// Stop is on the console's context menu, which opens with an empty clipboard as well
+				Clipboard.Clear();
+				Call(frm, "cmScript_Popup", null, EventArgs.Empty);
+				Call(frm, "miScriptStop_Click", null, EventArgs.Empty);
+				ok.Dispose();
+				Assert.False(tb.ReadOnly);
+				int stopped = tb.TextLength;
+				for (int i = 0; i < 50; i++) { Application.DoEvents(); Thread.Sleep(10); }
+				Assert.DoesNotContain("tick", tb.Text.Substring(stopped));
+			}
+		}
+
+		[Fact]
 		public void ConsoleDataSurvivesSaveAndLoad()
 		{
 			using (FrmScript frm = Open())

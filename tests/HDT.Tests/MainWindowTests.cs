@@ -465,4 +465,31 @@ namespace LANLETRA.HDT.Tests
 			typeof(FrmMain).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(m_app.Main, args);
 		}
 	}
+
+	/// <summary>
+	/// Restore Layout in a main window of its own: closing saves default.hdtcfg while the toggle
+	/// is on and removes it while it is off.
+	/// </summary>
+	public class MainWindowRestoreLayoutTests
+	{
+		[Fact]
+		public void RestoreLayoutSavesTheDefaultLayoutOnCloseAndDropsItWhenOff()
+		{
+			Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+			MethodInfo toggle = typeof(FrmMain).GetMethod("biRestoreLayout_Click", BindingFlags.NonPublic | BindingFlags.Instance);
+			string file = Path.Combine(Application.StartupPath, "default.hdtcfg");
+			File.Delete(file);
+			FrmMain main = new FrmMain();
+			main.Show();
+			main.CreateFeature("Memory Dump", true);
+			toggle.Invoke(main, new object[] { null, EventArgs.Empty });
+			main.Close();
+			Assert.Contains("Memory Dump 1", System.Text.Encoding.UTF8.GetString(File.ReadAllBytes(file)));
+
+			main = new FrmMain();
+			main.Show();
+			main.Close();
+			Assert.False(File.Exists(file));
+		}
+	}
 }
