@@ -689,6 +689,9 @@ namespace LANLETRA.HDT.Features.CacheDiagnosticLoader {
         }
 
         private void menuItem2_Click(object sender, System.EventArgs e) {
+            // Mono selects nothing when the caret is past the console's last line break (where each
+            // load and output leaves it); moving it to the start first lets SelectAll select the text.
+            tbConsole.Select(0, 0);
             tbConsole.SelectAll();
         }
 

@@ -75,6 +75,22 @@ namespace LANLETRA.HDT.Tests
 		}
 
 		[Fact]
+		public void DCacheBestFitReusesTheWayHoldingTheLine()
+		{
+			JTagOperation.EnterHDTDebugModeAll();
+			string path = Path.GetTempFileName();
+			File.WriteAllBytes(path, new byte[64]);
+			using (FrmBinaryFileDownload frm = new FrmBinaryFileDownload("Binary File Loader", new BinaryFileDownloadController()))
+			{
+				Assert.Null(Execute(frm, 3, path, "0000000000060000"));
+				Field<RadioButton>(frm, "rbBestFit").Checked = true;
+				Assert.Null(Execute(frm, 3, path, "0000000000060000"));
+				Assert.Equal("0x40", Field<HDTGridControl>(frm, "hdtGridControl1")[2, 2].Text);
+			}
+			File.Delete(path);
+		}
+
+		[Fact]
 		public void MicrocodePatchIsWrittenLoadedAndCheckedAgainstTheBridges()
 		{
 			JTagOperation.EnterHDTDebugModeAll();

@@ -205,5 +205,17 @@ namespace LANLETRA.HDT.Tests
 			Break(0x20000, 0, 0, 0);	// the run has ended: later breaks are not served
 			Assert.Equal(length, Console.Length);
 		}
+
+		[Fact]
+		public void ConsoleSelectAllAndCopy()
+		{
+			m_form.Show();	// shown before Load, as the program shows it
+			Load(m_folder);
+			RichTextBox console = (RichTextBox)Field("tbConsole");
+			Invoke("menuItem2_Click", null, EventArgs.Empty);
+			Assert.Contains("Diagnostic Loaded:", console.SelectedText);
+			Invoke("menuItem1_Click", null, EventArgs.Empty);
+			Assert.Contains("Diagnostic Loaded:", Clipboard.GetText());
+		}
 	}
 }
