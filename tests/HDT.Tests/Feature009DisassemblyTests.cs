@@ -5,6 +5,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using LANLETRA.HDT.Features.Disassembly;
 using LANLETRA.HDT.Features.MemoryDump;
 using LANLETRA.HDT.Functions;
+using LANLETRA.HDT.Functions.CacheArrays;
 using LANLETRA.HDT.Functions.JTAG;
 using LANLETRA.HDT.Functions.Memory;
 using LANLETRA.HDT.Functions.PCB;
@@ -169,6 +170,46 @@ namespace LANLETRA.HDT.Tests
 				// the simulated ICache holds no valid tag, and L2 display is off: the read stops at the miss
 				Assert.Equal(0, ctrl.ReadTarget(0, 0, Code, 2));
 				Assert.Empty(ctrl.Data(0, 0));
+			}
+		}
+
+		static void CacheLine100000()
+		{
+			JTagOperation.EnterHDTDebugModeAll();
+			// way 0 of index 0 holds a valid tag for 0x100000 (the I-cache tag array written through the target)
+			CacheArray tagA = Platform.Current[0, 0].CacheArray.CacheArrayByID(15);
+			tagA.Reset();
+			tagA.SetFieldValue("Tag", 0x100000);
+			tagA.SetFieldValue("V", 1);
+			JTagLib.Current.HDT_DoBatch(tagA.WriteBatchElements());
+		}
+
+		[Fact]
+		public void ICacheReadOfALineInTheCacheDisassemblesIt()
+		{
+			CacheLine100000();
+			ICacheDisasmController ctrl = new ICacheDisasmController();
+			using (FrmICacheDisassembly frm = new FrmICacheDisassembly(FeatureNames.ICacheDisassemblyForm, ctrl))
+			{
+				Assert.Equal(1, ctrl.ReadTarget(0, 0, 0x100000, 1));
+				Assert.Equal(0x100000UL, ctrl.StartAddress(0, 0));
+				Assert.NotEmpty(ctrl.Data(0, 0));
+			}
+		}
+
+		[Fact]
+		public void ICacheEditedBytesAreWrittenToTheCacheLine()
+		{
+			CacheLine100000();
+			ICacheDisasmController ctrl = new ICacheDisasmController();
+			using (FrmICacheDisassembly frm = new FrmICacheDisassembly(FeatureNames.ICacheDisassemblyForm, ctrl))
+			{
+				ctrl.ReadTarget(0, 0, 0x100000, 1);
+				new ICacheDisplayByte(((InstructionNode)ctrl.Data(0, 0)[0]).DisasmDataObj, 0).StrValue = "C3";
+				Assert.True(ctrl.IsDirty(0, 0));
+				Assert.True(ctrl.WriteTarget(0, 0));
+				ctrl.ReadTarget(0, 0, 0x100000, 1);
+				Assert.Equal("ret", ((InstructionNode)ctrl.Data(0, 0)[0]).MnemonicOp);
 			}
 		}
 	}

@@ -39,7 +39,9 @@ namespace Syncfusion.Windows.Forms.Tools
 					m_client = (MdiClient)c;
 			m_client.ControlAdded += new ControlEventHandler(Client_ControlAdded);
 			m_client.ControlRemoved += new ControlEventHandler(Client_ControlRemoved);
-			m_client.Resize += delegate { Arrange(); };
+			// after the handler that resized the client: a feature docked for a moment before it becomes a tab
+			// (FrmMain.AddDockableForm) must not squeeze the tabs, as Mono leaves a squeezed AutoScroll form's controls scrolled
+			m_client.Resize += delegate { if (m_client.IsHandleCreated) m_client.BeginInvoke(new MethodInvoker(Arrange)); else Arrange(); };
 			container.MdiChildActivate += delegate { Arrange(); };
 			m_strip = new MdiTabStrip(this);
 			container.Controls.Add(m_strip);
