@@ -69,7 +69,7 @@ namespace LANLETRA.HDT.Tests
 		}
 
 		/// <summary>Runs action while closing the message boxes it shows; returns their texts.</summary>
-		static List<string> ClosingBoxes(Action action)
+		internal static List<string> ClosingBoxes(Action action)
 		{
 			List<string> texts = new List<string>();
 			Timer timer = new Timer { Interval = 100 };

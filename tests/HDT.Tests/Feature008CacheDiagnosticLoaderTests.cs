@@ -121,25 +121,7 @@ namespace LANLETRA.HDT.Tests
 			Assert.True(((Button)Field("buRun")).Enabled);
 		}
 
-		/// <summary>Runs action while closing the message boxes it shows; returns their texts.</summary>
-		static List<string> ClosingBoxes(Action action)
-		{
-			List<string> texts = new List<string>();
-			Timer timer = new Timer { Interval = 100 };
-			timer.Tick += delegate
-			{
-				foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToArray())
-				{
-					texts.Add(string.Join("|", f.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance)
-						.Where(x => x.FieldType == typeof(string)).Select(x => (string)x.GetValue(f))));
-					f.Close();
-				}
-			};
-			timer.Start();
-			try { action(); }
-			finally { timer.Dispose(); }
-			return texts;
-		}
+		static List<string> ClosingBoxes(Action action) { return Feature007CacheArrayTests.ClosingBoxes(action); }
 
 		[Theory]
 		[InlineData("")]
