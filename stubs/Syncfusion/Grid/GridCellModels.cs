@@ -199,6 +199,7 @@ namespace Syncfusion.Windows.Forms.Grid
 
 		internal void Initialize(int row, int col) { RowIndex = row; ColIndex = col; OnInitialize(row, col); }
 		internal void Deactivate(int row, int col) { HideEditor(); OnDeactived(row, col); RowIndex = -1; ColIndex = -1; }
+		internal void RaiseDeactived(int row, int col) { OnDeactived(row, col); }
 		internal void RaiseKeyDown(KeyEventArgs e) { OnKeyDown(e); }
 		internal void RaiseKeyPress(KeyPressEventArgs e) { OnKeyPress(e); }
 

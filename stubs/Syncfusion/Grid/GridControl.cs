@@ -180,13 +180,15 @@ namespace Syncfusion.Windows.Forms.Grid
 			OnControlGotFocus();
 		}
 
-		/// <summary>Leaving the grid ends the current cell's edit and reports it deactivated (a one-cell grid has no other cell to move to).</summary>
+		/// <summary>Leaving the grid ends the current cell's edit and reports it deactivated, to its renderer too (a one-cell grid has no other cell to move to).</summary>
 		protected override void OnLeave(EventArgs e)
 		{
 			base.OnLeave(e);
 			if (m_currentCell.HasCurrentCell)
 			{
 				m_currentCell.EndEdit();
+				if (m_currentCell.RendererOrNull != null)
+					m_currentCell.RendererOrNull.RaiseDeactived(m_currentCell.RowIndex, m_currentCell.ColIndex);
 				RaiseCurrentCellDeactivated();
 			}
 		}
