@@ -57,6 +57,22 @@ namespace LANLETRA.HDT.Tests
 		}
 
 		[Fact]
+		public void PrintPutsTheAddressInputAboveTheDump()
+		{
+			JTagOperation.EnterHDTDebugModeAll();
+			JTagLib.Current.HDT_Write(JTagLib.Current.GetCpuMask(0, 0), 4, 0x20000, 32, 0x44434241);
+			using (MemDumpForm frm = new MemDumpForm("Memory Dump", new MDController()))
+			{
+				Read(frm, 0x20000, 0x40);
+				Assert.NotNull(frm.GetPrintDocument());
+				Syncfusion.Windows.Forms.Grid.GridControl print = (Syncfusion.Windows.Forms.Grid.GridControl)Field(frm, "GridPrint");
+				Assert.Equal("Address", print[2, 2].Text);
+				Assert.Equal("0000000000020000", print[7, 3].Text);
+				Assert.Equal("44434241", print[7, 4].Text);
+			}
+		}
+
+		[Fact]
 		public void ZeroLengthReadShowsTheControllersError()
 		{
 			MDController ctrl = new MDController();

@@ -1030,11 +1030,16 @@ namespace Syncfusion.Windows.Forms.Grid
 					pos += l.Size;
 					last = l.Index;
 				}
-				System.Drawing.Drawing2D.GraphicsState st = e.Graphics.Save();
-				e.Graphics.TranslateTransform(page.Left, page.Top);
-				e.Graphics.ScaleTransform(scale, scale);
-				m_grid.PaintCells(e.Graphics, rows, cols, new Rectangle(0, 0, width, pos));
-				e.Graphics.Restore(st);
+				// painted as on screen, then put on the page: Mono's printer graphics draw text at the printer's resolution
+				using (Bitmap bmp = new Bitmap(Math.Max(1, width), Math.Max(1, pos)))
+				{
+					using (Graphics bg = Graphics.FromImage(bmp))
+					{
+						bg.Clear(Color.White);
+						m_grid.PaintCells(bg, rows, cols, new Rectangle(0, 0, width, pos));
+					}
+					e.Graphics.DrawImage(bmp, page.Left, page.Top, width * scale, pos * scale);
+				}
 				m_nextRow = Math.Max(last + 1, m_nextRow + 1);
 				e.HasMorePages = m_nextRow <= m_grid.RowCount;
 			}
