@@ -16,7 +16,7 @@ namespace LANLETRA.HDT.Tests
 	/// </summary>
 	public class Feature003BreakpointsTests
 	{
-		static ulong Read(string id)
+		internal static ulong Read(string id)
 		{
 			Register reg = Platform.Current[0, 0].RegisterArray.RegByID(id);
 			reg.ReadTarget();

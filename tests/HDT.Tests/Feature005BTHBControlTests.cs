@@ -4,8 +4,6 @@ using System.Reflection;
 using System.Runtime.Serialization.Formatters.Binary;
 using LANLETRA.HDT.Features.BTHBControl;
 using LANLETRA.HDT.Functions.JTAG;
-using LANLETRA.HDT.Functions.PCB;
-using LANLETRA.HDT.Functions.Registers;
 using LANLETRA.HDT.HDTLib;
 using Xunit;
 
@@ -16,12 +14,7 @@ namespace LANLETRA.HDT.Tests
 	/// </summary>
 	public class Feature005BTHBControlTests
 	{
-		static ulong ReadMsr(string id)
-		{
-			Register reg = Platform.Current[0, 0].RegisterArray.RegByID(id);
-			reg.ReadTarget();
-			return reg.Value;
-		}
+		static ulong ReadMsr(string id) { return Feature003BreakpointsTests.Read(id); }
 
 		static void Handler(object target, string name)
 		{

@@ -75,12 +75,7 @@ namespace LANLETRA.HDT.Tests
 			return Platform.Current[0, 0].RegisterArray.RegByID(id);
 		}
 
-		static ulong Read(string id)
-		{
-			Register r = Reg(id);
-			r.ReadTarget();
-			return r.Value;
-		}
+		static ulong Read(string id) { return Feature003BreakpointsTests.Read(id); }
 
 		static void Write(string id, ulong value)
 		{
