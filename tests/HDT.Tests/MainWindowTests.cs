@@ -62,7 +62,11 @@ namespace LANLETRA.HDT.Tests
 		[Fact]
 		public void HdtCommandsChangeTheTargetsDebugState()
 		{
+			// Exit HDT: Status Info shows the cores running at once
+			GridControl status = (GridControl)Field<Control>("m_statusInfo").Controls.Find("statusGrid", true)[0];
 			m_app.Click("biHDTOff_Click");
+			Assert.Equal("0", status[1, 5].Text);
+			Assert.Equal("n/a", status[1, 7].Text);
 			Assert.False(JTagOperation.IsDBReadyAssertedAll());
 			m_app.Click("biHDTOn_Click");
 			Assert.True(JTagOperation.IsDBReadyAssertedAll());
