@@ -332,8 +332,13 @@ namespace Syncfusion.Windows.Forms.Grid
 
 		protected override void OnKeyPress(KeyPressEventArgs e)
 		{
+			if (e.Handled || char.IsControl(e.KeyChar))
+				return;
+			// A key typed at the start of a cell that is not being edited replaces its text.
+			if (!CurrentCell.IsEditing && m_textBox.SelectionStart == 0)
+				m_textBox.SelectAll();
 			// A key typed while the grid (not the TextBox) has focus goes into the text.
-			if (e.Handled || !m_keyFromGrid || char.IsControl(e.KeyChar))
+			if (!m_keyFromGrid)
 				return;
 			int at = m_textBox.SelectionStart;
 			string t = m_textBox.Text;

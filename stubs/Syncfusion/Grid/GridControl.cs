@@ -180,15 +180,15 @@ namespace Syncfusion.Windows.Forms.Grid
 			OnControlGotFocus();
 		}
 
-		/// <summary>Leaving the grid ends the current cell's edit and reports it deactivated, to its renderer too (a one-cell grid has no other cell to move to).</summary>
+		/// <summary>Leaving the grid reports the current cell deactivated, to its renderer too (a one-cell grid has no other cell to move to), then ends its edit, so that a tidied text does not leave the cell editing.</summary>
 		protected override void OnLeave(EventArgs e)
 		{
 			base.OnLeave(e);
 			if (m_currentCell.HasCurrentCell)
 			{
-				m_currentCell.EndEdit();
 				if (m_currentCell.RendererOrNull != null)
 					m_currentCell.RendererOrNull.RaiseDeactived(m_currentCell.RowIndex, m_currentCell.ColIndex);
+				m_currentCell.EndEdit();
 				RaiseCurrentCellDeactivated();
 			}
 		}
@@ -617,6 +617,12 @@ namespace Syncfusion.Windows.Forms.Grid
 					return true;
 			}
 			return base.IsInputKey(keyData);
+		}
+
+		/// <summary>A printable key starts editing the current cell; it is no menu's or button's mnemonic.</summary>
+		protected override bool IsInputChar(char charCode)
+		{
+			return !char.IsControl(charCode) || base.IsInputChar(charCode);
 		}
 
 		protected override void OnKeyDown(KeyEventArgs e)
