@@ -150,13 +150,13 @@ namespace LANLETRA.HDT.Tests
 			Break(0x1FFFF, 0, (ulong)Text.Length, Start);	// text output
 			Assert.EndsWith(Text, Console);
 
-			Break(0x80000, 0, 4, 0x290000);	// text input: at most 4 bytes
+			Break(0x80000, 0, 8, 0x290000);	// text input: at most 8 bytes
 			RichTextBox console = (RichTextBox)Field("tbConsole");
 			Assert.False(console.ReadOnly);
-			console.AppendText("abcdef\n");
-			Invoke("tbConsole_KeyPress", null, new KeyPressEventArgs('\r'));
-			Assert.Equal("abcd", m_ctrl.WriteBytesFromAddress(0x290000, 4, 0, 0));
-			Assert.Equal(4ul, Read("10000000002"));
+			foreach (char key in "abcdef\r")	// typed into the console
+				typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(console, new object[] { Message.Create(console.Handle, 0x102, (IntPtr)key, IntPtr.Zero) });
+			Assert.Equal("abcdef", m_ctrl.WriteBytesFromAddress(0x290000, 6, 0, 0));
+			Assert.Equal(6ul, Read("10000000002"));
 			Assert.True(console.ReadOnly);
 
 			m_ctrl.LoadInputByteBuffer("xxxxxxxxxxxxxxxxxxxxxx");
