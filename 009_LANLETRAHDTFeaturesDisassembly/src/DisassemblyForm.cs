@@ -338,7 +338,7 @@ namespace LANLETRA.HDT.Features.Disassembly
 
             // Grid row 0 is the header, so data starts at TopRow + 1. Buffer columns are 1-based
             // here and 0-based in the buffer.
-            for(int r = gridData.TopRow + 1; r <= gridData.BottomRow; ++r) {
+            for(int r = gridData.TopRow + 1; r <= gridData.BottomRow && r <= controller.GetNumRows(); ++r) {
                 for(int c = 1; c <= gridData.Buffer.GetLength(1); ++c) {
 
                     // call setColWidth only once

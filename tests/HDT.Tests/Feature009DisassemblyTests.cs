@@ -51,6 +51,8 @@ namespace LANLETRA.HDT.Tests
 			MemDisasmController ctrl = new MemDisasmController();
 			using (DisassemblyForm frm = Open(ctrl))
 			{
+				// the grid fills its 50-row buffer from the 0x10 bytes' few instructions
+				Assert.Equal("mov", ((HDTGridControl)Feature020MemoryDumpTests.Field(frm, "GridMemData"))[1, 4].Text);
 				ctrl.DisassembleInstructions(0, CODE_SIZE.CODESIZE_32);
 				Assert.Equal("B801000000", Opcodes(ctrl, 1));
 				Assert.Equal("mov", ctrl.GetMnemonicOpStr(1));
