@@ -1190,6 +1190,7 @@ namespace LANLETRA.HDT.Features.MemoryDump
 				{
 					MemoryAddressInput.MemAddrInputControlData d = objects[0] as MemoryAddressInput.MemAddrInputControlData;
 					this.MemAddrInput.SetControlData(d);
+					hdtFeatureController1.ReadClickAction();
 				}
 			}
 		}

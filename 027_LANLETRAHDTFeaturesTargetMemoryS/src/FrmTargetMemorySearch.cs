@@ -138,7 +138,7 @@ namespace LANLETRA.HDT.Features.TargetMemorySearch {
 			this.MemAddrInput.ContextMenu = this.m_cmMemAddrInput;
 			this.MemAddrInput.core = null;
 			this.MemAddrInput.DisplaySize = LANLETRA.HDT.HDTLib.DataDisplayType.Byte;
-			this.MemAddrInput.Dock = System.Windows.Forms.DockStyle.Top;
+			this.MemAddrInput.Dock = System.Windows.Forms.DockStyle.Left;
 			this.MemAddrInput.Location = new System.Drawing.Point(0, 0);
 			this.MemAddrInput.Name = "MemAddrInput";
 			this.MemAddrInput.Size = new System.Drawing.Size(536, 64);

@@ -105,8 +105,17 @@ namespace LANLETRA.HDT.Tests
 			}
 		}
 
+		/// <summary>Show on the second hit; the grid of the feature window it opens.</summary>
+		HDTGridControl Show(FrmTargetMemorySearch frm)
+		{
+			int before = m_app.Main.GetFeatures().Count;
+			Call(frm, "gcSearchResult_CellButtonClicked", Field(frm, "gcSearchResult"), new GridCellButtonClickedEventArgs(2, 2));
+			Assert.Equal(before + 1, m_app.Main.GetFeatures().Count);
+			return (HDTGridControl)Feature020MemoryDumpTests.Field(m_app.Main.GetFeatures().Cast<Form>().Last(), "GridMemData");
+		}
+
 		[Fact]
-		public void ShowOpensMemoryDumpAtTheHit()
+		public void ShowOpensDisassemblyOrMemoryDumpAtTheHit()
 		{
 			SetUpMemory();
 			FrmTargetMemorySearch frm = (FrmTargetMemorySearch)m_app.Main.CreateFeature("Target Memory Search", true);
@@ -114,13 +123,11 @@ namespace LANLETRA.HDT.Tests
 			try
 			{
 				Search(frm, "DEADBEEF", null);
+				// the choice lies beside the address input, not under it
+				Assert.False(((Control)Field(frm, "MemAddrInput")).Bounds.IntersectsWith(((Control)Field(frm, "groupBox1")).Bounds));
+				Assert.Equal("0000000000030084", Show(frm)[1, 2].Text);
 				((RadioButton)Field(frm, "radMemDump")).Checked = true;
-				int before = m_app.Main.GetFeatures().Count;
-				Call(frm, "gcSearchResult_CellButtonClicked", Field(frm, "gcSearchResult"), new GridCellButtonClickedEventArgs(2, 2));
-				Form dump = m_app.Main.GetFeatures().Cast<Form>().Last();
-				Assert.Equal(before + 1, m_app.Main.GetFeatures().Count);
-				MemoryAddressInput input = (MemoryAddressInput)dump.GetType().GetField("MemAddrInput", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dump);
-				Assert.Equal(0x30084UL, input.SegOffsetValue);
+				Assert.Equal("0000000000030084", Show(frm)[1, 2].Text);
 			}
 			finally
 			{
