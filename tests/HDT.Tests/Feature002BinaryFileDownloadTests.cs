@@ -3,6 +3,9 @@ using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using LANLETRA.HDT.Features.BinaryFileDownload;
+using LANLETRA.HDT.Features.Disassembly;
+using LANLETRA.HDT.Functions;
+using LANLETRA.HDT.Functions.HDTProperties;
 using LANLETRA.HDT.Functions.JTAG;
 using LANLETRA.HDT.Functions.Memory;
 using LANLETRA.HDT.Functions.PCB;
@@ -72,6 +75,29 @@ namespace LANLETRA.HDT.Tests
 				Assert.Equal("0x80", Field<HDTGridControl>(frm, "hdtGridControl1")[2, 2].Text);
 			}
 			File.Delete(path);
+		}
+
+		[Fact]
+		public void CodeImportedIntoL2IsShownByICacheDisassembly()
+		{
+			JTagOperation.EnterHDTDebugModeAll();
+			string path = Path.GetTempFileName();
+			File.WriteAllBytes(path, new byte[64]);
+			using (FrmBinaryFileDownload frm = new FrmBinaryFileDownload("Binary File Loader", new BinaryFileDownloadController()))
+				Assert.Null(Execute(frm, 4, path, "0000000000200000"));
+			File.Delete(path);
+			// not in the I-cache: the line is read from L2 when "Display L2Cache" is on
+			PropertyPage.SetBool(FeatureNames.ICacheDisassemblyForm, "Display L2Cache", true);
+			try
+			{
+				ICacheDisasmController ctrl = new ICacheDisasmController();
+				using (new FrmICacheDisassembly(FeatureNames.ICacheDisassemblyForm, ctrl))
+					Assert.Equal(1, ctrl.ReadTarget(0, 0, 0x200000, 1));
+			}
+			finally
+			{
+				PropertyPage.SetBool(FeatureNames.ICacheDisassemblyForm, "Display L2Cache", false);
+			}
 		}
 
 		[Fact]

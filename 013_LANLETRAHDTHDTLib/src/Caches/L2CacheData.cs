@@ -111,12 +111,13 @@ namespace LANLETRA.HDT.HDTLib.Caches
                     elements.AddRange(m_caData.WriteBatchElements());
                 }
 
-                // the state bits as the data cache's tag C: 6 dirty, 2 clean; 0 is invalid
+                // the state bits as the data cache's tag C: 6 dirty, 2 clean; the valid bit as the I-cache tag
                 m_caTag.Reset();
                 m_caTag.SetFieldValue("WAY", m_way);
                 m_caTag.SetFieldValue("Index", index);
                 m_caTag.SetFieldValue("Tag", tag);
                 m_caTag.SetFieldValue("State", m_setDirty ? 6UL : 2UL);
+                m_caTag.SetFieldValue("V", 1);
                 elements.AddRange(m_caTag.WriteBatchElements());
 
                 JTagLib.Current.HDT_DoBatch(elements);
