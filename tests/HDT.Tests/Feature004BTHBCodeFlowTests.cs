@@ -126,6 +126,18 @@ namespace LANLETRA.HDT.Tests
 		}
 
 		[Fact]
+		public void ARangeOfOneEntryKeepsItsEntryAndGivesTheWarning()
+		{
+			SetUpBuffer(Trace());
+			using (BTHBCodeFlowForm frm = new BTHBCodeFlowForm("BTHB Code Flow", new BTHBCodeFlowController()))
+			{
+				// one entry gives no instruction to follow; the stop address is put past that entry
+				Assert.Equal(new[] { "BTHB Code Flow Warning" }, Generate(frm, 0xA0000, 0xA000C));
+				Assert.Equal(0xA000Cul, ((BTHBTraceAddressControl)Field(frm, "BTHBAddressControl")).StopAddress);
+			}
+		}
+
+		[Fact]
 		public void SavedCodeFlowLoadsIntoANewFormAndSavesAsText()
 		{
 			ulong stop = SetUpBuffer(Trace());

@@ -244,11 +244,13 @@ namespace LANLETRA.HDT.Functions.BTHB
         {
             ArrayList ret = new ArrayList();
             int lineNumber = 2;
-            for ( int i=1; i<traceEntries.Count; i++ )
+            // The loop runs once past the last entry (curr null there), so the last entry, or a
+            // lone one, is added and numbered as prev. A trailing time stamp entry is skipped.
+            for ( int i=1; i<=traceEntries.Count; i++ )
             {
-                BTHBTraceEntry curr = traceEntries[i] as BTHBTraceEntry;
+                BTHBTraceEntry curr = i < traceEntries.Count ? traceEntries[i] as BTHBTraceEntry : null;
                 BTHBTraceEntry prev = traceEntries[i-1] as BTHBTraceEntry;
-                if ( curr.Tag == 10 )
+                if ( curr != null && curr.Tag == 10 )
                 {
                     prev.TimeStampExists = true;
                     prev.TimeStamp = ToUInt64( curr.EntryLow );
@@ -261,10 +263,6 @@ namespace LANLETRA.HDT.Functions.BTHB
                     lineNumber++;
 
                 ret.Add( prev );
-                // The last entry is added only when the loop ends on it. A trailing time stamp
-                // entry is neither added nor renumbered.
-                if ( i == traceEntries.Count - 1 )
-                    ret.Add( curr );
             }
             return ret;
         }
