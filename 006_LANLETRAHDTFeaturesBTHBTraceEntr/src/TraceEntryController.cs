@@ -155,6 +155,7 @@ namespace LANLETRA.HDT.Features.BTHBTraceEntry
                     genEntry.flagL = entry.flagL;
                     genEntry.flagLMA = entry.flagLMA;
                     genEntry.flagREX = entry.flagREX;
+                    genEntry.TimeStamp = entry.TimeStamp;
 
                     entryCount++;
                     // Special address holding cases
@@ -192,6 +193,7 @@ namespace LANLETRA.HDT.Features.BTHBTraceEntry
                         tempEntry.flagL = entry.flagL;
                         tempEntry.flagLMA = entry.flagLMA;
                         tempEntry.flagREX = entry.flagREX;
+                        tempEntry.TimeStamp = entry.TimeStamp;
 
                         entryCount++;
                         // Special address holding cases
@@ -253,6 +255,7 @@ namespace LANLETRA.HDT.Features.BTHBTraceEntry
                     tempEntry.flagL = entry.flagL;
                     tempEntry.flagLMA = entry.flagLMA;
                     tempEntry.flagREX = entry.flagREX;
+                    tempEntry.TimeStamp = entry.TimeStamp;
 
                     entryCount++;
                     // Special address holding cases
@@ -289,6 +292,7 @@ namespace LANLETRA.HDT.Features.BTHBTraceEntry
                     tempEntry.flagL = entry.flagL;
                     tempEntry.flagLMA = entry.flagLMA;
                     tempEntry.flagREX = entry.flagREX;
+                    tempEntry.TimeStamp = entry.TimeStamp;
 
                     entryCount++;
                     // Special address holding cases

@@ -467,7 +467,19 @@ namespace Syncfusion.Windows.Forms.Grid
 			}
 		}
 
-		public int RowCount { get { return m_data.m_rowCount; } set { m_data.m_rowCount = Math.Max(0, value); Changed(); } }
+		public int RowCount
+		{
+			get { return m_data.m_rowCount; }
+			set
+			{
+				m_data.m_rowCount = Math.Max(0, value);
+				// rows cut off by a smaller count take their covered ranges with them
+				foreach (GridRangeInfo r in new List<GridRangeInfo>(CoveredRanges.Ranges))
+					if (r.Bottom > m_data.m_rowCount)
+						CoveredRanges.Remove(r);
+				Changed();
+			}
+		}
 		public int ColCount { get { return m_data.m_colCount; } set { m_data.m_colCount = Math.Max(0, value); Changed(); } }
 		public GridModelRowColSizeIndexer RowHeights { get; internal set; }
 		public GridModelRowColSizeIndexer ColWidths { get; internal set; }
