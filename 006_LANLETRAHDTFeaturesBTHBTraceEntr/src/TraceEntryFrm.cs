@@ -48,6 +48,7 @@ namespace LANLETRA.HDT.Features.BTHBTraceEntry
     private System.Windows.Forms.MenuItem	miColorOff;
     private System.Windows.Forms.MenuItem	miColorGray;
     private System.Windows.Forms.MenuItem	miColorFull;
+    private System.Windows.Forms.MenuItem	miCustomColors;
 
     private Color[] m_TraceColorArray;
     private System.Windows.Forms.GroupBox gbFilters;
@@ -382,6 +383,7 @@ namespace LANLETRA.HDT.Features.BTHBTraceEntry
       this.miColorOff = new System.Windows.Forms.MenuItem();
       this.miColorGray = new System.Windows.Forms.MenuItem();
       this.miColorFull = new System.Windows.Forms.MenuItem();
+      this.miCustomColors = new System.Windows.Forms.MenuItem();
       this.menuItem2 = new System.Windows.Forms.MenuItem();
       this.miShowTSC = new System.Windows.Forms.MenuItem();
       this.miOffset = new System.Windows.Forms.MenuItem();
@@ -479,7 +481,8 @@ namespace LANLETRA.HDT.Features.BTHBTraceEntry
       this.miColor.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
                                                                             this.miColorOff,
                                                                             this.miColorGray,
-                                                                            this.miColorFull});
+                                                                            this.miColorFull,
+                                                                            this.miCustomColors});
       this.miColor.Text = "Color Coding";
       // 
       // miColorOff
@@ -500,6 +503,12 @@ namespace LANLETRA.HDT.Features.BTHBTraceEntry
       this.miColorFull.Index = 2;
       this.miColorFull.Text = "Full Color";
       this.miColorFull.Click += new System.EventHandler(this.miColorFull_Click);
+      // 
+      // miCustomColors
+      // 
+      this.miCustomColors.Index = 3;
+      this.miCustomColors.Text = "Custom Colors...";
+      this.miCustomColors.Click += new System.EventHandler(this.miCustomColors_Click);
       // 
       // menuItem2
       // 
