@@ -10,6 +10,7 @@ using LANLETRA.HDT.Functions.HTTrace;
 using LANLETRA.HDT.Functions.JTAG;
 using LANLETRA.HDT.Functions.PCIDevices;
 using LANLETRA.HDT.HDTLib;
+using LANLETRA.HDT.HDTLib.TraceAddressControls;
 using Xunit;
 
 namespace LANLETRA.HDT.Tests
@@ -76,6 +77,22 @@ namespace LANLETRA.HDT.Tests
 				Assert.Equal("12345678", ((HDTGridTextBoxObject)ctrl.GetHDTView(0, (int)HTDConstants.REG_INDEX.CMD0HIGH)).Data);
 				Assert.Equal(0ul, Convert.ToUInt64(((HDTGridTextBoxObject)ctrl.GetHDTView(0, (int)HTDConstants.REG_INDEX.MASK0HIGH)).Data, 16));
 			}
+		}
+
+		[Fact]
+		public void AddressRangeStartsAtTheTraceBufferBase()
+		{
+			JTagOperation.EnterHDTDebugModeAll();
+			ulong baseLimit = Trace(0, 0x80);
+			Feature021PCIDeviceSearchTests.SetConfig(24, 2, 0x80, 0x00200020);	// base and limit 0x20 << 24
+			HTTDefinitionController ctrl = new HTTDefinitionController();
+			using (FrmHTTDefinition frm = new FrmHTTDefinition(Name, ctrl))
+			{
+				HTTraceAddressControl address = (HTTraceAddressControl)Field(frm, "addressControl");
+				Assert.Equal("Trace Buffer Base", address.StartTypeString);
+				Assert.Equal(0x20000000ul, address.StartAddress);
+			}
+			Feature021PCIDeviceSearchTests.SetConfig(24, 2, 0x80, baseLimit);
 		}
 
 		[Fact]

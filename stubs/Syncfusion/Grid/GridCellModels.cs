@@ -663,6 +663,19 @@ namespace Syncfusion.Windows.Forms.Grid
 
 		public ListBox ListBoxPart { get { return m_list; } }
 
+		/// <summary>Text set by code selects its choice in the list too, before the grid hears of the change.</summary>
+		public override string ControlText
+		{
+			get { return base.ControlText; }
+			set
+			{
+				m_filling = true;
+				m_list.SelectedIndex = m_list.Items.IndexOf(value ?? "");
+				m_filling = false;
+				base.ControlText = value;
+			}
+		}
+
 		private void FillList(GridStyleInfo s)
 		{
 			m_filling = true;
