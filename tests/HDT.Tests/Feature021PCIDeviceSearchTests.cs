@@ -198,5 +198,23 @@ namespace LANLETRA.HDT.Tests
 				Assert.Equal(0ul, Config(24, 2, 0x84));
 			}
 		}
+
+		[Fact]
+		public void HTTraceRegistersExtraGridShowsItsBitsAndWritesThem()
+		{
+			JTagOperation.EnterHDTDebugModeAll();
+			HTTRegisterController ctrl = new HTTRegisterController();
+			using (FrmHTTRegisters frm = new FrmHTTRegisters(FeatureNames.HTTraceRegistersForm, ctrl))
+			{
+				HDTGridControl extra = (HDTGridControl)Field(frm, "gcExtraGrid");
+				Assert.Equal("Transaction Control", extra[0, 3].Text);
+				HDTGridObject seqIdSrcNodeEn = (HDTGridObject)extra[1, 3].Tag;
+				Assert.Same(ctrl.info.extraBits[0][2], seqIdSrcNodeEn);
+
+				seqIdSrcNodeEn.Data = "1";
+				Call(frm, "fcPCIRegister_WriteClick", Node0);
+				Assert.Equal(0x80000ul, Config(24, 0, 0x68) & 0x80000);	// LDT Transaction Control bit 19
+			}
+		}
 	}
 }

@@ -198,9 +198,10 @@ namespace Syncfusion.Windows.Forms.Grid
 							continue;
 					}
 					GridStyleInfo s = m_model[r, c];
-					string text = s.CellType == "CheckBox" ? s.Description : s.Text;
+					bool checkBox = s.CellModel is GridCheckBoxCellModel;
+					string text = checkBox ? s.Description : s.Text;
 					Size sz = TextRenderer.MeasureText(text.Length == 0 ? " " : text, s.GetFont(m_model.DefaultFont));
-					int v = m_rows ? sz.Height + 6 : sz.Width + 8 + (s.CellType == "ComboBox" || s.CellType == "CheckBox" ? 18 : 0);
+					int v = m_rows ? sz.Height + 6 : sz.Width + 8 + (s.CellType == "ComboBox" || checkBox ? 18 : 0);
 					int idx = m_rows ? r : c, cur;
 					if (!need.TryGetValue(idx, out cur) || v > cur)
 						need[idx] = v;
@@ -414,7 +415,8 @@ namespace Syncfusion.Windows.Forms.Grid
 
 		public GridModel()
 		{
-			m_data = new GridData { m_model = this };
+			// A new grid has ten rows and ten columns until its designer data or code sizes it.
+			m_data = new GridData { m_model = this, m_rowCount = 10, m_colCount = 10 };
 			RowHeights = new GridModelRowColSizeIndexer { m_model = this, m_rows = true, m_default = 20 };
 			ColWidths = new GridModelRowColSizeIndexer { m_model = this, m_rows = false, m_default = 65 };
 			HideRows = new GridModelHideRowColsIndexer { m_model = this };
