@@ -10,6 +10,7 @@ using LANLETRA.HDT.Functions.JTAG;
 using LANLETRA.HDT.Functions.PCB;
 using LANLETRA.HDT.Functions.Registers;
 using LANLETRA.HDT.Features.Registers;
+using LANLETRA.HDT.Features.StatusInfo;
 using LANLETRA.HDT.HDTApplication;
 using LANLETRA.HDT.HDTLib;
 using Syncfusion.Windows.Forms.Tools;
@@ -65,8 +66,8 @@ namespace LANLETRA.HDT.Tests
 			// Exit HDT: Status Info shows the cores running at once
 			GridControl status = (GridControl)Field<Control>("m_statusInfo").Controls.Find("statusGrid", true)[0];
 			m_app.Click("biHDTOff_Click");
-			Assert.Equal("0", status[1, 5].Text);
-			Assert.Equal("n/a", status[1, 7].Text);
+			Assert.Equal("0", status[1, (int)STATUS_FIELDS.DBRDY].Text);
+			Assert.Equal("n/a", status[1, (int)STATUS_FIELDS.OPMODE].Text);
 			Assert.False(JTagOperation.IsDBReadyAssertedAll());
 			m_app.Click("biHDTOn_Click");
 			Assert.True(JTagOperation.IsDBReadyAssertedAll());
