@@ -665,7 +665,7 @@ namespace LANLETRA.HDT.Features.CacheDiagnosticLoader {
             tbConsole.Select(tbConsole.Text.Length, 0);
             if ((!tbConsole.ReadOnly) && (e.KeyChar == '\r')) {
                 // Mono's RichTextBox raises KeyPress before it inserts the line break; add it here.
-                if (!tbConsole.Text.EndsWith("\n")) { tbConsole.AppendText(Environment.NewLine); e.Handled = true; }
+                if (!tbConsole.Text.Substring(inputStart).EndsWith("\n")) { tbConsole.AppendText(Environment.NewLine); e.Handled = true; }
                 // Everything from inputStart to the end is the user's input; its final character
                 // is removed before it goes to the controller.
                 tbConsole.Select(inputStart, tbConsole.Text.Length);

@@ -140,6 +140,12 @@ namespace LANLETRA.HDT.Tests
 			Assert.True(JTagOperation.IsDBReadyAssertedAll());
 		}
 
+		static void Type(RichTextBox console, string keys)
+		{
+			foreach (char key in keys)
+				typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(console, new object[] { Message.Create(console.Handle, 0x102, (IntPtr)key, IntPtr.Zero) });
+		}
+
 		[Fact]
 		public void BreakRequestsAreServed()
 		{
@@ -153,10 +159,14 @@ namespace LANLETRA.HDT.Tests
 			Break(0x80000, 0, 8, 0x290000);	// text input: at most 8 bytes
 			RichTextBox console = (RichTextBox)Field("tbConsole");
 			Assert.False(console.ReadOnly);
-			foreach (char key in "abcdef\r")	// typed into the console
-				typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(console, new object[] { Message.Create(console.Handle, 0x102, (IntPtr)key, IntPtr.Zero) });
+			Type(console, "abcdef\r");	// typed into the console
 			Assert.Equal("abcdef", m_ctrl.WriteBytesFromAddress(0x290000, 6, 0, 0));
 			Assert.Equal(6ul, Read("10000000002"));
+			Assert.True(console.ReadOnly);
+
+			Break(0x80000, 0, 8, 0x290000);	// an empty line resumes with nothing copied
+			Type(console, "\r");
+			Assert.Equal(0ul, Read("10000000002"));
 			Assert.True(console.ReadOnly);
 
 			m_ctrl.LoadInputByteBuffer("xxxxxxxxxxxxxxxxxxxxxx");
