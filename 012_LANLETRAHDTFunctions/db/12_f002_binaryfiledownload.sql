@@ -6,4 +6,4 @@ INSERT INTO RegisterRec (SeqId, RegUniID, CPURev_Low, CPURev_High, Name, Descrip
 
 -- The valid bit DCacheData's best fit reads from D-cache tag A (tag array data fields are in 17_f007_cachearrays.sql).
 INSERT INTO FieldRec (ID, FieldId, AccessRight, Name, Description, StartBit, EndBit, BuildPrivilege) VALUES
-(1201, 1702, 0, 'V', 'Valid', 31, 31, 10);
+(1201, 1702, 0, 'V', 'Valid', 3, 3, 10);

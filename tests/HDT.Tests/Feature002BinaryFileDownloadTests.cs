@@ -77,22 +77,23 @@ namespace LANLETRA.HDT.Tests
 			File.Delete(path);
 		}
 
-		[Fact]
-		public void CodeImportedIntoL2IsShownByICacheDisassembly()
+		[Theory]
+		[InlineData(2, 0x380000ul)]	// I-cache
+		[InlineData(4, 0x308000ul)]	// L2, with address bit 15 set: not in the I-cache, read from L2 when "Display L2Cache" is on
+		public void TwoLinesImportedAreShownByICacheDisassembly(int job, ulong address)
 		{
 			JTagOperation.EnterHDTDebugModeAll();
 			string path = Path.GetTempFileName();
-			File.WriteAllBytes(path, new byte[64]);
+			File.WriteAllBytes(path, new byte[128]);
 			using (FrmBinaryFileDownload frm = new FrmBinaryFileDownload("Binary File Loader", new BinaryFileDownloadController()))
-				Assert.Null(Execute(frm, 4, path, "0000000000200000"));
+				Assert.Null(Execute(frm, job, path, address.ToString("X16")));
 			File.Delete(path);
-			// not in the I-cache: the line is read from L2 when "Display L2Cache" is on
 			PropertyPage.SetBool(FeatureNames.ICacheDisassemblyForm, "Display L2Cache", true);
 			try
 			{
 				ICacheDisasmController ctrl = new ICacheDisasmController();
 				using (new FrmICacheDisassembly(FeatureNames.ICacheDisassemblyForm, ctrl))
-					Assert.Equal(1, ctrl.ReadTarget(0, 0, 0x200000, 1));
+					Assert.Equal(2, ctrl.ReadTarget(0, 0, address, 2));
 			}
 			finally
 			{

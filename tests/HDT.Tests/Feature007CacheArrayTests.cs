@@ -112,12 +112,12 @@ namespace LANLETRA.HDT.Tests
 			{
 				Read(frm, 0, 0);
 				Assert.Equal(2, ctrl.Data(0, 0).Count);	// one line per way
-				Set(Line(ctrl, 0, 0, 1), ctrl.Fields, "Tag", 0xABCDEF1);
+				Set(Line(ctrl, 0, 0, 1), ctrl.Fields, "Tag", 0x1BCDEF1);
 				Handler(frm, "nodeCoreController_WriteClick", At(0, 0));
 				Read(frm, 0, 1);
 				Assert.Equal("0", Get(Line(ctrl, 0, 1, 1), ctrl.Fields, "Tag"));
 				Read(frm, 0, 0);
-				Assert.Equal("ABCDEF1", Get(Line(ctrl, 0, 0, 1), ctrl.Fields, "Tag"));
+				Assert.Equal("1BCDEF1", Get(Line(ctrl, 0, 0, 1), ctrl.Fields, "Tag"));
 
 				Set(Line(ctrl, 0, 0, 0), ctrl.Fields, "Tag", 0x1234567);
 				Handler(frm, "nodeCoreController_AllCoresWriteClick", At(0, 0));	// only the change
@@ -125,7 +125,7 @@ namespace LANLETRA.HDT.Tests
 				Assert.Equal(new[] { "1234567", "0" }, ctrl.Data(0, 1).Cast<CacheData>().Select(l => Get(l, ctrl.Fields, "Tag")));
 				Handler(frm, "nodeCoreController_AllNodesWriteAllClick", At(0, 0));	// every line
 				Read(frm, 1, 1);
-				Assert.Equal(new[] { "1234567", "ABCDEF1" }, ctrl.Data(1, 1).Cast<CacheData>().Select(l => Get(l, ctrl.Fields, "Tag")));
+				Assert.Equal(new[] { "1234567", "1BCDEF1" }, ctrl.Data(1, 1).Cast<CacheData>().Select(l => Get(l, ctrl.Fields, "Tag")));
 			}
 		}
 

@@ -181,7 +181,7 @@ namespace LANLETRA.HDT.Tests
 			// way 0 of index 0 holds a valid tag for 0x100000 (the I-cache tag array written through the target)
 			CacheArray tagA = Platform.Current[0, 0].CacheArray.CacheArrayByID(15);
 			tagA.Reset();
-			tagA.SetFieldValue("Tag", 0x100000);
+			tagA.SetFieldValue("Tag", 0x100000 >> 15);	// address bits 39:15
 			tagA.SetFieldValue("V", 1);
 			JTagLib.Current.HDT_DoBatch(tagA.WriteBatchElements());
 		}
