@@ -214,10 +214,10 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
 
 			try
 			{
-				if (memoryAddressInput.AddrType != ADDRESS_TYPE.ADDR_PHYSICAL)
+				if (memoryAddressInput.AddrType != ADDRESS_TYPE.ADDR_PHYSICAL && memoryAddressInput.AddrType != ADDRESS_TYPE.ADDR_LINEAR)
 				{
-					// Any address type other than physical is treated as segment plus offset and
-					// turned into a linear address.
+					// A logical address is segment plus offset and is turned into a linear address;
+					// a physical or linear address is taken as the linear address.
 					ok = mode.LogicalToLinear(memoryAddressInput.SegValue, memoryAddressInput.SegOffsetValue,ref linearAddr);
 				}
 				else

@@ -513,7 +513,8 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
          try
          {
 
-            if (memoryAddressInput.AddrType != Memory.ADDRESS_TYPE.ADDR_PHYSICAL)
+            if (memoryAddressInput.AddrType != Memory.ADDRESS_TYPE.ADDR_PHYSICAL
+                && memoryAddressInput.AddrType != Memory.ADDRESS_TYPE.ADDR_LINEAR)
             {
                converted = opMode.LogicalToLinear(memoryAddressInput.SegValue,
                                                   memoryAddressInput.SegOffsetValue,

@@ -11,6 +11,8 @@ using LANLETRA.HDT.Functions;
 using LANLETRA.HDT.Functions.CacheArrays;
 using LANLETRA.HDT.Functions.JTAG;
 using LANLETRA.HDT.Functions.Memory;
+using LANLETRA.HDT.Functions.PCB;
+using LANLETRA.HDT.Functions.Registers;
 using LANLETRA.HDT.HDTLib;
 using Syncfusion.Windows.Forms.Grid;
 using Xunit;
@@ -182,6 +184,24 @@ namespace LANLETRA.HDT.Tests
 			}
 		}
 
+		/// <summary>Runs action with core 0.0 in real mode (CR0.PE off), as after HDT Reset.</summary>
+		static void InRealMode(Action action)
+		{
+			Register cr0 = Platform.Current[0, 0].RegisterArray.RegByID("20000000000");
+			cr0.ReadTarget();
+			ulong saved = cr0.Value;
+			cr0.Value = saved & ~1ul;
+			cr0.WriteTarget();
+			Platform.Current[0, 0].UpdateOperatingMode = true;
+			try { action(); }
+			finally
+			{
+				cr0.Value = saved;
+				cr0.WriteTarget();
+				Platform.Current[0, 0].UpdateOperatingMode = true;
+			}
+		}
+
 		[Fact]
 		public void TranslatedAddressShowsTheLinesOfItsIndexAndSavesAsClt()
 		{
@@ -195,9 +215,9 @@ namespace LANLETRA.HDT.Tests
 			using (FrmCacheLineTrans frm = new FrmCacheLineTrans("DCache Line Translator", ctrl))
 			{
 				MemoryAddressInput input = (MemoryAddressInput)Field(frm, "memoryAddressInput");
-				input.AddrType = ADDRESS_TYPE.PHYSICAL;
+				input.AddrType = ADDRESS_TYPE.LINEAR;	// a linear address has no segment, also in real mode
 				input.SegOffsetValue = Address;
-				Handler(frm, "nodeCoreController_ReadClick", At(0, 0));
+				InRealMode(() => Handler(frm, "nodeCoreController_ReadClick", At(0, 0)));
 				Assert.Equal("0000000000201040 (Linear) = 0000000000201040 (Physical)", ((Label)Field(frm, "laAddress")).Text);
 				Assert.Equal(ctrl.CacheNames.Length, ((Panel)Field(frm, "paCacheArrays")).Controls.Count);
 				CacheData way1 = (CacheData)ctrl.Data(0, 0, 0)[1];
@@ -239,14 +259,15 @@ namespace LANLETRA.HDT.Tests
 				using (FrmCLTAll frm = new FrmCLTAll("All Cache Line Translator", new CacheLineTransController()))
 				{
 					MemoryAddressInput input = (MemoryAddressInput)Field(frm, "memoryAddressInput");
-					input.AddrType = ADDRESS_TYPE.PHYSICAL;
+					input.AddrType = ADDRESS_TYPE.LINEAR;
 					input.SegOffsetValue = Address;
 					Handler(frm, "buTranslate_Click", EventArgs.Empty);
 					Assert.Empty(app.Opened);	// nothing ticked, nothing opened
 
 					((CheckBox)Field(frm, "cbDCache")).Checked = true;
 					((CheckBox)Field(frm, "cbL2Cache")).Checked = true;
-					Handler(frm, "buTranslate_Click", EventArgs.Empty);
+					InRealMode(() => Handler(frm, "buTranslate_Click", EventArgs.Empty));
+					Assert.StartsWith("0000000000201040 (Linear)", ((Label)Field(frm, "laAddress")).Text);
 					Assert.Equal(new[] { "DCache Line Translator", "L2Cache Line Translator" }, app.Opened.Select(o => o.Key));
 
 					DCLTController ctrl = new DCLTController();
