@@ -184,22 +184,29 @@ namespace LANLETRA.HDT.Tests
 			}
 		}
 
-		/// <summary>Runs action with core 0.0 in real mode (CR0.PE off), as after HDT Reset.</summary>
-		static void InRealMode(Action action)
+		/// <summary>Runs action with core 0.0's CR0 changed by change, then writes the old CR0 back.</summary>
+		internal static void WithCR0(Func<ulong, ulong> change, Action action)
 		{
-			Register cr0 = Platform.Current[0, 0].RegisterArray.RegByID("20000000000");
+			Core core = Platform.Current[0, 0];
+			Register cr0 = core.RegisterArray.RegByID("20000000000");
 			cr0.ReadTarget();
 			ulong saved = cr0.Value;
-			cr0.Value = saved & ~1ul;
+			cr0.Value = change(saved);
 			cr0.WriteTarget();
-			Platform.Current[0, 0].UpdateOperatingMode = true;
+			core.UpdateOperatingMode = true;
 			try { action(); }
 			finally
 			{
 				cr0.Value = saved;
 				cr0.WriteTarget();
-				Platform.Current[0, 0].UpdateOperatingMode = true;
+				core.UpdateOperatingMode = true;
 			}
+		}
+
+		/// <summary>Runs action with core 0.0 in real mode (CR0.PE off), as after HDT Reset.</summary>
+		static void InRealMode(Action action)
+		{
+			WithCR0(cr0 => cr0 & ~1ul, action);
 		}
 
 		[Fact]
