@@ -206,7 +206,7 @@ namespace LANLETRA.HDT.Features.BinaryFileDownload
         // Download updated microcode binary file to target computer's memory
         public uint LoadToTargetMemory(string filename, SPBMemDisasmObj memObj)
         {
-            FileStream fileStream = new FileStream(filename, FileMode.Open);
+            FileStream fileStream = new FileStream(filename, FileMode.Open, FileAccess.Read);
             byte[] fileBytes = new byte[fileStream.Length];
             // With no preset byte count, the buffer is sized to the whole file.
             if (memObj.NumOfBytes == 0)

@@ -480,7 +480,7 @@ namespace LANLETRA.HDT.Features.BinaryFileDownload
 			{
 				try
 				{
-					FileStream fTest = new System.IO.FileStream(tbFilePath.Text, FileMode.Open);
+					FileStream fTest = new System.IO.FileStream(tbFilePath.Text, FileMode.Open, FileAccess.Read);
 					// NumOfBytes is set from the file length before CreateMemObj, so the memory
 					// object is sized to the file. The uint cast keeps only the low 32 bits of the
 					// length.
@@ -503,7 +503,7 @@ namespace LANLETRA.HDT.Features.BinaryFileDownload
 				try
 				{
 					byte[] tempBuffer;
-					FileStream txtFile = new System.IO.FileStream(tbFilePath.Text, FileMode.Open);
+					FileStream txtFile = new System.IO.FileStream(tbFilePath.Text, FileMode.Open, FileAccess.Read);
 					tempBuffer = new byte[txtFile.Length];
 					txtFile.Read(tempBuffer, 0, (int)txtFile.Length);
 					txtFile.Close();
@@ -529,7 +529,7 @@ namespace LANLETRA.HDT.Features.BinaryFileDownload
 				try
 				{
 					byte[] tempBuffer;
-					FileStream txtFile = new System.IO.FileStream(tbFilePath.Text, FileMode.Open);
+					FileStream txtFile = new System.IO.FileStream(tbFilePath.Text, FileMode.Open, FileAccess.Read);
 					tempBuffer = new byte[txtFile.Length];
 					txtFile.Read(tempBuffer, 0, (int)txtFile.Length);
 					txtFile.Close();
@@ -562,7 +562,7 @@ namespace LANLETRA.HDT.Features.BinaryFileDownload
 					try
 					{
 						byte[] tempBuffer;
-						FileStream txtFile = new System.IO.FileStream(tbFilePath.Text, FileMode.Open);
+						FileStream txtFile = new System.IO.FileStream(tbFilePath.Text, FileMode.Open, FileAccess.Read);
 						tempBuffer = new byte[txtFile.Length];
 						txtFile.Read(tempBuffer, 0, (int)txtFile.Length);
 						txtFile.Close();
@@ -592,7 +592,7 @@ namespace LANLETRA.HDT.Features.BinaryFileDownload
 					this.memoryAddressInput1.SetStaticAddressTypePhysical(true);
 					this.memoryAddressInput1.SetStaticNumBytes(true);
 
-					FileStream fTest = new System.IO.FileStream(tbFilePath.Text, FileMode.Open);
+					FileStream fTest = new System.IO.FileStream(tbFilePath.Text, FileMode.Open, FileAccess.Read);
 					// The length must be stored before CreateMemObj so the memory object covers
 					// the whole file.
 					this.memoryAddressInput1.NumOfBytes = (uint)fTest.Length; //Gets Length of file and saves

@@ -556,7 +556,7 @@ namespace LANLETRA.HDT.Features.Breakpoints {
             openFileDialog.Filter = "Breakpoints file (*.bpr)|*.bpr";
             if (openFileDialog.ShowDialog() == DialogResult.OK) {
                 try {
-                    FileStream stream = new FileStream(openFileDialog.FileName, FileMode.Open);
+                    FileStream stream = new FileStream(openFileDialog.FileName, FileMode.Open, FileAccess.Read);
                     BinaryFormatter binFmt = new BinaryFormatter();
                     try {
                         o = binFmt.Deserialize(stream);

@@ -314,7 +314,7 @@ namespace LANLETRA.HDT.Features.BTHBControl
 			{
 				try
 				{
-					FileStream stream = new FileStream(openFileDialog.FileName, FileMode.Open);
+					FileStream stream = new FileStream(openFileDialog.FileName, FileMode.Open, FileAccess.Read);
 					// we are loading from a serialized file
 					BinaryFormatter bf = new BinaryFormatter();
 					try 

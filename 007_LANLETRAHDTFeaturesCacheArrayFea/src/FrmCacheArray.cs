@@ -819,7 +819,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
         // Open the file
         try
         {
-          FileStream stream = new FileStream( dlg.FileName, FileMode.Open );
+          FileStream stream = new FileStream( dlg.FileName, FileMode.Open, FileAccess.Read );
 
           // Load the file as a form object
           BinaryFormatter formatter = new BinaryFormatter();

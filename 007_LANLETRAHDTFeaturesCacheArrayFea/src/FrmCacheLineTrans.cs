@@ -751,7 +751,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
 			{
 				try
 				{
-					FileStream stream = new FileStream(dialog.FileName, FileMode.Open);
+					FileStream stream = new FileStream(dialog.FileName, FileMode.Open, FileAccess.Read);
 					BinaryFormatter formatter = new BinaryFormatter();
 					try
 					{

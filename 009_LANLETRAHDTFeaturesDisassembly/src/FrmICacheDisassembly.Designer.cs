@@ -358,7 +358,7 @@ namespace LANLETRA.HDT.Features.Disassembly
             {
                 try
                 {
-                    FileStream fs = new FileStream(fld.FileName, FileMode.Open);
+                    FileStream fs = new FileStream(fld.FileName, FileMode.Open, FileAccess.Read);
                     BinaryFormatter bf = new BinaryFormatter();
                     try
                     {

@@ -1722,7 +1722,7 @@ namespace LANLETRA.HDT.HDTApplication
 		{
 			try
 			{
-				FileStream fs = new FileStream(fileName, FileMode.Open);
+				FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
 				AppStateSerializer ss = new AppStateSerializer(SerializeMode.BinaryFmtStream,fs);
 				object fd = ss.DeserializeObject("MainFormData");
 				if(fd is FrmMainData)
@@ -1975,7 +1975,7 @@ namespace LANLETRA.HDT.HDTApplication
 					string fileName = fiList[i].ToString();
 					if (fileName.EndsWith(".hdtcfg"))
 					{
-                        FileStream fs = new FileStream(Application.StartupPath + "\\FavoriteLayouts\\" + fileName, FileMode.Open);
+                        FileStream fs = new FileStream(Application.StartupPath + "\\FavoriteLayouts\\" + fileName, FileMode.Open, FileAccess.Read);
 						AppStateSerializer ss = new AppStateSerializer(SerializeMode.BinaryFmtStream,fs);
 						object fd = ss.DeserializeObject("MainFormData");
 						if(fd is FrmMainData)
@@ -2032,7 +2032,7 @@ namespace LANLETRA.HDT.HDTApplication
 					string fileName = fiList[i].ToString();
 					if (fileName.EndsWith(".hdtcfg"))
 					{
-						FileStream fs = new FileStream(path + "\\" + fileName, FileMode.Open);
+						FileStream fs = new FileStream(path + "\\" + fileName, FileMode.Open, FileAccess.Read);
 						AppStateSerializer ss = new AppStateSerializer(SerializeMode.BinaryFmtStream,fs);
 						object fd = ss.DeserializeObject("MainFormData");
 						if(fd is FrmMainData)

@@ -134,7 +134,7 @@ namespace LANLETRA.HDT.HDTLib
 			object data = null;
 			try
 			{
-				FileStream hFile = new FileStream(fileName, FileMode.Open);
+				FileStream hFile = new FileStream(fileName, FileMode.Open, FileAccess.Read);
 
 				BinaryFormatter formatter = new BinaryFormatter();
 				try 

@@ -552,7 +552,7 @@ namespace LANLETRA.HDT.Features.HTTraceAnalyzer
             {
                 try
                 {
-                    Stream stream = new FileStream(openFileDialog.FileName, FileMode.Open);
+                    Stream stream = new FileStream(openFileDialog.FileName, FileMode.Open, FileAccess.Read);
                     BinaryFormatter bf = new BinaryFormatter();
                     try
                     {

@@ -622,7 +622,7 @@ namespace LANLETRA.HDT.Features.HTTraceDefinition
             {
 				try
 				{
-					FileStream fileStream = new FileStream(openFileDialog.FileName, FileMode.Open);
+					FileStream fileStream = new FileStream(openFileDialog.FileName, FileMode.Open, FileAccess.Read);
 					BinaryFormatter formatter = new BinaryFormatter();
 					try
 					{

@@ -386,7 +386,7 @@ namespace LANLETRA.HDT.Features.IOAccessFeature
                 try
                 {
                     // Open the file and create a file stream
-                    System.IO.FileStream loadFile = new System.IO.FileStream(loadFDlg.FileName, FileMode.Open);
+                    System.IO.FileStream loadFile = new System.IO.FileStream(loadFDlg.FileName, FileMode.Open, FileAccess.Read);
                     BinaryFormatter loadFormatter = new BinaryFormatter();
                     try
                     {

@@ -563,7 +563,7 @@ namespace LANLETRA.HDT.Features.MemoryDump
 					this.UpdateInputAttributes();
 					m_controller.SetMemDataGridColNum(m_controller.DisplaySize, m_controller.MinCodeBytesWidth);
 					
-					System.IO.FileStream s = new System.IO.FileStream(fileName, System.IO.FileMode.Open);
+					System.IO.FileStream s = new System.IO.FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
 
 					m_controller.LoadBuffer(s);
 					s.Close();
