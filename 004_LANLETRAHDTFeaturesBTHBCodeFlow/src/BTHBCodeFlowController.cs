@@ -757,7 +757,7 @@ namespace LANLETRA.HDT.Features.BTHBCodeFlow
 			bool bModLDTR = false ;
 			bool bModIDTR = false ;
 
-			// Only the current entry's register ID and value are applied. The loop over later load
+			// Each later load entry supplies its own register ID and value. The loop over later load
 			// indices limits this to at most one load per register kind.
 			byte regID = (m_bthbEntriesList[currEntryIdx] as BTHBTraceEntry).FirstLineNotUsedField ;
 			ulong selField = (m_bthbEntriesList[currEntryIdx] as BTHBTraceEntry).FirstLineSelector ;
@@ -789,6 +789,8 @@ namespace LANLETRA.HDT.Features.BTHBCodeFlow
 								if ((bModIDTR == false) || 
 									((m_bthbEntriesList[(int) m_regLoadIndexList[i]] as BTHBTraceEntry).FirstLineNotUsedField != BTHBTraceEntry.IDTR_REG_ENCODING))
 								{
+									regID = (m_bthbEntriesList[(int) m_regLoadIndexList[i]] as BTHBTraceEntry).FirstLineNotUsedField ;
+									offsetField = (m_bthbEntriesList[(int) m_regLoadIndexList[i]] as BTHBTraceEntry).FirstLineAddress ;
 									if (regID == BTHBTraceEntry.CR3_REG_ENCODING)
 									{
 										m_CR3Reg.Value = offsetField ;
