@@ -873,9 +873,18 @@ namespace LANLETRA.HDT.Features.BTHBCodeFlow
 
             GetProperties ();
 
-            UInt64 CR3Val = Convert.ToUInt64(this.gridRegisters [(int) GRID_REGS_ROW.CR3, (int)GRID_REGS_COL.VALUE].Text, 16);
-            UInt64 GDTRVal = Convert.ToUInt64(this.gridRegisters [(int) GRID_REGS_ROW.GDTR, (int) GRID_REGS_COL.VALUE].Text, 16);
-            UInt64 LDTRVal = Convert.ToUInt64(this.gridRegisters [(int) GRID_REGS_ROW.LDTR, (int) GRID_REGS_COL.VALUE].Text, 16);
+            UInt64 CR3Val, GDTRVal, LDTRVal;
+            try
+            {
+                CR3Val = Convert.ToUInt64(this.gridRegisters [(int) GRID_REGS_ROW.CR3, (int)GRID_REGS_COL.VALUE].Text, 16);
+                GDTRVal = Convert.ToUInt64(this.gridRegisters [(int) GRID_REGS_ROW.GDTR, (int) GRID_REGS_COL.VALUE].Text, 16);
+                LDTRVal = Convert.ToUInt64(this.gridRegisters [(int) GRID_REGS_ROW.LDTR, (int) GRID_REGS_COL.VALUE].Text, 16);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show (ex.Message, "BTHB Code Flow Error");
+                return;
+            }
 
             ArrayList traceEntryInfoIndexList = new ArrayList ();
             ArrayList traceEntryList = this.BTHBAddressControl.CreateTraceEntries (ref traceEntryInfoIndexList);
