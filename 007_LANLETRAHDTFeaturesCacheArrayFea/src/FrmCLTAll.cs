@@ -230,7 +230,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
 				{
 					ok = mode.LinearToPhysical(linearAddr, ref physAddr);
 				}
-				rv = true;
+				rv = ok;
 
 				if (!ok)
 				{
