@@ -1001,7 +1001,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
     /// </summary>
     private void OnDBReadyAssertedAll(DBReadyState state)
     {
-      if( state == DBReadyState.Asserted && m_controller.MaxIndex == 0 )
+      if( state == DBReadyState.Asserted && m_controller.MaxIndex != 0 )
       {
         // Create mask for start index and index count
         string mask = "";
@@ -1220,6 +1220,9 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
     /// </summary>
     private void gcStartIndex_CurrentCellDeactivated(object sender, GridCurrentCellDeactivatedEventArgs e)
     {
+      if( gcStartIndex[1,1].Text.Trim() == "" )
+        return;
+
       int startIndex = Convert.ToInt32(gcStartIndex[1,1].Text, 16);
 
       // Give error if the value is not within range
@@ -1236,6 +1239,9 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
     /// </summary>
     private void gcIndexCount_CurrentCellDeactivated(object sender, GridCurrentCellDeactivatedEventArgs e)
     {
+      if( gcIndexCount[1,1].Text.Trim() == "" )
+        return;
+
       int indexCount = Convert.ToInt32(gcIndexCount[1,1].Text, 16);
 
       // Give error if the value is not within range
