@@ -530,7 +530,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
                converted = opMode.LinearToPhysical(linearAddr, ref physAddr);
             }
 
-            retVal = true;
+            retVal = converted;
 
             if (converted == false)
             {
