@@ -99,6 +99,9 @@ namespace LANLETRA.HDT.Features.CacheDiagnosticLoader {
 		/// Clean up any resources being used.
 		/// </summary>
 		protected override void Dispose( bool disposing ) {
+			if(disposing) {
+				JTagOperation.OnDBReadyAssertedAll -= jtagLib_DBReadyAssertedAll;
+			}
 			if(disposing && (components != null)) {
 				components.Dispose();
 			}
@@ -509,7 +512,7 @@ namespace LANLETRA.HDT.Features.CacheDiagnosticLoader {
             System.Collections.ArrayList diagList = new ArrayList();
             foreach (string binaryName in filesInFolder) {
                 try {
-                    System.IO.FileStream fStream = new System.IO.FileStream(binaryName, System.IO.FileMode.Open);
+                    System.IO.FileStream fStream = new System.IO.FileStream(binaryName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
                     Byte[] file = new Byte[fStream.Length];
                     fStream.Read(file, 0, (int)fStream.Length);
                     fStream.Close();
@@ -671,7 +674,9 @@ namespace LANLETRA.HDT.Features.CacheDiagnosticLoader {
                 tbConsole.Select(inputStart, tbConsole.Text.Length);
                 string input = tbConsole.SelectedText;
                 tbConsole.Select(tbConsole.Text.Length, 0);
-                input = input.Remove(input.Length - 1, 1);
+                if (input.Length > 0) {
+                    input = input.Remove(input.Length - 1, 1);
+                }
                 m_Controller.LoadInputByteBuffer(input);
                 // The target receives at most numBytes, taken from edx_r at the input request. The
                 // count actually copied goes back into edx_r so the diagnostic can read it.
