@@ -848,9 +848,8 @@ namespace LANLETRA.HDT.Features.Disassembly
             m_tempHwBpUsed = true;
             m_tempHwBpEnabled = false;
 
-            // The row overload of IsHwBpSet checks row - 1 as the list index, while the guard
-            // below checks row itself. For the last row, only an existing breakpoint is found and
-            // no new one is inserted.
+            // The row overload of IsHwBpSet checks row - 1 as the list index, and so does the
+            // guard below.
             if (IsHwBpSet(row, ref tempBpEnable))
             {
                 // an existing one is reused
@@ -862,7 +861,7 @@ namespace LANLETRA.HDT.Features.Disassembly
                     retVal = EnableHwBp(row);
                 }
             }
-            else if(IsValidInstrIndex(row))
+            else if(IsValidInstrIndex(row - 1))
             {
                 if (!InsertHwBp(row))
                 {
