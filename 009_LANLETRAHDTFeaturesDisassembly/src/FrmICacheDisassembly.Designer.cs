@@ -207,6 +207,10 @@ namespace LANLETRA.HDT.Features.Disassembly
             {
                 MessageBox.Show(ioe.Message, "Save Error");
             }
+            catch (UnauthorizedAccessException uae)
+            {
+                MessageBox.Show(uae.Message, "Save Error");
+            }
         }
 
         public override void GetGridBuf(GridDataBuffer gridData)
@@ -374,6 +378,10 @@ namespace LANLETRA.HDT.Features.Disassembly
                 catch (IOException ioe)
                 {
                     MessageBox.Show(ioe.Message, "Load Form Data Error");
+                }
+                catch (UnauthorizedAccessException uae)
+                {
+                    MessageBox.Show(uae.Message, "Load Form Data Error");
                 }
             }
             if (ld != null && ld is ICDFormData)
