@@ -574,9 +574,10 @@ namespace LANLETRA.HDT.Features.EventsTrigger
 					}
 					catch (Exception e)
 					{
-						// A conversion failure leaves this expression partly updated. It is only
-						// written to the console and does not change success.
+						// A conversion failure leaves this expression partly updated. It is
+						// written to the console and marks the save as failed.
 						Console.WriteLine(e.ToString());
+						success = false;
 					}
 				}
 			}
@@ -720,6 +721,7 @@ namespace LANLETRA.HDT.Features.EventsTrigger
 					catch (Exception e)
 					{
 						Console.WriteLine(e.ToString());
+						success = false;
 					}
 				}
 			}
@@ -762,7 +764,10 @@ namespace LANLETRA.HDT.Features.EventsTrigger
 			for (int i = 0; i < ETController.NumNodes; ++i)
 			{
 				if (node < ETController.NumNodes && node != i)
+				{
 					onj.Add(null);
+					++nodeIdx;
+				}
 				else
 				{
 					onj.Add(new ArrayList());
@@ -874,10 +879,9 @@ namespace LANLETRA.HDT.Features.EventsTrigger
 			
 			// Sorting happens before the names are copied, so choice index n and regList[n] name
 			// the same register.
-			regList.Sort(new RegisterSort());
-
 			if (regList != null)
 			{
+				regList.Sort(new RegisterSort());
 				StringCollection list = new StringCollection();
 				foreach (Register reg in regList)
 				{
@@ -1476,14 +1480,14 @@ namespace LANLETRA.HDT.Features.EventsTrigger
 							// branch therefore relies on both lists ending with the same label.
 							if (m_ifNodeList[m_ifNodeList.Count-1] == sSelText)
 							{
-								StringCollection thenCoreList = m_controller.CoreList(nSelIdx, true);
+								StringCollection thenCoreList = m_controller.CoreList(Convert.ToInt32(gridThen[i, (int)THEN_COL.NODE].ValueMember, 10), true);
 								gridThen[i, (int)THEN_COL.CORE].ChoiceList = thenCoreList;
 								gridThen[i, (int)THEN_COL.CORE].Text = thenCoreList[thenCoreList.Count - 1];
 								gridThen_HandleComboBoxSelection(i, (int)THEN_COL.CORE, thenCoreList[thenCoreList.Count - 1], thenCoreList.Count - 1, false, null);
 							}
 							else if (m_ifNodeList[m_ifNodeList.Count-1] == gridThen[i, (int)THEN_COL.CORE].Text)
 							{
-								StringCollection thenCoreList = m_controller.CoreList(nSelIdx, false);
+								StringCollection thenCoreList = m_controller.CoreList(Convert.ToInt32(gridThen[i, (int)THEN_COL.NODE].ValueMember, 10), false);
 								gridThen[i, (int)THEN_COL.CORE].ChoiceList = thenCoreList;
 								gridThen[i, (int)THEN_COL.CORE].Text = thenCoreList[0];
 								gridThen_HandleComboBoxSelection(i, (int)THEN_COL.CORE, thenCoreList[0], 0, false, null);
