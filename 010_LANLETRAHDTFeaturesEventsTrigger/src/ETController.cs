@@ -709,6 +709,7 @@ namespace LANLETRA.HDT.Features.EventsTrigger {
 		/// <param name="fileName">Perl script file name with absolute path</param>    
 		public void RunScriptFile(int node, int core, string fileName) {
 			GetNodeCoreIndex(ref node, ref core);
+			if (!IsValidCoreIndex(node, core)) return;
 			ScriptOutputDelegate deleg = new ScriptOutputDelegate(ScriptOutput);
 			using(ScriptEngine se = new ScriptEngine()) {
 				// The setnode and setcore commands must run before the file in the same engine so
