@@ -582,7 +582,7 @@ namespace LANLETRA.HDT.Features.EventsTrigger
                             if (bUp)
                             {
                                 cl.EndRow -= nNumRows;
-                                if (((0 < stIdx || 0 < i) && (nFirstStateIdx == stIdx && nFirstClauseIdx == i && bSetFirstClauseStartRow == true)) ||
+                                if ((nFirstStateIdx == stIdx && nFirstClauseIdx == i && bSetFirstClauseStartRow == true) ||
                                     (nFirstStateIdx < stIdx || nFirstClauseIdx < i))
                                 {
                                     cl.StartRow -= nNumRows;
