@@ -66,7 +66,7 @@ namespace LANLETRA.HDT.Features.EventsTrigger
 
 		public Clause GetClause(int nIdx)
 		{
-			if (nIdx >= ClauseCount)
+			if (nIdx < 0 || nIdx >= ClauseCount)
 				return null;
 			return (Clause)m_clauseList[nIdx];
 		}
