@@ -29,7 +29,7 @@ namespace LANLETRA.HDT.Functions.DB
             // The DataSet is written as XML and then fed through the string overload.
             ds.WriteXml(ms);
             
-            string s = Encoding.UTF8.GetString(ms.GetBuffer());
+            string s = Encoding.UTF8.GetString(ms.GetBuffer(), 0, (int)ms.Length);
             object retVal = XmlHelper.Create(t, s);
             return retVal;
         }
