@@ -39,7 +39,7 @@ namespace LANLETRA.HDT.Functions.DataType
 			// and m_data[0]=0x00.
 			for (int i=0; i<byteSize; i++)
 			{
-				m_data[i] = Convert.ToByte(hexData.Substring(byteSize*2-i*2-2,2),16);
+				m_data[i] = Convert.ToByte(hexData.Substring(hexData.Length-i*2-2,2),16);
 			}
 		}
 
