@@ -157,6 +157,8 @@ namespace LANLETRA.HDT.Functions.DataType
 					retVal += iTotal[i].ToString() ;
 				}
 			}
+			if (retVal==null)
+				retVal = "0" ;
 			return retVal ;
 		}
 		/// <summary>
@@ -451,7 +453,7 @@ namespace LANLETRA.HDT.Functions.DataType
 		{
 			if (obj==null)
 			{
-				throw new System.ArgumentNullException("Argument should not be null") ;
+				return false ;
 			}
 			bool retVal = false ;
 			if (obj is UInt128)
@@ -472,7 +474,7 @@ namespace LANLETRA.HDT.Functions.DataType
 			}
 			else
 			{
-				throw new System.ArgumentException("Argument should be a type of UInt128") ;
+				return false ;
 			}
 		}
 		/// <summary>
@@ -481,7 +483,12 @@ namespace LANLETRA.HDT.Functions.DataType
 		/// <returns>The hash code for this UInt128 value</returns>
 		public override int GetHashCode()
 		{
-			return m_Data.GetHashCode() ;
+			int hash = 0 ;
+			for (int i=0 ; i<m_Data.Length ; i++)
+			{
+				hash = unchecked(hash*31 + m_Data[i]) ;
+			}
+			return hash ;
 		}
 		/// <summary>
 		/// Implements the IComparer interface
@@ -537,7 +544,7 @@ namespace LANLETRA.HDT.Functions.DataType
 		{
 			if (format == null)
 			{
-				throw new System.ArgumentNullException("Format should be null") ;
+				return this.ToString(FormatStyle.DECIMAL) ;
 			}
 			if(format=="")
 			{
