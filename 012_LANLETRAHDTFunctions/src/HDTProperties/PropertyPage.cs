@@ -599,6 +599,12 @@ namespace LANLETRA.HDT.Functions.HDTProperties
           // An unknown name gives a color that is not Color.Empty, but with all-zero components,
           // so no error is logged.
           c = System.Drawing.Color.FromName(property.Value);
+          // A hex ARGB string, as Color.Name gives for colors without a known name, is parsed as such.
+          int argb;
+          if (!c.IsKnownColor && Int32.TryParse(property.Value, System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out argb))
+          {
+            c = System.Drawing.Color.FromArgb(argb);
+          }
         }
         return c;
       } // try
@@ -627,7 +633,7 @@ namespace LANLETRA.HDT.Functions.HDTProperties
         return false;
 
       // Color.Name gives a hex ARGB string for colors without a known name, which has no comma and
-      // is then read back through FromName.
+      // is then read back as a hex ARGB value.
       property.Value = c.Name;
       Properties.Save();
       return true;
