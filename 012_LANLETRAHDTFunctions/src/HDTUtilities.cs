@@ -29,7 +29,7 @@ namespace LANLETRA.HDT.Functions
 			// Example: startBit 2, endBit 4 gives mask 0x1C, the three bits 2..4 set.
 			mask = (byte)((mask >> (8-(endBit+1))+startBit)<<startBit);
 
-			valuePlus = (byte)((valuePlus << 8 -(endBit-startBit+1)) >> 8-(endBit+1));
+			valuePlus = (byte)((byte)(valuePlus << 8 -(endBit-startBit+1)) >> 8-(endBit+1));
 			Value &= (byte)~mask;
 			// The cleared field is filled with BitsValue shifted into place; bits of BitsValue
 			// above the field width are dropped by the left shift first.
@@ -88,7 +88,7 @@ namespace LANLETRA.HDT.Functions
 		{
 			for (int i = 0, j = 0; i < 64; i = j)
 			{
-				while ((mask >> j & 1) > 0)
+				while (j < 64 && (mask >> j & 1) > 0)
 					j++;
 				// When bit i of mask is clear, j - 1 is below i and the overload rejects the
 				// range, so clear positions are skipped unchanged.
