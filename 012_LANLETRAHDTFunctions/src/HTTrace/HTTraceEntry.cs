@@ -696,8 +696,8 @@ namespace LANLETRA.HDT.Functions.HTTrace
 				result = RdSized + "(";
 			}	
 
-			// The command bits 0 to 3 select the coherent, isoc, dword and posted flags in that
-			// order.
+			// The command bits 0, 1, 2 and 5 select the coherent, isoc, dword and posted flags in
+			// that order.
 			if (bitn32(cmd, 0) == 0)
 			{
 				result += "Noncoherent, ";
@@ -725,7 +725,7 @@ namespace LANLETRA.HDT.Functions.HTTrace
 				result += "Dword, ";
 			}
 
-			if (bitn32(cmd,3) == 0)
+			if (bitn32(cmd,5) == 0)
 			{
 				result += NonPosted + ", ";
 			}
