@@ -684,7 +684,7 @@ namespace LANLETRA.HDT.Functions.Memory
 
 				}
 			}
-			if (forceCreate) CreateMemBuffers();
+			if (forceCreate) status = CreateMemBuffers();
 			return status;
 		}
 
