@@ -618,12 +618,11 @@ namespace LANLETRA.HDT.Functions.Memory
                 RegsIORRMask[1] = (Register)m_regsList[(int)MEM_MAP_REGS.IORR_MASK_1];
             }
 
-            // The CPUID extended-features register is not required here, yet the PAT check below
-            // calls .Value on it. The checks ahead of PAT must not take every path that reaches
-            // that call.
+            // The CPUID extended-features register is required here, since the PAT check below
+            // calls .Value on it.
             if ((null == RegSMM_ADDR_MSR) || (null == RegSMM_MASK_MSR) || (null == RegCR0_MSR) ||
                 (null == RegSYSCFG_MSR) || (null == RegMTRRDefType) || (null == RegAPIC_BASE_MSR) ||
-                (null == RegDebug_Status_MSR) ||
+                (null == RegDebug_Status_MSR) || (null == RegCpuIdExtFeatures) ||
                 (null == RegsIORRBase[0]) || (null == RegsIORRBase[1]) || (null == RegsIORRMask[0]) || (null == RegsIORRMask[1]))
             {
                 return null;
