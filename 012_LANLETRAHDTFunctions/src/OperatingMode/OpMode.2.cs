@@ -269,9 +269,17 @@ namespace LANLETRA.HDT.Functions.OperatingMode
         protected override PageTranslationInfo LinToPhysWithPageInfo(UInt64 qwLinearAddr, ref UInt64 qwTblUpBoundLinAddr,
                                   ref UInt64 qwPhysAddr, out bool result)
         {
-            // This calls the virtual LinToPhysTrans, so in OpMode64Bits it runs the long-mode walk
-            // even for the page-info path.
-            PageTranslationInfo pg = LinToPhysTrans(qwLinearAddr, ref qwTblUpBoundLinAddr, ref qwPhysAddr, out result);
+            // COMPATIBLE_32 uses the long-mode walk as in LinToPhys; otherwise this calls the virtual
+            // LinToPhysTrans, so in OpMode64Bits it runs the long-mode walk for the page-info path.
+            PageTranslationInfo pg;
+            if (m_eTypeOpMode == OP_MODE_TYPE.COMPATIBLE_32)
+            {
+                pg = LinToPhysTrans_64(qwLinearAddr, ref qwTblUpBoundLinAddr, ref qwPhysAddr, out result);
+            }
+            else
+            {
+                pg = LinToPhysTrans(qwLinearAddr, ref qwTblUpBoundLinAddr, ref qwPhysAddr, out result);
+            }
             return pg;
         }
         /// <see cref="OpMode.LinToPhys(UInt64, ref UInt64, ref UInt64)"/>
@@ -367,7 +375,7 @@ namespace LANLETRA.HDT.Functions.OperatingMode
                 }
 
                 // Get base of PDT
-                UInt64  pdtBaseAddr = qwPdAddr & 0xFFFFF000;
+                UInt64  pdtBaseAddr = qwPdAddr & 0x000FFFFFFFFFF000UL;
 
                 // Get PDT offset
                 UInt64 pdtOffset = (qwLinearAddr & 0x3FE00000) >> 18;
@@ -405,9 +413,9 @@ namespace LANLETRA.HDT.Functions.OperatingMode
                     m_pageTrans2MPAE.TableEntry[1] = pdEntry;
                     this.m_pageTrans2MPAE.Offset[1] = pdtOffset;
                     m_nPageSizeInKB = 2048;
-                    // The frame keeps bits 31:21, so frame 0x0040_0000 and linear 0x0012_3456 give
+                    // The frame keeps bits 51:21, so frame 0x0040_0000 and linear 0x0012_3456 give
                     // 0x0052_3456.
-                    UInt64 frame = pdEntry & 0xFFE00000;
+                    UInt64 frame = pdEntry & 0x000FFFFFFFE00000UL;
 
                     // Save offset of PTD and output the addr
                     m_pageTrans2MPAE.BaseAddress[2] = frame;
@@ -423,9 +431,9 @@ namespace LANLETRA.HDT.Functions.OperatingMode
                 {
                     m_nPageSizeInKB = 4;
 
-                    // The PD entry's bits 31:12 are reused here as the page table base; the
+                    // The PD entry's bits 51:12 are reused here as the page table base; the
                     // variable now holds the PT, not the PDT.
-                    pdtBaseAddr = pdEntry & 0xFFFFF000;
+                    pdtBaseAddr = pdEntry & 0x000FFFFFFFFFF000UL;
                     m_pageTrans4KPAE.BaseAddress[2] = pdtBaseAddr;
 
                     // Get PTE offset
@@ -450,7 +458,7 @@ namespace LANLETRA.HDT.Functions.OperatingMode
                     }
 
                     // Clear off the reserved bits
-                    ptEntry &= 0xFFFFF000;
+                    ptEntry &= 0x000FFFFFFFFFF000UL;
                     m_pageTrans4KPAE.BaseAddress[3] = ptEntry;
 
                     // Save offset of Page and output the physical addr
@@ -695,7 +703,7 @@ namespace LANLETRA.HDT.Functions.OperatingMode
             //get the linear address base for the selected descriptor.  STEP 3
             //Locate the final linear address...
             qbaseAddr1 = ((dwHighWordStep3) &
-                                      0x000000FFFF000000) >> 16;
+                                      0x000000FFFFFF0000) >> 16;
             qbaseAddr2 = ((dwHighWordStep3) &
                           0xFF00000000000000) >> 32;
           
