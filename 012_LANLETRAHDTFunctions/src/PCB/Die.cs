@@ -153,7 +153,10 @@ namespace LANLETRA.HDT.Functions.PCB
 								m_L2CacheSizeInKB = size;
 							}
 							else
+							{
+								m_bL2InfoUpdated = false;
 								return false;
+							}
 			return true;
 		}
 
@@ -170,7 +173,7 @@ namespace LANLETRA.HDT.Functions.PCB
 			nIL2Size   = (byte)((regValue & 0x70000000) >> 28);
 			nIL2Region = (byte)(((regValue & 0x1000) >> 10) + ((regValue & 0xC) >> 2));
 			// Marking the info as updated here means that later property reads use the cached
-			// values even when the caller then returns false.
+			// values; a caller that then returns false clears the mark again.
 			m_bL2InfoUpdated = true;
 			return true;
 		}
@@ -203,6 +206,7 @@ namespace LANLETRA.HDT.Functions.PCB
 					m_L2CacheSizeInKB = size;
 					return true;
 				}
+			m_bL2InfoUpdated = false;
 			return false;
 		}
 	}
