@@ -74,7 +74,7 @@ namespace LANLETRA.HDT.Functions.PCB
 				if(platform != null)
 					return platform;
 
-				// Create also stores the new instance, so later calls return it.
+				// Create also stores the new instance when nodes were found, so later calls return it.
 				return Create();;
 			}
 		}
@@ -127,6 +127,13 @@ namespace LANLETRA.HDT.Functions.PCB
 				}
 				if(!cpuFound)
 					Logger.log.Error("Error: CPU ID was not found in dataStore array. This should never happen");
+			}
+
+			if(platform.Count == 0)
+			{
+				Platform incomplete = platform;
+				platform = null;
+				return incomplete;
 			}
 
 			//Create nodebased registers
