@@ -100,10 +100,13 @@ namespace LANLETRA.HDT.Functions.PCIDevices
 				ulong newValue = 0;
 				// Reads through the factory's BusScan, which checks the debug-ready state for
 				// m_cpuMask first.
-				m_objPCIDeviceFactory.BusScan( m_cpuMask, m_busNumber, m_deviceNumber, m_functionNumber,
-					true,m_offSet, ref newValue);
-				// If BusScan returns false without throwing, m_value is still replaced by
-				// newValue, which is then 0 or the untouched CF8 address word.
+				if( !m_objPCIDeviceFactory.BusScan( m_cpuMask, m_busNumber, m_deviceNumber, m_functionNumber,
+					true,m_offSet, ref newValue) )
+				{
+					return false;
+				}
+				// If BusScan returns false without throwing, m_value and the status keep
+				// their earlier values.
 				m_value = newValue;
 				m_valueStatus = VALUE_STATUS.REFRESHED;
 			}
