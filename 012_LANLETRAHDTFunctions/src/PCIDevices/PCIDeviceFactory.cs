@@ -458,7 +458,6 @@ namespace LANLETRA.HDT.Functions.PCIDevices
 			{
 				return m_HTDeviceCollection;
 			}
-			m_HTDeviceCollection = new ArrayList();
 			PCIDeviceFactory theFactory = new PCIDeviceFactory();
 			string vendorIDString = "";
 			string deviceID = "";
@@ -470,6 +469,7 @@ namespace LANLETRA.HDT.Functions.PCIDevices
 			
 			// Only the first node's cpu mask is used, for every core's entries.
 			ulong cpuMask = JTagLib.Current.GetCpuMask( intNodeNumber , 0 );
+			m_HTDeviceCollection = new ArrayList();
 
 			int[] coresPerNode = Platform.Current.CoresPerNode;
 
@@ -517,8 +517,9 @@ namespace LANLETRA.HDT.Functions.PCIDevices
 			}
 			else
 			{
-				// If nothing was added the caller gets null, but the empty list stays cached and
-				// later calls return it.
+				// If nothing was added the caller gets null and the list is not cached, so a
+				// later call builds it again.
+				m_HTDeviceCollection = null;
 				return null;
 			}
 		}
