@@ -48,14 +48,17 @@ namespace LANLETRA.HDT.Functions.Registers
         /// <returns> True if all updates were successful, otherwise False</returns>
         public override bool ExecuteWrite()
         {
+            bool status = true;
             for (int i = 0; i < connectedRegs.Length; i++)
             {
                 // Every connected register gets the full compound value, in array order. That
                 // order is the write order on the target.
                 connectedRegs[i].Value = this.Value;
-                // Failures from the connected writes are ignored, so this method always returns
-                // true.
-                connectedRegs[i].ExecuteWrite();
+                // A failure from any connected write makes this method return false.
+                if (connectedRegs[i].ExecuteWrite() == false)
+                {
+                    status = false;
+                }
             }
             // This runs after all connected writes, so the misc function sees the values just
             // written.
@@ -65,9 +68,12 @@ namespace LANLETRA.HDT.Functions.Registers
             }
 
             // update our status
-            m_regStatus = VALUE_STATUS.WRITTEN;
+            if (status)
+            {
+                m_regStatus = VALUE_STATUS.WRITTEN;
+            }
 
-            return true;
+            return status;
         }
         #endregion
 
