@@ -136,12 +136,12 @@ namespace LANLETRA.HDT.Functions.Registers
 				UInt64 inhi=Convert.ToUInt64(hexString.Substring(0,8),16);
 				UInt64 inlo = Convert.ToUInt64(hexString.Substring(8,8),16);
 				perlcode+="$retStatus=0;"+Environment.NewLine;
-				object[] args = new object[]{0,0,ValueSizeInBits,0x0,hi};
+				object[] args = new object[]{0,0,32,0x0,hi};
 				// The config address is written to port 0xCF8 first. The data access on 0xCFC
 				// below depends on that address being in place.
 				perlcode+=String.Format("$retStatus = hdtPerl::write_io32 0x0, 0xCF8, {2}, 0x{3:x8}, 0x{4:x8};"+Environment.NewLine,args);
-				args = new object[]{0,0,ValueSizeInBits,inhi,inlo};
-				perlcode+=String.Format("$retStatus = hdtPerl::write_io32 0x0, 0xCFC, {2}, 0x{3:x8}, 0x{4:x8};"+Environment.NewLine, args);
+				args = new object[]{0xCFC + Address % 4,0,ValueSizeInBits,inhi,inlo};
+				perlcode+=String.Format("$retStatus = hdtPerl::write_io32 0x0, 0x{0:X}, {2}, 0x{3:x8}, 0x{4:x8};"+Environment.NewLine, args);
 				perlcode+="# End writing " + Name + Environment.NewLine;
 			}
 			return perlcode;
@@ -162,7 +162,7 @@ namespace LANLETRA.HDT.Functions.Registers
 				// lo is not used in the script that is generated.
 				UInt64 lo = Value;
 				perlcode+="$"+Name.Replace(" ","")+"_hi=0; $"+Name.Replace(" ","")+"_lo=0; $retStatus=0;"+Environment.NewLine;
-				object[] args = new object[]{0,0,ValueSizeInBits,0x0,hi};
+				object[] args = new object[]{0,0,32,0x0,hi};
 				perlcode+=String.Format("$retStatus = hdtPerl::write_io32 0x0, 0xCF8, {2}, 0x{3:x8}, 0x{4:x8};"+Environment.NewLine,args);
 				args = new object[]{0,0,ValueSizeInBits,Name.Replace(" ","")+"_hi",Name.Replace(" ","")+"_lo"};
 				// The {3:x8} and {4:x8} format is applied to strings, which are not affected by
@@ -295,8 +295,16 @@ namespace LANLETRA.HDT.Functions.Registers
                     // data goes to the right register.
                     JTagLib.Current.HDT_Write(m_CpuMask, (byte) REG_CLASS.SYS,
                                             0xD08, 32, address); // write address to register
+                    UInt64 writeData = Value;
+                    int byteShift = (int)(Address % 4) * 8;
+                    if (ValueSizeInBits < 32)
+                    {
+                        UInt64 mask = ((1UL << (int)ValueSizeInBits) - 1) << byteShift;
+                        UInt64 current = JTagLib.Current.HDT_Read(m_CpuMask, (byte)REG_CLASS.SYS, 0xD0C, 32);
+                        writeData = (current & ~mask & 0xFFFFFFFF) | ((Value << byteShift) & mask);
+                    }
                     JTagLib.Current.HDT_Write(m_CpuMask, (byte) REG_CLASS.SYS,
-                                              0xD0C, 32, Value); // write value to register
+                                              0xD0C, 32, writeData); // write value to register
                 }
             }
             catch (Exception)
