@@ -39,6 +39,12 @@ namespace LANLETRA.HDT.HDTLib.Caches
         /// </summary>
         private bool m_ignoreDataChanges = false;
 
+        /// <summary>
+        /// True while the physical address is being written from CS:rIP, so the source combo keeps
+        /// showing "CS:rIP".
+        /// </summary>
+        private bool m_settingCSrIP = false;
+
         private Core m_core = null;
 
         private EventHandler m_currentCellChangedEvent = null;
@@ -247,7 +253,15 @@ namespace LANLETRA.HDT.HDTLib.Caches
                 m_core.OperatingMode.LogicalToLinear(csbase.Value, rIP.Value, ref linearAddress);
                 m_core.OperatingMode.LinearToPhysical(linearAddress, ref physAddress);
 
-                this.CSRIP = physAddress;
+                m_settingCSrIP = true;
+                try
+                {
+                    this.CSRIP = physAddress;
+                }
+                finally
+                {
+                    m_settingCSrIP = false;
+                }
             }
         }
 
@@ -353,7 +367,8 @@ namespace LANLETRA.HDT.HDTLib.Caches
                 m_bank.Data = HDTUtilities.GetBitsValue(physAddr, 0, m_bankField.EndBit).ToString("X");
 
                 // Any manual edit means the address no longer follows CS:rIP.
-                gcCacheAddress[2,6].Text = "User";  // when other parameters have changed, treat it as custom address
+                if (!m_settingCSrIP)
+                    gcCacheAddress[2,6].Text = "User";  // when other parameters have changed, treat it as custom address
 
                 m_ignoreDataChanges = false;
             }
@@ -453,9 +468,9 @@ namespace LANLETRA.HDT.HDTLib.Caches
         {
             if (controlData != null)
             {
-                gcCacheAddress[2, 6].CellValue = controlData.m_type;
                 m_physAddr.Data = controlData.m_physAddr;
                 m_numOfLines.Data = controlData.m_numberoflines;
+                gcCacheAddress[2, 6].CellValue = controlData.m_type;
             }
         }
 
