@@ -14,14 +14,16 @@ namespace LANLETRA.HDT.HDTLib
         {
             get
             {
-                // Parsed as decimal, which matches the Value setter but fails for hex text like
+                // Parsed as hex, which matches the Value setter and hex text like
                 // "FF" from StrValue.
-                return Convert.ToUInt64(m_hexData); 
+                if (string.IsNullOrEmpty(m_hexData))
+                    return 0;
+                return Convert.ToUInt64(m_hexData, 16); 
             }
             set
             {
                 m_dataState = VALUE_STATUS.Changed;
-                m_hexData = value.ToString();
+                m_hexData = value.ToString("X");
                 if (OnDataChanged != null)
                     OnDataChanged();
             }
