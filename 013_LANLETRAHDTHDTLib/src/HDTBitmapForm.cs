@@ -189,9 +189,11 @@ namespace LANLETRA.HDT.HDTLib
 
 
 
-			// Rounds by adding the remainder mod 8, e.g. 12 becomes 16; values over 128 and
+			// Rounds up to a multiple of 8, e.g. 12 becomes 16; values over 128 and
 			// negative values fall back to 128.
-			maxBits = maxBits + (maxBits % 8 );
+			if ( maxBits % 8 > 0 ) {
+				maxBits = maxBits + (8 - (maxBits % 8));
+			}
 			if ( maxBits > 128 ) {
 				maxBits = 128 ;
 			}
@@ -404,7 +406,17 @@ namespace LANLETRA.HDT.HDTLib
 		private void hdtGridControl1_CurrentCellValidateString(object sender, Syncfusion.Windows.Forms.Grid.GridCurrentCellValidateStringEventArgs e)
 		{
 			// Updates the checkboxes from the typed digit before the cell commits.
-			ConvertFieldToChecks(hdtGridControl1.CurrentCell.ColIndex, e.Text);
+			if (hdtGridControl1.CurrentCell.RowIndex != 2 || e.Text.Length == 0) {
+				return;
+			}
+			foreach (char c in e.Text) {
+				if (!Uri.IsHexDigit(c)) {
+					e.Cancel = true;
+					return;
+				}
+			}
+			int col = hdtGridControl1.CurrentCell.ColIndex;
+			ConvertFieldToChecks(col - ((col - 1) % 4), e.Text);
 		}
 
 		private void hdtGridControl1_CurrentCellChanged(object sender, System.EventArgs e)
@@ -467,9 +479,10 @@ namespace LANLETRA.HDT.HDTLib
                 // path.
                 HDTBitmapForm bitmap = new HDTBitmapForm(bitmapValue);
                 DialogResult res = bitmap.ShowDialog();
-                // bitmapValue is overwritten with the grid contents whether the dialog returned OK
-                // or Cancel.
-                bitmapValue = bitmap.getAlteredValue();
+                // bitmapValue is overwritten with the grid contents only when the dialog returned OK.
+                if (res == DialogResult.OK) {
+                    bitmapValue = bitmap.getAlteredValue();
+                }
                 return res;
             }
 	    	catch(Exception e) {

@@ -20,8 +20,8 @@ namespace LANLETRA.HDT.HDTLib.HTTrace
         }
 
         /// <summary>
-        /// Opens a new form for bitmapValue and writes the edited value back through the ref even
-        /// when the dialog is cancelled.
+        /// Opens a new form for bitmapValue and writes the edited value back through the ref only
+        /// when the dialog returned OK.
         /// </summary>
         public System.Windows.Forms.DialogResult ShowBitmap(ref string bitmapValue, bool showTriState)
         {
@@ -32,7 +32,8 @@ namespace LANLETRA.HDT.HDTLib.HTTrace
                 m_showTriState = showTriState;
                 HDTBitmapFormX partialMask = new HDTBitmapFormX(bitmapValue);
                 DialogResult res = partialMask.ShowDialog();
-                bitmapValue =  partialMask.getAlteredValue();
+                if (res == DialogResult.OK)
+                    bitmapValue =  partialMask.getAlteredValue();
                 return res;             
             }
             catch (Exception ex)
