@@ -124,6 +124,9 @@ namespace LANLETRA.HDT.HDTLib
 		{
 			// The stored value is the description from ComboBoxText, not the hex value. The maps
 			// are not rebuilt here.
+			m_hexKeys = new Hashtable();
+			m_descKeys = new Hashtable();
+			m_descriptions = new StringCollection();
 			m_viewData = (string)info.GetValue("HDTGridComboBoxObject_cbDescription",
 														typeof(string));
 		}
