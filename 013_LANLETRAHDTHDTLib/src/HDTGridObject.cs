@@ -30,7 +30,7 @@ namespace LANLETRA.HDT.HDTLib
         private ACCESS_RIGHT m_accessPriv;
         /// <summary>
         /// Cells notified through FieldData whenever this cell's data changes; not
-        /// serialized-restored, so a deserialized object has this list unset.
+        /// serialized-restored, so a deserialized object starts with an empty list.
         /// </summary>
         protected ArrayList m_relatedGridObjects;
         /// <summary>
@@ -230,6 +230,7 @@ namespace LANLETRA.HDT.HDTLib
             m_viewState = (VALUE_STATUS)info.GetValue("HDTGridObject_viewState", typeof(VALUE_STATUS));
             m_targetName = (string)info.GetValue("HDTGridObject_targetName", typeof(string));
             m_accessPriv = (ACCESS_RIGHT)info.GetValue("HDTGridObject_accessPriv", typeof(ACCESS_RIGHT));
+            m_relatedGridObjects = new ArrayList();
         }
         /// <summary>
         /// Sets the info that gets serialized when a Grid is
@@ -447,9 +448,9 @@ namespace LANLETRA.HDT.HDTLib
         {
             for (int WritenodeIndex = 0; WritenodeIndex < Platform.Current.Count; WritenodeIndex++)
             {
-                // The core count comes from the source node, so the bound check below is what
-                // keeps the destination index inside smaller nodes.
-                for (int WritecoreIndex = 0; WritecoreIndex < Platform.Current[node].Count; WritecoreIndex++)
+                // The core count comes from the destination node; the bound check below keeps
+                // the destination index inside the grid array.
+                for (int WritecoreIndex = 0; WritecoreIndex < Platform.Current[WritenodeIndex].Count; WritecoreIndex++)
                 {
                     if (WritenodeIndex != node || WritecoreIndex != core)
                     {
