@@ -403,6 +403,18 @@ namespace LANLETRA.HDT.HDTLib
 					}
 
 				} // END for i loop
+
+				// Separators at the start of the mask with no data slot before them are added too
+				int leadPosition = maskPosition;
+				while (leadPosition >= 0 && ValidMasks.IndexOf(mask[leadPosition]) < 0)
+				{
+					leadPosition--;
+				}
+				if (retCode.Length > 0 && maskPosition >= 0 && leadPosition < 0)
+				{
+					position = position + maskPosition + 1;
+					retCode = mask.Substring(0, maskPosition + 1) + retCode;
+				}
 			} //END IF input valid to mask
 			return retCode;
 		} //END MaskPartialData
