@@ -53,7 +53,7 @@ namespace LANLETRA.HDT.HDTLib
 						// text, so deletion removes a data character rather than a literal.
 						position = base.TextBox.SelectionStart;
 						string textData = HDTMaskEdit.UnmaskPartialData(TextBox.Text, mask, ref position);
-						if ( ((e.KeyCode == Keys.Delete) && (position < TextBox.TextLength)) || 
+						if ( ((e.KeyCode == Keys.Delete) && (position < textData.Length)) || 
 							((e.KeyCode == Keys.Back) && (position > 0)) )
 						{
 							//Only need to do this when editing a cell.
@@ -167,7 +167,7 @@ namespace LANLETRA.HDT.HDTLib
 						ValidateString(gridStyleInfo.Text);
 						// Once the caret reaches the end of the mask, focus moves to the next cell
 						// so typing can continue.
-						if (TextBox.SelectionStart == mask.Length)
+						if ((mask != null) && (TextBox.SelectionStart == mask.Length))
 						{
 							base.CurrentCell.MoveRight();
 						}
@@ -205,7 +205,7 @@ namespace LANLETRA.HDT.HDTLib
 				}
 
 				//Remove position markers and validate for empty "" cell
-				if ( ( (mask != null) && (mask.Length > 0) ) || (TextBox.Text.Length != mask.Length) )
+				if ( (mask != null) && ( (mask.Length > 0) || (TextBox.Text.Length != mask.Length) ) )
 				{
 					int insertPosition = 0;
 					string stripped = HDTMaskEdit.UnmaskPartialData(TextBox.Text, mask, ref insertPosition);
@@ -263,7 +263,7 @@ namespace LANLETRA.HDT.HDTLib
 					{
 						mask = gridStyleInfo.MaskEdit.Mask;
 					}					
-					if (mask.IndexOf('H') >= 0)
+					if ((mask != null) && (mask.IndexOf('H') >= 0))
 					{
 						if (tObj != null)
 						{
