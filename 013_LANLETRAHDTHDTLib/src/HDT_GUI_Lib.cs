@@ -542,7 +542,7 @@ namespace LANLETRA.HDT.HDTLib
             if (cbNode.Items.Count > node && cbCore.Items.Count > core)
             {
                 cbNode.SelectedIndex = node;
-                cbCore.SelectedIndex = core;
+                if (cbCore.Items.Count > core) cbCore.SelectedIndex = core;
             }
         }
 
@@ -558,7 +558,7 @@ namespace LANLETRA.HDT.HDTLib
             {
                 args.currentNode = lastNodeAccessed;
                 args.currentCore = lastCoreAccessed;
-                m_readEnabled = buRead.Enabled;
+                if (buRead.Enabled) m_readEnabled = true;
                 buRead.Enabled = false;
                 // A core list holding only the "All" entry means "All Nodes" is selected in the
                 // node combo.
