@@ -566,7 +566,8 @@ namespace LANLETRA.HDT.HDTLib
 				GridMemAddr[ROW_NUM_BYTES, COL_DISP_SIZE-2].Text = "Display Size";
 				GridMemAddr[ROW_NUM_BYTES, COL_DISP_SIZE].CellType = "ComboBox";
 				GridMemAddr[ROW_NUM_BYTES, COL_DISP_SIZE].ChoiceList = this.m_displaySizeStrList;
-				GridMemAddr[ROW_NUM_BYTES, COL_DISP_SIZE].Text = m_displaySizeStrList[m_DisplaySizeIdx];
+				if(m_DisplaySizeIdx < m_displaySizeStrList.Count)
+					GridMemAddr[ROW_NUM_BYTES, COL_DISP_SIZE].Text = m_displaySizeStrList[m_DisplaySizeIdx];
 				GridMemAddr[ROW_NUM_BYTES, COL_DISP_SIZE].ExclusiveChoiceList = true;
 				GridMemAddr[ROW_NUM_BYTES, COL_DISP_SIZE].CellAppearance = GridCellAppearance.Sunken;
 				// Need for this to reset colors
