@@ -175,6 +175,9 @@ namespace LANLETRA.HDT.HDTLib
             }
             catch (Exception aE)
             {
+                // Only the chunks before the current offset were read completely.
+                if (m_curOffset < m_num_bytes)
+                    m_num_bytes = m_curOffset;
                 e.WorkIsDone = true;
             }
         }
@@ -236,13 +239,14 @@ namespace LANLETRA.HDT.HDTLib
                 {
                     // The last chunk is clipped to the remaining work so the write never runs past
                     // the dirty range.
+                    bool valid;
                     if (e.RemainingWork >= m_spbWriteWorkIncrement)
                     {
-                        WriteTarget(m_curOffset, m_spbWriteWorkIncrement);
+                        valid = WriteTarget(m_curOffset, m_spbWriteWorkIncrement);
                     }
                     else
                     {
-                        WriteTarget(m_curOffset, (UInt32)e.RemainingWork);
+                        valid = WriteTarget(m_curOffset, (UInt32)e.RemainingWork);
                     }
                     if (m_readPhysType)
                     {
@@ -252,7 +256,7 @@ namespace LANLETRA.HDT.HDTLib
                     m_curOffset += m_spbWriteWorkIncrement;
                     // Completion is taken from the controller's remaining work, not from
                     // m_curOffset.
-                    e.WorkIsDone = (e.RemainingWork <= 0);
+                    e.WorkIsDone = (!valid) || (e.RemainingWork <= 0);
                 }
             }
             catch (Exception aE)

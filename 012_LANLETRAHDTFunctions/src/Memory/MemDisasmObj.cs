@@ -837,7 +837,7 @@ namespace LANLETRA.HDT.Functions.Memory
 		/// <summary>
 		/// Writes dirty buffers from m_memBufIdx onward until numDirtyBytes have been written. Once
 		/// a buffer reports an error after writing some bytes, status is passed as false to the
-		/// later buffers. The method returns true in every case.
+		/// later buffers. The method returns false once such an error occurred.
 		/// </summary>
 		protected bool WriteTarget(uint offset, uint numDirtyBytes)
 		{
@@ -860,7 +860,7 @@ namespace LANLETRA.HDT.Functions.Memory
 				}
 			}
 			m_memBufIdx = i;
-			return true;
+			return status;
 		}
 
 		public override VALUE_STATUS GetDataState(uint offset, uint numBytes)
