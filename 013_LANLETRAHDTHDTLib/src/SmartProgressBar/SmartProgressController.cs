@@ -159,6 +159,7 @@ namespace LANLETRA.HDT.HDTLib.SmartProgressBar
 				// Any exception from the work callback or UI update ends the loop instead of
 				// spinning forever.
 				m_eventArgs.WorkIsDone = true;
+				EndProgress();
 			}
 		}
 		protected bool UpdateSegment(ProgressEventArgs e)
