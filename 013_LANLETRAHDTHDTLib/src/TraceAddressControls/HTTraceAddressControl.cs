@@ -223,9 +223,9 @@ namespace LANLETRA.HDT.HDTLib.TraceAddressControls
                         addr = GetBaseLimit(HTTraceUtilities.LIMIT_SUBFIELD_NAME);
                         gridControl1[curr.RowIndex, 1].Text = HDTMaskEdit.MaskData(addr, gridControl1[curr.RowIndex, 1].MaskEdit.Mask);
                     }
-                    else if (ind == (int)TRACE_ADDRESS_TYPE.TRACE_BUFFER_PLUS)
+                    else if (ind == (int)TRACE_ADDRESS_TYPE.TRACE_BUFFER_PLUS && curr.RowIndex != 4)
                     {
-                        // Choosing a byte count in either row forces the stop-type cell to user
+                        // Choosing this entry in the start row forces the stop-type cell to user
                         // defined.
                         gridControl1[4, 2].Text = USER_DEFINED;
                     }
@@ -515,9 +515,7 @@ namespace LANLETRA.HDT.HDTLib.TraceAddressControls
             catch
             {
                 success = false;
-                // On failure the caller's list reference is cleared, not just left without the new
-                // entry.
-                memObjs = null;
+                // On failure the caller's list is left without the new entry.
             }
 
             return success;
