@@ -491,7 +491,7 @@ namespace LANLETRA.HDT.HDTLib.TraceAddressControls
                     if ((buffLimitOffset < regPointerValue) && (buffReadOffset > buffLimitOffset))
                     {
                         if (isBufferClockwise)
-                            buffReadOffset = 0u - buffReadOffset - 1u;
+                            buffReadOffset = butterflySize - (0u - buffReadOffset);
                         else
                             buffReadOffset = 0;
                     }
