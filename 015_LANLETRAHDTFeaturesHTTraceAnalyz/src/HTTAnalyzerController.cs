@@ -537,7 +537,7 @@ namespace LANLETRA.HDT.Features.HTTraceAnalyzer
         }
 
         /// <summary>
-        /// Returns the node whose head entry has the least timestamp after subtracting that node's
+        /// Returns the node whose head entry has the least timestamp after adding that node's
         /// timeDiffs offset, or -1 if none has one. timeDiffs must have at least entries.Length
         /// elements.
         /// </summary>
@@ -565,7 +565,7 @@ namespace LANLETRA.HDT.Features.HTTraceAnalyzer
             }
 
             tsLow = (long)entries[i].Timestamp;
-            tsLow -= timeDiffs[i];
+            tsLow += timeDiffs[i];
             HTTraceEntry entry;
 
             for (int j = (int)(i + 1); j < entries.Length; j++)
@@ -574,7 +574,7 @@ namespace LANLETRA.HDT.Features.HTTraceAnalyzer
                 if (entry != null)
                 {
                     tsNext = (long)entry.Timestamp;
-                    tsNext -= timeDiffs[j];
+                    tsNext += timeDiffs[j];
                     // On a tie, the node taken last time wins, so runs from one node stay
                     // together. Other ties go to the lowest index.
                     if ((tsNext < tsLow) || ((tsNext == tsLow) && (j == currentIndex)))
