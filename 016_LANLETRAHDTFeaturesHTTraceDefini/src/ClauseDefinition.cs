@@ -449,7 +449,7 @@ namespace LANLETRA.HDT.Features.HTTraceDefinition {
 
 			HDTGridComboBoxObject mainGridCellObject = grid[currentRow, (int) COL.ITEM].Tag as HDTGridComboBoxObject;
 			// check to see if CurrentCell is a ComboBox
-			if (currentCellTag is HDTGridComboBoxObject || currentCellTag.Equals("ComboBox")) { 
+			if (currentCellTag is HDTGridComboBoxObject || "ComboBox".Equals(currentCellTag)) { 
 				cellChoice = FormUtilities.GetComboBoxText(sender); // get text from combobox
 				selectedIndex = FormUtilities.GetComboBoxIndex(sender);
 				gridHandleComboBoxSelection(grid, currentRow, currentCol, cellChoice, selectedIndex);
@@ -469,7 +469,7 @@ namespace LANLETRA.HDT.Features.HTTraceDefinition {
 		private void SetCellInGrid(HDTGridControl grid, Object gridObject, int row, int col) {
 			grid.HideCols[col] = false;
 			if (gridObject is HDTGridComboBoxObject) { 
-				grid.AddHDTGridObject(grid.RowCount, col, gridObject as HDTGridComboBoxObject);
+				grid.AddHDTGridObject(row, col, gridObject as HDTGridComboBoxObject);
 			}
 			else if (gridObject is ArrayList) {
 				ArrayList list = gridObject as ArrayList;
