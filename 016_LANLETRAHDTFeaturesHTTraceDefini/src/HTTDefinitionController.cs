@@ -374,9 +374,9 @@ namespace LANLETRA.HDT.Features.HTTraceDefinition
 
         /// <summary>
         /// Moves every node's pointer back to its base. The helper fills, for each node, the
-        /// current pointer and the base with the pointer at zero. The pointer value is written into
-        /// the CONTROL slot and the base into slot 5. When resetControl is set, the control
-        /// register is cleared on the target before the write.
+        /// control value carrying the pointer's upper bits and the pointer at the base. The control
+        /// value is written into the CONTROL slot and the pointer into slot 5. When resetControl
+        /// is set, the control register is cleared on the target before the write.
         /// </summary>
         public void AutoSetPointerToBase(int tapNode, bool setPtr, bool resetControl)
         {
@@ -942,9 +942,9 @@ namespace LANLETRA.HDT.Features.HTTraceDefinition
 
                     i = (int)HTDConstants.REG_INDEX.CAPTURE;
                     comboList = m_GridComboBoxes[currentNode][i];
-                    // The &= means START reports dirty only when both the start and capture
-                    // results are dirty.
-                    dirty &= CombineBitsFromComboBoxes(comboList, m_MainRegisterObjects[currentNode][0][i], thenList);
+                    // The |= means START reports dirty when either the start or capture
+                    // result is dirty.
+                    dirty |= CombineBitsFromComboBoxes(comboList, m_MainRegisterObjects[currentNode][0][i], thenList);
                 }
                 else if (registerIndex == HTDConstants.REG_INDEX.STOP)
                 {
@@ -1268,9 +1268,9 @@ namespace LANLETRA.HDT.Features.HTTraceDefinition
                     }
                 }
                 HTTEntryUtilities.GetTriggerValues(s, tmpCommandHigh, tmpCommandLow, ref maskHigh, ref maskLow, ref commandHigh, ref commandLow, address);
-                // The parameter order of CombineCommandEventRegisters is (maskHigh, commandHigh,
-                // maskLow, commandLow), so each value here lands in the parameter at the same
-                // position.
+                // GetTriggerValues fills its (commandHigh, maskHigh, commandLow, maskLow) into
+                // maskHigh, maskLow, commandHigh and commandLow here, so each value is passed on
+                // to the CombineCommandEventRegisters parameter of its real name.
                 CombineCommandEventRegisters(maskLow, maskHigh, commandLow, commandHigh, triggerName);
                 return triggerBits;
             }
