@@ -292,18 +292,21 @@ namespace LANLETRA.HDT.Features.MemoryDump
 			{
 				if (MemAddrInput.AddrType != ADDRESS_TYPE.LINEAR)
 				{
-					opmode.LogicalToLinear(MemAddrInput.SegValue, MemAddrInput.SegOffsetValue, ref linearAddr);
+					if (!opmode.LogicalToLinear(MemAddrInput.SegValue, MemAddrInput.SegOffsetValue, ref linearAddr))
+						throw new Exception(opmode.ErrorMsg);
 				}
 				else
 				{
 					linearAddr = MemAddrInput.SegOffsetValue;
 				}
 				
-				opmode.LinearToPhysical(linearAddr, ref physAddr);
+				if (!opmode.LinearToPhysical(linearAddr, ref physAddr))
+					throw new Exception(opmode.ErrorMsg);
 			}
 			catch (Exception e)
 			{
 				Console.WriteLine(e.Message);
+				throw;
 			}
 
 			return physAddr;
@@ -972,7 +975,15 @@ namespace LANLETRA.HDT.Features.MemoryDump
 				// Get Inputs if read button was actually pressed
 				if ((MemAddrInput.AddrType != ADDRESS_TYPE.PHYSICAL) && cbDumpPhysMem.Checked)
 				{
-					UpdateWithPhysAddr();
+					try
+					{
+						UpdateWithPhysAddr();
+					}
+					catch (Exception ex)
+					{
+						MessageBox.Show(ex.Message, "Memory Dump: Read Error");
+						return;
+					}
 				}
 				else
 				{
