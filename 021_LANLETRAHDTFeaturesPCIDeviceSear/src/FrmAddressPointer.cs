@@ -171,6 +171,7 @@ namespace LANLETRA.HDT.Features.PCIDeviceSearch
             {
                 ctrlVal = 0; 
                 addrVal = 0;
+                return;
             }
 
             HTTraceUtilities.GetAddrPtrRegValues(addrPtr, ref addrVal, ref ctrlVal);
