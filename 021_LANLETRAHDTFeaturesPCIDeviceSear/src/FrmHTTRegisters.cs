@@ -286,6 +286,7 @@ namespace LANLETRA.HDT.Features.PCIDeviceSearch
                             fcPCIRegister.WriteChangeEnabled = true;
                         }
 
+                        gcExtraGrid.HideCols[j + 1] = false;
                         gcExtraGrid.AddHDTGridObject(1, j + 1, o);
                     }
                     else
