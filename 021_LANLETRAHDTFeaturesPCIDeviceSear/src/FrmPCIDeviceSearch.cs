@@ -354,6 +354,7 @@ namespace LANLETRA.HDT.Features.PCIDeviceSearch
 				catch(Exception err)
 				{
 					Logger.log.Error(err.Message.ToString());
+					MessageBox.Show("Unable to save file: " + err.Message);
 				}
 			}
 		}

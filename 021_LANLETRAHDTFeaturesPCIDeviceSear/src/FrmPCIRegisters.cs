@@ -434,6 +434,7 @@ FileMode.Create, FileAccess.Write);
                 catch (Exception ex)
                 {
                     Logger.log.Error(ex.Message.ToString());
+                    MessageBox.Show("Unable to save file: " + ex.Message);
                 }
             }
         }
