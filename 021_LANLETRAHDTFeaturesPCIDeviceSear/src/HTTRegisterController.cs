@@ -261,9 +261,10 @@ namespace LANLETRA.HDT.Features.PCIDeviceSearch
             if (Build.ACCESS_PRIVILEGE == BUILD_PRIVILEGE.NDA)
                 regList.Add(m_extraRegisters);
 
-            // Runs even when resetControl is false, with writeAll forcing every control register
+            // Runs only when resetControl is set, with writeAll forcing every control register
             // on all nodes to be handled.
-            ClearTraceControl(true, regList);
+            if (resetControl)
+                ClearTraceControl(true, regList);
 
             PCIRegister.m_CpuMask = JTagLib.Current.GetCpuMask(tapNode, 0);
             HDTGridObject.WriteChangesToAllNodesCores(regList, htNode, 0);
@@ -281,7 +282,8 @@ namespace LANLETRA.HDT.Features.PCIDeviceSearch
 
             // Handled before the broadcast; the NDA registers are written in a second pass,
             // separately from the trace registers.
-            ClearTraceControl(true, registerList);
+            if (resetControl)
+                ClearTraceControl(true, registerList);
             HDTGridObject.WriteToAllNodesCores(registerList, htNode, 0);
 
             if (Build.ACCESS_PRIVILEGE == BUILD_PRIVILEGE.NDA)
