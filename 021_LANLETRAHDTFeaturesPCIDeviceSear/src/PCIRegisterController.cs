@@ -153,6 +153,10 @@ namespace LANLETRA.HDT.Features.PCIDeviceSearch
                 registerList = m_objDeviceFactory.BuildRegisterList(unitId, busNumber, deviceNumber, functionNumber, vid_did, false, true);    
 			}
 
+			m_registers = new HDTGridTextBoxObject[1][][];
+			m_registers[0] = new HDTGridTextBoxObject[1][];
+			m_registers[0][0] = new HDTGridTextBoxObject[0];
+
 			if((registerList != null))
 			{
                 registerList = RegisterUtilities.GetCurrBuildRegList(registerList);
