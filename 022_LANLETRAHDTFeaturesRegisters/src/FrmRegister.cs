@@ -1062,7 +1062,10 @@ namespace LANLETRA.HDT.Features.Registers
 							// add a listener for AddRegister events
 							for (int j = 0; j < Platform.Current.CoresPerNode.Length; j++)
 								for (int k = 0; k < Platform.Current.CoresPerNode[j]; k++)
+								{
+									Platform.Current[j, k].RegisterArray.OnAddRegister -= new RegisterList.AddRegisterDelegate(RegisterArray_OnAddRegister);
 									Platform.Current[j, k].RegisterArray.OnAddRegister += new RegisterList.AddRegisterDelegate(RegisterArray_OnAddRegister);
+								}
 
 							for (int j = 0; j < registerController.groupsInfo1.view.Length; j++)
 								for (int i = 0; i < registerController.groupsInfo1.view[j].Length; i++)
@@ -1570,6 +1573,10 @@ namespace LANLETRA.HDT.Features.Registers
 			// remove the listener for single step refreshes
 			LANLETRA.HDT.Functions.JTAG.JTagLib.Current.OnSingleStep -= new LANLETRA.HDT.Functions.JTAG.JTagLib.JTagDelegate(OnSingleStep);
 			LANLETRA.HDT.Functions.JTAG.JTagOperation.OnDBReadyAssertedAll -=new LANLETRA.HDT.Functions.JTAG.JTagOperation.JTagOperationDelegate(OnDBReadyChanged);
+			// remove the listener for AddRegister events
+			for (int j = 0; j < Platform.Current.CoresPerNode.Length; j++)
+				for (int k = 0; k < Platform.Current.CoresPerNode[j]; k++)
+					Platform.Current[j, k].RegisterArray.OnAddRegister -= new RegisterList.AddRegisterDelegate(RegisterArray_OnAddRegister);
 			registerController.Dispose();
 
 		}
