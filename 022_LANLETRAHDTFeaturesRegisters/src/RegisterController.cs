@@ -288,7 +288,8 @@ namespace LANLETRA.HDT.Features.Registers
                                     hp.AddSubField(po);
                                     po.AddSubField(hp);
                                     registers2[n][c][j] = hp;
-                                    fieldDesc.Add(((RegisterField)r.RegisterFields[j]).Description);
+                                    if (j >= fieldDesc.Count)
+                                        fieldDesc.Add(((RegisterField)r.RegisterFields[j]).Description);
                                 }
                             }
                         }
@@ -1894,13 +1895,17 @@ namespace LANLETRA.HDT.Features.Registers
                                 {
                                     for (int l = 0; l < rr[j][k].Length; l++)
                                     {
+                                        HDTGridTextBoxObject[][][] saved = i < m_aRegisters.Count ? m_aRegisters[i] as HDTGridTextBoxObject[][][] : null;
                                         if (rr[j][k][l] != null &&
-                                            ((HDTGridTextBoxObject[][][])aRegister[i])[j][k][l] != null)
+                                            (saved == null || saved.Length != rr.Length || saved[j].Length != rr[j].Length ||
+                                             saved[j][k].Length != rr[j][k].Length || saved[j][k][l] == null))
+                                            return false;
+                                        if (rr[j][k][l] != null)
                                         {
-                                            if (((HDTGridTextBoxObject[][][])m_aRegisters[i])[j][k][l].Name == rr[j][k][l].Name)
+                                            if (saved[j][k][l].Name == rr[j][k][l].Name)
                                                 sameObject = true;
                                             else
-                                                sameObject = false;
+                                                return false;
                                         }
                                     }
                                 }
