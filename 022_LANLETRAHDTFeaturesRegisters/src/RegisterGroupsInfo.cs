@@ -78,7 +78,8 @@ namespace LANLETRA.HDT.Features.Registers
                 {
                     for (int inner = 0; inner < this.view[outer].Length && retCode != false; inner++)
                     {
-                        if (this.view[outer][inner].Length == rgInfo.view[outer][inner].Length)
+                        if (outer < rgInfo.view.Length && inner < rgInfo.view[outer].Length
+                            && this.view[outer][inner].Length == rgInfo.view[outer][inner].Length)
                         {
                             for (int i = 0; i < this.view[outer][inner].Length; i++)
                             {
