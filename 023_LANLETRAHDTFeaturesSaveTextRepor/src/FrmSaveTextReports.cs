@@ -531,6 +531,8 @@ namespace LANLETRA.HDT.Features.SaveTextReportsFeature
 
 			this.saveTextGrid[8, 3].Text = con.PCIDeviceBusStart.ToString();
 			this.saveTextGrid[8, 5].Text = con.PCIDeviceBusEnd.ToString();
+			STRController.PCIDeviceBusStart = con.PCIDeviceBusStart;
+			STRController.PCIDeviceBusEnd = con.PCIDeviceBusEnd;
 		}
 
 		private void saveTextGrid_CurrentCellChanged(object sender, EventArgs e) 
@@ -927,7 +929,6 @@ namespace LANLETRA.HDT.Features.SaveTextReportsFeature
 				if (s.CanWrite)
 				{
 					s.Close();
-					this.STRController.MemDisplaySize = (int)memAddressInputDump.DisplaySize;
 					if (!hdtFeatureController1.AllNodesOrCoresSelected) 
 					{
 						if (STRController.MemoryDumpChecked)
@@ -989,7 +990,7 @@ namespace LANLETRA.HDT.Features.SaveTextReportsFeature
 			System.IO.FileStream s = new System.IO.FileStream(this.tbFileName.Text,FileMode.Create);
 			if (s.CanWrite)
 			{
-				this.prevSTRController.MemDisplaySize = (int)memAddressInputDump.DisplaySize;
+				this.prevSTRController.MemDisplaySize = this.STRController.MemDisplaySize;
 				s.Close();
 				this.prevSTRController.FileName = this.tbFileName.Text;
 				if (hdtFeatureController1.AllNodesOrCoresSelected)
