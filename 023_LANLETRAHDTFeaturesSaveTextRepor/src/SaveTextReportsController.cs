@@ -311,9 +311,18 @@ namespace LANLETRA.HDT.Features.SaveTextReportsFeature
 			// write out the gprs compact if selected
 			if (GPRCchk)
 			{
-				// The compact GPR section opens the file itself and gets the caller's original
-				// append flag, not the local one.
-				WriteGPRCompactToTextFile(filename, appendToExistingFile, node, core);
+				// The compact GPR section opens the file itself. It appends when the caller asked
+				// for it or when an earlier register section has already written to the file.
+				bool header = GPRCompactHeader;
+				GPRCompactHeader = header || (docontinue && !appendToExistingFile);
+				try
+				{
+					WriteGPRCompactToTextFile(filename, appendToExistingFile || docontinue, node, core);
+				}
+				finally
+				{
+					GPRCompactHeader = header;
+				}
 				docontinue = true;
 			}
 
@@ -456,6 +465,7 @@ namespace LANLETRA.HDT.Features.SaveTextReportsFeature
 							memoryText = memoryText + ".";
 						}
 					}
+					loopIndex = data.Length;
 				}
 				else if (MemDisplaySize == 8)
 				{
