@@ -99,7 +99,7 @@ namespace LANLETRA.HDT.Features.ScriptConsole
             if (historyIndex < 0 || 
                 historyIndex >= commandHistory.Count)
             {
-                historyIndex = commandHistory.Count - 1;
+                historyIndex = 0;
             }
                 
             int startIndex = historyIndex;
