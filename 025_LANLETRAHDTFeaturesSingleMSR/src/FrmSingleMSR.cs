@@ -331,6 +331,7 @@ namespace LANLETRA.HDT.Features.SingleMSR
 															this.hdtFeatureController.GetSelectedCore());
 
 						this.m_RegValueCell = new HDTGridTextBoxObject(reg);
+						singleMSRGrid[6, 2].MaskEdit.Mask = null;
 						this.singleMSRGrid.AddHDTGridObject(6, 2, m_RegValueCell);
 
 						if (this.m_RegValueCell.TargetData.ValueSizeInBits == 64)
@@ -439,6 +440,7 @@ namespace LANLETRA.HDT.Features.SingleMSR
 					singleMSRGrid[5, 2].Text = reg.ValueSizeInBits.ToString();
 
 					m_RegValueCell = new HDTGridTextBoxObject(reg);
+					singleMSRGrid[6, 2].MaskEdit.Mask = null;
 					this.singleMSRGrid.AddHDTGridObject(6, 2, m_RegValueCell);
 
 					if (this.m_RegValueCell.TargetData.ValueSizeInBits == 64)
@@ -489,9 +491,10 @@ namespace LANLETRA.HDT.Features.SingleMSR
 		{
 			try
 			{
-				// Before any register has been chosen, m_RegValueCell is null. The exception lands
-				// in the catch below and shows the invalid-address message.
-				if (m_RegValueCell.DataState == VALUE_STATUS.MODIFIED)
+				// Before any register has been chosen, m_RegValueCell is null and there is no
+				// edited value to keep; with no address typed either, the invalid-address
+				// message is shown below.
+				if (m_RegValueCell != null && m_RegValueCell.DataState == VALUE_STATUS.MODIFIED)
 				{
 					// An edited value is read over only if FormUtilities.VerifyRefresh agrees.
 					// Otherwise the edit is kept.
@@ -551,6 +554,10 @@ namespace LANLETRA.HDT.Features.SingleMSR
 				if (this.m_RegValueCell != null && IsValidToAccess(this.m_RegValueCell.Address))
 				{
 					this.m_RegValueCell.ReadTarget();
+				}
+				else if (this.m_RegValueCell == null)
+				{
+					MessageBox.Show("Not a valid Address");
 				}
 			}
 			catch
@@ -631,6 +638,7 @@ namespace LANLETRA.HDT.Features.SingleMSR
 				singleMSRGrid[5, 2].Text = reg.ValueSizeInBits.ToString();
 
 				m_RegValueCell = new HDTGridTextBoxObject(reg);
+				singleMSRGrid[6, 2].MaskEdit.Mask = null;
 				this.singleMSRGrid.AddHDTGridObject(6, 2, m_RegValueCell);
 
 				if (this.m_RegValueCell.TargetData.ValueSizeInBits == 64)
@@ -699,6 +707,7 @@ namespace LANLETRA.HDT.Features.SingleMSR
 							singleMSRGrid[5, 2].Text = reg.ValueSizeInBits.ToString();
 
 							m_RegValueCell = new HDTGridTextBoxObject(reg);
+							singleMSRGrid[6, 2].MaskEdit.Mask = null;
 							this.singleMSRGrid.AddHDTGridObject(6, 2, m_RegValueCell);
 
 							if (this.m_RegValueCell.TargetData.ValueSizeInBits == 64)
@@ -767,6 +776,7 @@ namespace LANLETRA.HDT.Features.SingleMSR
 				// 6, then assigned to that object.
 				string data = singleMSRGrid[6,2].Text;
 
+				singleMSRGrid[6, 2].MaskEdit.Mask = null;
 				this.singleMSRGrid.AddHDTGridObject(6, 2, m_RegValueCell);
 
 				if (m_RegValueCell != null && IsValidToAccess(this.m_RegValueCell.Address))
@@ -790,8 +800,9 @@ namespace LANLETRA.HDT.Features.SingleMSR
 				}
 				this.HDTFeatureController.WriteChangeEnabled = false;
 			}
-			catch
+			catch (Exception ex)
 			{
+				MessageBox.Show(ex.Message, "Write Error");
 			}
 		}
 
@@ -875,6 +886,15 @@ namespace LANLETRA.HDT.Features.SingleMSR
 						msrList = m_Controller.GetMSRRegisters(this.hdtFeatureController.GetSelectedNode(),this.hdtFeatureController.GetSelectedCore());
 						Init();
 						DisplayRegisterOnGui(n_reg);
+						m_RegValueCell = new HDTGridTextBoxObject(n_reg);
+						singleMSRGrid[6, 2].MaskEdit.Mask = null;
+						this.singleMSRGrid.AddHDTGridObject(6, 2, m_RegValueCell);
+						if (this.m_RegValueCell.TargetData.ValueSizeInBits == 64)
+						{
+							singleMSRGrid[6,2].MaskEdit.Mask = "HHHHHHHH_HHHHHHHH";
+						}
+						this.m_RegValueCell.OnDataChanged += new HDTGridObject.DataChangedDelegate(m_RegValueCell_OnDataChanged);
+						this.m_nodeCoreRegisters[this.hdtFeatureController.GetSelectedNode(),this.hdtFeatureController.GetSelectedCore()] = n_reg;
 						break;
 					}
 				}
