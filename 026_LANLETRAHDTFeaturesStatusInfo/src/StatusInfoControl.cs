@@ -369,6 +369,16 @@ namespace LANLETRA.HDT.Features.StatusInfo
             }
         }
 
+        private void RowToNodeCore(int row, out int nodeIdx, out int coreIdx)
+        {
+            int[] cpuCount = Platform.Current.CoresPerNode;
+            coreIdx = row - 1;
+            for (nodeIdx = 0; nodeIdx < cpuCount.Length - 1 && coreIdx >= cpuCount[nodeIdx]; nodeIdx++)
+            {
+                coreIdx -= cpuCount[nodeIdx];
+            }
+        }
+
         private void JTagOperation_OnDBReadyAssertedAll(DBReadyState state)
 		{
             for (int row = 1; row <= statusGrid.RowCount; row++)
@@ -376,7 +386,9 @@ namespace LANLETRA.HDT.Features.StatusInfo
                 if (m_IsPossum == true)
                 {
                     // Get DBReq state
-                    if (JTagOperation.GetDBReqAsserted(JTagLib.Current.GetCpuMask(0, 0)) == true)
+                    int nodeIdx, coreIdx;
+                    RowToNodeCore(row, out nodeIdx, out coreIdx);
+                    if (JTagOperation.GetDBReqAsserted(JTagLib.Current.GetCpuMask(nodeIdx, coreIdx)) == true)
                     {
                         statusGrid[row, (int)STATUS_FIELDS.DBREQ].Text = "1";
                     }
