@@ -662,12 +662,16 @@ namespace LANLETRA.HDT.Features.TargetMemorySearch {
 				gcSearchData.CutPaste.Copy();
 			} else if (gcSearchResult.ContainsFocus) {
 				gcSearchResult.CutPaste.Copy();
+			} else if (MemAddrInput.ContainsFocus) {
+				MemAddrInput.HDTCopy();
 			}
 		}
 
 		private void miPaste_Click(object sender, EventArgs e) {
 			if (gcSearchData.ContainsFocus) {
 				gcSearchData.CutPaste.Paste();
+			} else if (MemAddrInput.ContainsFocus) {
+				MemAddrInput.HDTPaste();
 			}
 		}
 
