@@ -268,8 +268,8 @@ namespace LANLETRA.HDT.Features.TargetMemorySearch
 				{
 					// The match index carries over between calls, so a sequence that straddles two
 					// chunks is still found; SearchMemory resets it to 0 before each run.
-					if (dataRead[i] != m_opcodeData[m_indexOfSearchData] && m_indexOfSearchData != 0)
-						m_indexOfSearchData = 0;
+					while (m_indexOfSearchData != 0 && dataRead[i] != m_opcodeData[m_indexOfSearchData])
+						m_indexOfSearchData = FallbackIndex(delegate(int n) { return m_opcodeData[n]; }, m_indexOfSearchData);
 
 					if (dataRead[i] == m_opcodeData[m_indexOfSearchData])
 					{
@@ -304,8 +304,8 @@ namespace LANLETRA.HDT.Features.TargetMemorySearch
 				{
 					// Each character is cast to a byte, so only its low 8 bits are compared
 					// against memory.
-					if (dataRead[i] != (byte)m_stringData[m_indexOfSearchData] && m_indexOfSearchData != 0)
-						m_indexOfSearchData = 0;
+					while (m_indexOfSearchData != 0 && dataRead[i] != (byte)m_stringData[m_indexOfSearchData])
+						m_indexOfSearchData = FallbackIndex(delegate(int n) { return (byte)m_stringData[n]; }, m_indexOfSearchData);
 
 					if (dataRead[i] == (byte)m_stringData[m_indexOfSearchData])
 					{
@@ -327,6 +327,21 @@ namespace LANLETRA.HDT.Features.TargetMemorySearch
 				}
 			}
 			return true;
+		}
+
+		// Length of the longest proper prefix of the pattern that is also a suffix of its
+		// first 'matched' bytes.
+		private static int FallbackIndex(Converter<int, byte> pattern, int matched)
+		{
+			for (int k = matched - 1; k > 0; k--)
+			{
+				bool same = true;
+				for (int j = 0; j < k && same; j++)
+					same = pattern(j) == pattern(matched - k + j);
+				if (same)
+					return k;
+			}
+			return 0;
 		}
 
 		private string GetAddressString(ulong offset)
