@@ -138,6 +138,19 @@ namespace LANLETRA.HDT.Tests
 		}
 
 		[Fact]
+		public void AnEmptyRegisterValueGivesAMessage()
+		{
+			ulong stop = SetUpBuffer(Trace());
+			BTHBCodeFlowController ctrl = new BTHBCodeFlowController();
+			using (BTHBCodeFlowForm frm = new BTHBCodeFlowForm("BTHB Code Flow", ctrl))
+			{
+				((HDTGridControl)Field(frm, "gridRegisters"))[3, 1].Text = "";	// the CR3 value cleared
+				Assert.Equal(new[] { "BTHB Code Flow Error" }, Generate(frm, 0xA0000, stop));
+				Assert.Equal(0, ctrl.NumInstructions);
+			}
+		}
+
+		[Fact]
 		public void SavedCodeFlowLoadsIntoANewFormAndSavesAsText()
 		{
 			ulong stop = SetUpBuffer(Trace());

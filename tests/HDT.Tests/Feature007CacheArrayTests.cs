@@ -151,6 +151,23 @@ namespace LANLETRA.HDT.Tests
 		}
 
 		[Fact]
+		public void AnEmptyStartIndexOrCountIsLeftAsItIs()
+		{
+			JTagOperation.EnterHDTDebugModeAll();
+			using (FrmCacheSubFields frm = TagAForm(new DCacheTagAController(), ""))
+			{
+				((GridControlBase)Field(frm, "gcIndexCount"))[1, 1].Text = "";
+				List<string> boxes = ClosingBoxes(delegate
+				{
+					Handler(frm, "gcStartIndex_CurrentCellDeactivated", new GridCurrentCellDeactivatedEventArgs());
+					Handler(frm, "gcIndexCount_CurrentCellDeactivated", new GridCurrentCellDeactivatedEventArgs());
+				});
+				Assert.Empty(boxes);
+				Assert.Equal("", ((GridControlBase)Field(frm, "gcStartIndex"))[1, 1].Text);
+			}
+		}
+
+		[Fact]
 		public void SavedArrayLoadsBackAsTextAndOnlyIntoItsOwnFeature()
 		{
 			JTagOperation.EnterHDTDebugModeAll();

@@ -144,6 +144,22 @@ namespace LANLETRA.HDT.Tests
 		}
 
 		[Fact]
+		public void RunToCursorOnTheLastRowStopsThere()
+		{
+			MemDisasmController ctrl = new MemDisasmController();
+			using (DisassemblyForm frm = Open(ctrl))
+			{
+				ctrl.DisassembleInstructions(0, CODE_SIZE.CODESIZE_32);
+				int last = ctrl.GetNumRows();
+				bool enabled = false;
+				Menu(frm, "menuItemRunToCursor_Click", last);
+				Assert.True(ctrl.IsHwBpSet(last, ref enabled));
+				JTagOperation.EnterHDTDebugModeAll();
+				Assert.True(ctrl.RemoveTempHwBp());
+			}
+		}
+
+		[Fact]
 		public void DisassemblySavedAndLoadedComesBack()
 		{
 			MemDisasmController ctrl = new MemDisasmController();
