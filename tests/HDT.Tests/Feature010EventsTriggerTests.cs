@@ -88,6 +88,23 @@ namespace LANLETRA.HDT.Tests
 		}
 
 		[Fact]
+		public void DeletingTheFirstClauseMovesTheNextOneUpUnderTheStateTitle()
+		{
+			ETController ctrl = new ETController();
+			using (EventsTriggerForm frm = Form(ctrl))
+			{
+				State s1 = ctrl.State(0);
+				Select(frm, 2);
+				Call(frm, "AddClause_Click", null, EventArgs.Empty);
+				Clause second = s1.GetClause(1);
+				Select(frm, s1.GetClause(0).StartRow);
+				Call(frm, "DeleteClause_Click", null, EventArgs.Empty);
+				Assert.Same(second, s1.GetClause(0));
+				Assert.Equal(2, second.StartRow);	// row 1 is the state title
+			}
+		}
+
+		[Fact]
 		public void ClauseDialogStoresTheThenActionOrMarksEmptyFieldsBlue()
 		{
 			ETController ctrl = new ETController();

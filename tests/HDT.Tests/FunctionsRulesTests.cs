@@ -39,6 +39,12 @@ namespace LANLETRA.HDT.Tests
 		}
 
 		[Fact]
+		public void UInt128ZeroIsShownAsZero()
+		{
+			Assert.Equal("0", new UInt128(0, 0).ToString());
+		}
+
+		[Fact]
 		public void BitFieldsAreSetAndRead()
 		{
 			ulong value = 0xFFFF;
@@ -54,6 +60,17 @@ namespace LANLETRA.HDT.Tests
 			Assert.True(HDTUtilities.SetBitsValue(ref b, 2, 4, 0));
 			Assert.Equal(0xE3, b);
 			Assert.False(HDTUtilities.SetBitsValue(ref b, 3, 8, 0));
+		}
+
+		[Fact]
+		public void BitFieldsTakeOnlyTheirOwnBits()
+		{
+			byte b = 0;
+			Assert.True(HDTUtilities.SetBitsValue(ref b, 0, 3, 0xFF));
+			Assert.Equal(0x0F, b);	// bits 4-7 stay clear
+			ulong dest = 0;
+			HDTUtilities.SetBitsValue(ref dest, ulong.MaxValue, 0x8000000000000001);
+			Assert.Equal(0x8000000000000001ul, dest);	// the run at bit 63 is copied too
 		}
 
 		[Fact]
