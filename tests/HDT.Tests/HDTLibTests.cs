@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using LANLETRA.HDT.Functions;
 using LANLETRA.HDT.Functions.JTAG;
 using LANLETRA.HDT.Functions.Memory;
@@ -57,6 +59,18 @@ namespace LANLETRA.HDT.Tests
 
 			HDTGridObject.WriteAll(grids, 0, 0);
 			Assert.Equal(0x1111ul, JTagLib.Current.HDT_Read(core.CoreMask, (byte)dr0.RegisterType, dr0.Address, 64));
+		}
+
+		[Fact]
+		public void ARestoredGridCellTakesAnEdit()
+		{
+			// what a saved PCI registers view holds
+			MemoryStream file = new MemoryStream();
+			new BinaryFormatter().Serialize(file, new HDTGridTextBoxObject("HHHH"));
+			file.Position = 0;
+			HDTGridTextBoxObject cell = (HDTGridTextBoxObject)new BinaryFormatter().Deserialize(file);
+			cell.Data = "12AB";
+			Assert.Equal("12AB", cell.Data);
 		}
 
 		[Fact]
