@@ -117,6 +117,18 @@ namespace LANLETRA.HDT.Tests
 		}
 
 		[Fact]
+		public void MergeAdjustedTakesTheEntryThatHappenedFirstAfterTheClockSkewIsRemoved()
+		{
+			HTTAnalyzerController ctrl = new HTTAnalyzerController();
+			// Node 0 reads 1000, node 1 reads 5000 and node 0 again 1040: node 1 should have read
+			// 1020, so its clock runs 3980 ahead.
+			Invoke(ctrl, "CalculateTimeDiff", new ulong[] { 0, 0, 0 }, new ulong[] { 1000, 5000, 1040 });
+			HTTraceEntry first = new HTTraceEntry(0x14, 0, 0, 1, 0) { Timestamp = 5010 };	// 1030 on node 0's clock
+			HTTraceEntry later = new HTTraceEntry(0x14, 0, 0, 0, 0) { Timestamp = 1100 };
+			Assert.Equal(1, Invoke(ctrl, "GetLeastTimestamp", 0, new HTTraceEntry[] { later, first }));
+		}
+
+		[Fact]
 		public void SavedTraceAndRawBufferLoadBack()
 		{
 			JTagOperation.EnterHDTDebugModeAll();

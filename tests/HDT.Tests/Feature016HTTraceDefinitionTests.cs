@@ -80,6 +80,28 @@ namespace LANLETRA.HDT.Tests
 		}
 
 		[Fact]
+		public void EditingAClauseCellThatIsNotAComboBoxMarksTheRowChanged()
+		{
+			JTagOperation.EnterHDTDebugModeAll();
+			HTTDefinitionController ctrl = new HTTDefinitionController();
+			using (FrmHTTDefinition frm = new FrmHTTDefinition(Name, ctrl))
+			using (ClauseDefinition dlg = new ClauseDefinition(ctrl, HTDConstants.REG_INDEX.START))
+			{
+				dlg.Show();
+				HDTGridControl grid = (HDTGridControl)Field(dlg, "ifGridControl");
+				(grid[1, 2].Tag as HDTGridComboBoxObject).ComboBoxText = "Command Trigger 0";
+				grid[1, 2].Text = "Command Trigger 0";
+				Invoke(dlg, "gridHandleComboBoxSelection", grid, 1, 2, "Command Trigger 0", 0);
+				grid[1, 5].Text = "RdSized";
+				Invoke(dlg, "gridHandleComboBoxSelection", grid, 1, 5, "RdSized", 0);
+				Assert.Null(grid[1, 6].Tag);
+				grid.CurrentCell.MoveTo(1, 6);					// the encodings cell
+				grid.CurrentCell.Renderer.ControlText = "0";
+				Assert.Equal(VALUE_STATUS.DIRTY, (grid[1, 2].Tag as HDTGridComboBoxObject).DataState);
+			}
+		}
+
+		[Fact]
 		public void AddressRangeStartsAtTheTraceBufferBase()
 		{
 			JTagOperation.EnterHDTDebugModeAll();
