@@ -79,6 +79,14 @@ namespace LANLETRA.HDT.Tests
 		}
 
 		[Fact]
+		public void FlagTableHasOneColumnHeaderPerFlagField()
+		{
+			RegisterController ctrl = new RegisterController();
+			ctrl.Init(FeatureNames.ProgramRegistersForm);
+			Assert.Equal(ctrl.groupsInfo2.view[0][0].Length, ctrl.groupsInfo2.colHeaders.Length);
+		}
+
+		[Fact]
 		public void WriteAllBeforeAnyRefreshIsRefused()
 		{
 			JTagOperation.EnterHDTDebugModeAll();

@@ -81,6 +81,21 @@ namespace LANLETRA.HDT.Tests
 		}
 
 		[Fact]
+		public void CompactGPRsFollowTheOtherRegisterSectionsInTheSameFile()
+		{
+			JTagOperation.EnterHDTDebugModeAll();
+			string file = Path.GetTempFileName();
+			SaveTextReportsController ctrl = new SaveTextReportsController();
+			ctrl.GPRChecked = true;
+			ctrl.GPRCompactChecked = true;
+			Assert.True(ctrl.WriteRegistersToFile(file, false, 0, 0));
+			string text = File.ReadAllText(file);
+			File.Delete(file);
+			Assert.Contains("GPRs", text);
+			Assert.Contains("General Register (Compact)", text);
+		}
+
+		[Fact]
 		public void ExportAndOKStayDisabledWithoutAFileNameAndAnUnwritableDestinationIsReported()
 		{
 			using (FrmSaveTextReports frm = new FrmSaveTextReports(FeatureNames.SaveTextReportsForm, new SaveTextReportsController()))

@@ -91,6 +91,22 @@ namespace LANLETRA.HDT.Tests
 		}
 
 		[Fact]
+		public void AHitRightAfterAFailedPartialMatchIsListed()
+		{
+			SetUpMemory();
+			JTagLib.Current.HDT_Write(JTagLib.Current.GetCpuMask(0, 0), 4, 0x3003E, 16, 0x4848);	// "HHHDT!" at 3003E
+			TargetMemorySearchController ctrl = new TargetMemorySearchController();
+			using (FrmTargetMemorySearch frm = new FrmTargetMemorySearch("Target Memory Search", ctrl))
+			{
+				Assert.Empty(Search(frm, "00 00 00 EF", null));
+				Assert.Equal(new[] { "000000000003000D", "0000000000030081" }, ctrl.AddressList.Cast<string>().ToArray());
+
+				Assert.Empty(Search(frm, "", "HHD"));
+				Assert.Equal(new[] { "000000000003003F" }, ctrl.AddressList.Cast<string>().ToArray());
+			}
+		}
+
+		[Fact]
 		public void EmptyPatternSaysThereIsNothingToSearch()
 		{
 			SetUpMemory();
