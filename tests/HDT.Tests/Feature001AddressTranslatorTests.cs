@@ -77,6 +77,71 @@ namespace LANLETRA.HDT.Tests
 		}
 
 		[Fact]
+		public void PaeTwoMPageAboveFourGBKeepsTheHighFrameBits()
+		{
+			JTagOperation.EnterHDTDebugModeAll();
+			ulong core0 = JTagLib.Current.GetCpuMask(0, 0);
+			// PDPT at 0x30000, page directory at 0x31000: 0x00201234 -> 2 MB page 0x1_4000_0000.
+			JTagLib.Current.HDT_Write(core0, 4, 0x30000, 64, 0x31001);
+			JTagLib.Current.HDT_Write(core0, 4, 0x31008, 64, 0x140000083);
+			SetReg("2000000010A", 0x30000);
+			SetReg("20000000001", 0x20);
+			SetReg("20000000000", 0x80000011);
+			try
+			{
+				AddrTranslatorController ctrl = new AddrTranslatorController();
+				using (FrmAddrTranslator frm = new FrmAddrTranslator("Address Translator", ctrl))
+				{
+					Input(frm).AddrType = ADDRESS_TYPE.Linear;
+					Input(frm).SegOffsetValue = 0x201234;
+					Read(frm);
+					Assert.Null(ctrl.ErrorMessage);
+					Assert.Equal("0000000000201234 (Linear) = 0000000140001234 (Physical)", ctrl.TranslationAddresses);
+				}
+			}
+			finally
+			{
+				SetReg("20000000000", 0);
+				SetReg("20000000001", 0);
+				SetReg("2000000010A", 0);
+			}
+		}
+
+		[Fact]
+		public void CompatibilityModeWalksTheLongModeTables()
+		{
+			JTagOperation.EnterHDTDebugModeAll();
+			ulong core0 = JTagLib.Current.GetCpuMask(0, 0);
+			// PML4 at 0x40000, PDPT at 0x41000, page directory at 0x42000: 0x00401234 -> 2 MB page 0x600000.
+			JTagLib.Current.HDT_Write(core0, 4, 0x40000, 64, 0x41003);
+			JTagLib.Current.HDT_Write(core0, 4, 0x41000, 64, 0x42003);
+			JTagLib.Current.HDT_Write(core0, 4, 0x42010, 64, 0x600083);
+			SetReg("2000000010A", 0x40000);
+			SetReg("20000000001", 0x20);
+			SetReg("300C0000080", 0x500);
+			SetReg("20000000000", 0x80000011);
+			try
+			{
+				AddrTranslatorController ctrl = new AddrTranslatorController();
+				using (FrmAddrTranslator frm = new FrmAddrTranslator("Address Translator", ctrl))
+				{
+					Input(frm).AddrType = ADDRESS_TYPE.Linear;
+					Input(frm).SegOffsetValue = 0x401234;
+					Assert.Null(Feature022RegistersTests.MessageOf(() => Read(frm)));
+					Assert.Equal("Compatible 32-bit Mode", Platform.Current[0, 0].OperatingMode.NameOpMode);
+					Assert.Equal("0000000000401234 (Linear) = 0000000000601234 (Physical)", ctrl.TranslationAddresses);
+				}
+			}
+			finally
+			{
+				SetReg("20000000000", 0);
+				SetReg("300C0000080", 0);
+				SetReg("20000000001", 0);
+				SetReg("2000000010A", 0);
+			}
+		}
+
+		[Fact]
 		public void PhysicalAddressIsNotTranslated()
 		{
 			JTagOperation.EnterHDTDebugModeAll();

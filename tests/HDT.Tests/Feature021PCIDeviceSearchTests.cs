@@ -143,6 +143,21 @@ namespace LANLETRA.HDT.Tests
 		}
 
 		[Fact]
+		public void PCIRegisterWriteOfAByteAtOffset13KeepsTheOtherBytesOfItsDword()
+		{
+			JTagOperation.EnterHDTDebugModeAll();
+			SetConfig(24, 1, 0x0C, 0x10);		// Cache Line Size 0x10, Latency Timer 0
+			PCIRegisterController ctrl = new PCIRegisterController();
+			using (FrmPCIRegisters frm = new FrmPCIRegisters(FeatureNames.PCIRegistersForm, ctrl))
+			{
+				frm.InitializeForm(new ArrayList { 0, 24, 1 });
+				Array.Find(ctrl.info.view[0][0], o => o.Name == "Latency Timer").Data = "40";
+				Call(frm, "fcPCIRegister_WriteClick", Node0);
+				Assert.Equal(0x4010ul, Config(24, 1, 0x0C));
+			}
+		}
+
+		[Fact]
 		public void ConfigSpaceReads64Or1024DwordsAndWritesAnEditedByte()
 		{
 			JTagOperation.EnterHDTDebugModeAll();
