@@ -49,7 +49,7 @@ namespace LANLETRA.HDT.Functions.IOApicDevices
 				//Write the INDEX REGISTER
 				JTagLib.Current.HDT_WriteBlock(
 					1,
-					4,
+					JTagLibWrapper.ADDRTYPE_MEM,
 					0xFECFF000,
 					1,
 					indata);
@@ -57,7 +57,7 @@ namespace LANLETRA.HDT.Functions.IOApicDevices
 				//read the DATA REGISTER
 				JTagLib.Current.HDT_ReadBlock(
 					1,
-					4,
+					JTagLibWrapper.ADDRTYPE_MEM,
 					0xFECFF010,
 					4,
 					outdata);
@@ -71,7 +71,7 @@ namespace LANLETRA.HDT.Functions.IOApicDevices
 				//Write the DATA REGISTER
 				JTagLib.Current.HDT_WriteBlock(
 					1,
-					4,
+					JTagLibWrapper.ADDRTYPE_MEM,
 					0xFECFF010,
 					1,
 					outdata);
@@ -79,7 +79,7 @@ namespace LANLETRA.HDT.Functions.IOApicDevices
 				//read the DATA REGISTER
 				JTagLib.Current.HDT_ReadBlock(
 					1,
-					4,
+					JTagLibWrapper.ADDRTYPE_MEM,
 					0xFECFF010,
 					4,
 					outdata);

@@ -270,7 +270,7 @@ namespace LANLETRA.HDT.Functions.Memory
             // Clamped so the read never runs past the end of the block.
             numBytesToRead = GetValidNumBytes(offset, numBytes);
             byte[] buf = new byte[(int)numBytesToRead];
-            num = LANLETRA.HDT.Functions.JTAG.JTagLib.Current.HDT_ReadBlock(m_memDisObj.core.CoreMask, 4, 
+            num = LANLETRA.HDT.Functions.JTAG.JTagLib.Current.HDT_ReadBlock(m_memDisObj.core.CoreMask, LANLETRA.HDT.Functions.JTAG.JTagLibWrapper.ADDRTYPE_MEM, 
                                                                        m_start_address + (offset - m_offset), numBytesToRead, buf);
             numBytes = num;
             // Bytes read are stored clean; only the num bytes actually returned are copied, and
@@ -364,7 +364,7 @@ namespace LANLETRA.HDT.Functions.Memory
                     {
                         for (int i = 0; i < numBytesToWrite; i++)
                         {
-                            LANLETRA.HDT.Functions.JTAG.JTagLib.Current.HDT_Write(m_memDisObj.core.CoreMask, 4, 
+                            LANLETRA.HDT.Functions.JTAG.JTagLib.Current.HDT_Write(m_memDisObj.core.CoreMask, LANLETRA.HDT.Functions.JTAG.JTagLibWrapper.ADDRTYPE_MEM, 
                                                                                 m_start_address + relOffs + (uint)i, 8, db[i]);
                         }
 
@@ -372,7 +372,7 @@ namespace LANLETRA.HDT.Functions.Memory
                     }
                     else
                     {
-                        num = LANLETRA.HDT.Functions.JTAG.JTagLib.Current.HDT_WriteBlock(m_memDisObj.core.CoreMask, 4, 
+                        num = LANLETRA.HDT.Functions.JTAG.JTagLib.Current.HDT_WriteBlock(m_memDisObj.core.CoreMask, LANLETRA.HDT.Functions.JTAG.JTagLibWrapper.ADDRTYPE_MEM, 
                                                                     m_start_address + relOffs, numBytesToWrite, db);
                     }   
                 }

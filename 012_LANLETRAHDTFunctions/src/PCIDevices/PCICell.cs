@@ -72,10 +72,10 @@ namespace LANLETRA.HDT.Functions.PCIDevices
 				addr |= m_offSet;
 
 				/* Set config address. */
-				JTagLib.Current.HDT_Write( 1, 5, 0xCF8, 32, addr );
+				JTagLib.Current.HDT_Write( 1, JTagLibWrapper.ADDRTYPE_IO, 0xCF8, 32, addr );
 
 				/* Write the data. */
-				JTagLib.Current.HDT_Write( 1, 5, 0xCFC, 32, m_value );
+				JTagLib.Current.HDT_Write( 1, JTagLibWrapper.ADDRTYPE_IO, 0xCFC, 32, m_value );
 				// The status is set only if both writes return without throwing.
 				m_valueStatus = VALUE_STATUS.WRITTEN;
 			}

@@ -187,9 +187,9 @@ namespace LANLETRA.HDT.Functions.PCIDevices
 						regValue |= offSetValue;             //Set register offset address   
 					}
 					// Write the sequence to CF8 to set the bus, device, & function addresses
-					JTagLib.Current.HDT_Write(cpuMask, 5, 0xCF8, 32, regValue); 
+					JTagLib.Current.HDT_Write(cpuMask, JTagLibWrapper.ADDRTYPE_IO, 0xCF8, 32, regValue); 
 					// Read back the results of this sequence
-					regValue = JTagLib.Current.HDT_Read(cpuMask, 5, 0xCFC, 32);
+					regValue = JTagLib.Current.HDT_Read(cpuMask, JTagLibWrapper.ADDRTYPE_IO, 0xCFC, 32);
 					valuesRetrieved = true;
 				}
 			}
