@@ -299,7 +299,7 @@ namespace LANLETRA.HDT.Functions.Registers
                     int byteShift = (int)(Address % 4) * 8;
                     if (ValueSizeInBits < 32)
                     {
-                        UInt64 mask = ((1UL << (int)ValueSizeInBits) - 1) << byteShift;
+                        UInt64 mask = ((1UL << ValueSizeInBits) - 1) << byteShift;
                         UInt64 current = JTagLib.Current.HDT_Read(m_CpuMask, (byte)REG_CLASS.SYS, 0xD0C, 32);
                         writeData = (current & ~mask & 0xFFFFFFFF) | ((Value << byteShift) & mask);
                     }
