@@ -29,7 +29,7 @@ namespace LANLETRA.HDT.Functions.HTTrace
             foreach (HTTraceEntry entry in allCmds)
             {
                 HTTraceEntry foundEntry = entry;
-                // 34291: remove NOP from trigger commands
+                // remove NOP from trigger commands
                 if ((!(foundEntry is NOP)) && (!triggerCmds.ContainsKey(foundEntry.CommandName)))
                 {
                     triggerCmds.Add(foundEntry.CommandName, foundEntry);
@@ -148,7 +148,7 @@ namespace LANLETRA.HDT.Functions.HTTrace
             return (32 - maskLength);
         }
 
-        //34375: some commands WILL trigger on all accesses if you set the
+        // some commands WILL trigger on all accesses if you set the
         // packet address or packet address maks type to 0
         public static string GetPacketAddressMaskLength(string commandType)
         {
@@ -199,7 +199,7 @@ namespace LANLETRA.HDT.Functions.HTTrace
             string encBits)
         {
             ulong addressLower, maskLower;
-            // 34295: make sure we get the right value for the high 16 bits of mask and cmd
+            // make sure we get the right value for the high 16 bits of mask and cmd
             ulong addr1622 = 0xFFFFFFFF00; // bits 39-8
             ulong addr78 = 0xFF; //bits 7-0
             ulong lowerMask = 0;
@@ -241,7 +241,7 @@ namespace LANLETRA.HDT.Functions.HTTrace
                 // address byte of 0xFF with a start at 26: (0xFC >> 2) = 0x3F, then << 26.
                 addressLower = (addressLower & lowerMask) >> 2;
                 commandLow = commandLow | (addressLower << GetAddressLowStart(entry));
-                // 34410: clear the cmd bits in the address mask
+                // clear the cmd bits in the address mask
                 maskLower = (maskLower & lowerMask) >> 2;
                 maskLow = maskLow | (maskLower << GetAddressLowStart(entry));
             }
@@ -323,7 +323,7 @@ namespace LANLETRA.HDT.Functions.HTTrace
         public static StringCollection GetXBarPorts()
         {
             StringCollection listOfEntryNames = new StringCollection();
-            // 34268: ignore CPU portA and portB, we can't trigger and capture on those ports
+            // ignore CPU portA and portB, we can't trigger and capture on those ports
             listOfEntryNames.Add(HTTraceEntry.portToString((int)HTTraceEntry.Port.HTC1));
             listOfEntryNames.Add(HTTraceEntry.portToString((int)HTTraceEntry.Port.HTC2));
             listOfEntryNames.Add(HTTraceEntry.portToString((int)HTTraceEntry.Port.HTB0));

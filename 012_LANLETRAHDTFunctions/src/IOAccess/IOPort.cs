@@ -88,7 +88,7 @@ namespace LANLETRA.HDT.Functions.IOAccess
         {
             try
             {
-                // 34459: change from user-defined IO ports access to use HDT Read IO Port 
+                // use HDT Read IO Port
                 Value = JTagLib.Current.HDT_Read(m_cpuMask, JTagLibWrapper.ADDRTYPE_IO, m_portAddress, (byte)m_valueSize);
                 DataState = VALUE_STATUS.REFRESHED;
             }
@@ -104,7 +104,7 @@ namespace LANLETRA.HDT.Functions.IOAccess
         {
             try
             {
-                // 34459: change from user-defined IO ports access to use HDT Write IO Port 
+                // use HDT Write IO Port
                 JTagLib.Current.HDT_Write(m_cpuMask, JTagLibWrapper.ADDRTYPE_IO, m_portAddress, (byte)m_valueSize, Value);
                 DataState = VALUE_STATUS.WRITTEN;
             }
