@@ -3,7 +3,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms;
-using Syncfusion.Windows.Forms.Cell;
 using Syncfusion.Windows.Forms.Tools;
 
 namespace LANLETRA.HDT.HDTLib 

@@ -87,9 +87,3 @@ namespace Syncfusion.Windows.Forms
 		}
 	}
 }
-
-namespace Syncfusion.Windows.Forms.Cell
-{
-	// The namespace is imported by callers; nothing in it is used.
-	internal static class CellNamespace { }
-}
