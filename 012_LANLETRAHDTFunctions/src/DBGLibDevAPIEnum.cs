@@ -18,7 +18,6 @@ public enum REG_WARNING_CODE : int
   , INVALID_ACCESS_RO  = (1 << 12)
   , INVALID_ACCESS_WO  = (1 << 13)
   , WRITE_CURRENTLY_UNAVAILABLE = (1 << 14)
-  , OK = ACCESS_OK, NO_ERROR = ACCESS_OK, NONE = ACCESS_OK
 };
 
 public enum REG_SUBCLASS
@@ -45,7 +44,6 @@ public enum REG_DEPENDENT
   , NODE_BASED                                   // Platform dependent. Should be set per node.
   , CORE_BASED                                  // Platform and node dependent. Should be set per core.
   , MAX
-  , MAX_DEPENDENT = MAX
 };
 
 /// <summary>
@@ -82,7 +80,6 @@ public enum REG_CLASS
     , PCI_EXT      = 9
     , COMPOUND     = 10
     , MAX          = 11
-    , SYS = SRB, MAX_CLASS = MAX, LAPIC = APIC_LOCAL, IO_APIC_REG = APIC_IO, ALTINST = SRB
 } ;
 
 /// <summary>

@@ -67,7 +67,7 @@ namespace LANLETRA.HDT.HDTLib
 
         public REG_WARNING_CODE WarningCode
         {
-            get { return REG_WARNING_CODE.NONE; }
+            get { return REG_WARNING_CODE.ACCESS_OK; }
         }
 
         public int ValueSizeInBits

@@ -142,7 +142,7 @@ namespace LANLETRA.HDT.HDTLib
                 {
                     return m_targetData.WarningCode;
                 }
-                return Functions.REG_WARNING_CODE.NONE;
+                return Functions.REG_WARNING_CODE.ACCESS_OK;
             }
         }
 

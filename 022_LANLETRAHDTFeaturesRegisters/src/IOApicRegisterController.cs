@@ -69,7 +69,7 @@ namespace LANLETRA.HDT.Features.Registers
 
             registers1 = new HDTGridTextBoxObject[1][][];
             registers2 = new HDTGridTextBoxObject[1][][];
-            ArrayList alregs = pCurPlatform.RegisterArray.RegistersByClass(REG_CLASS.IO_APIC_REG);
+            ArrayList alregs = pCurPlatform.RegisterArray.RegistersByClass(REG_CLASS.APIC_IO);
 
             registers1[0] = new HDTGridTextBoxObject[1][];
             registers2[0] = new HDTGridTextBoxObject[1][];

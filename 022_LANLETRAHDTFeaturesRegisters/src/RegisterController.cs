@@ -682,9 +682,9 @@ namespace LANLETRA.HDT.Features.Registers
                     // blank.
                     for (int i = 512; i <= 1020; i += 4)
                     {
-                        Register rr = pCurPlatform[n, c].RegisterArray.RegisterByAddress_Class((ulong)i, REG_CLASS.ALTINST);
+                        Register rr = pCurPlatform[n, c].RegisterArray.RegisterByAddress_Class((ulong)i, REG_CLASS.SRB);
                         if (rr == null)
-                            rr = pCurPlatform[n].RegisterArray.RegisterByAddress_Class((ulong)i, REG_CLASS.ALTINST);
+                            rr = pCurPlatform[n].RegisterArray.RegisterByAddress_Class((ulong)i, REG_CLASS.SRB);
                         aReg.Add(rr);
                     }
                     registers1[n][c] = new HDTGridTextBoxObject[aReg.Count];
@@ -1341,7 +1341,7 @@ namespace LANLETRA.HDT.Features.Registers
                 {
                     // Lists every LAPIC-class register on the core, led by the node's MSR
                     // 3000000001B. A null is inserted at index 1 to show a blank row after it.
-                    ArrayList aReg = pCurPlatform[n, c].RegisterArray.RegistersByClass(REG_CLASS.LAPIC);
+                    ArrayList aReg = pCurPlatform[n, c].RegisterArray.RegistersByClass(REG_CLASS.APIC_LOCAL);
                     aReg.Insert(0, pCurPlatform[n, c].RegisterArray.RegByID("3000000001B"));
                     aReg.Insert(1, null);
                     registers1[n][c] = new HDTGridTextBoxObject[aReg.Count];

@@ -645,7 +645,7 @@ namespace LANLETRA.HDT.Functions.Memory
 		{
 			if (REG_WARNING_CODE.DBRDY_LOW == reg.WarningCode)
 				m_warningCode = MEM_WARNING_CODE.DBRDY_LOW;
-			else if (REG_WARNING_CODE.NO_ERROR != reg.WarningCode)
+			else if (REG_WARNING_CODE.ACCESS_OK != reg.WarningCode)
 				m_warningCode = MEM_WARNING_CODE.REG_ERROR;
 		}
 

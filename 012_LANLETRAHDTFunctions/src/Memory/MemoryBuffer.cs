@@ -208,7 +208,7 @@ namespace LANLETRA.HDT.Functions.Memory
                         return MEM_WARNING_CODE.DBRDY_LOW;
                     }
                     // write register error
-                    else if (physTypeReg.WarningCode != REG_WARNING_CODE.OK)
+                    else if (physTypeReg.WarningCode != REG_WARNING_CODE.ACCESS_OK)
                     {
                         return MEM_WARNING_CODE.REG_ERROR;
                     }
@@ -226,7 +226,7 @@ namespace LANLETRA.HDT.Functions.Memory
                     return MEM_WARNING_CODE.DBRDY_LOW;
                 }
                 // read register error
-                else if (physTypeReg.WarningCode != REG_WARNING_CODE.OK)
+                else if (physTypeReg.WarningCode != REG_WARNING_CODE.ACCESS_OK)
                 {
                     return MEM_WARNING_CODE.REG_ERROR;
                 }

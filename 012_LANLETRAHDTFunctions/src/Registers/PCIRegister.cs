@@ -189,9 +189,9 @@ namespace LANLETRA.HDT.Functions.Registers
 
                 // The address is written to 0xD08 before the read from 0xD0C, because that read
                 // returns data for the address last written.
-                JTagLib.Current.HDT_Write(m_CpuMask, (byte)REG_CLASS.SYS, 0xD08, 32, address);   // write address to register
+                JTagLib.Current.HDT_Write(m_CpuMask, (byte)REG_CLASS.SRB, 0xD08, 32, address);   // write address to register
 
-                data = JTagLib.Current.HDT_Read(m_CpuMask, (byte)REG_CLASS.SYS, 0xD0C, 32);      // read data from register
+                data = JTagLib.Current.HDT_Read(m_CpuMask, (byte)REG_CLASS.SRB, 0xD0C, 32);      // read data from register
 
                 // The read is cut down to its low 32 bits in a signed int. The masking for smaller
                 // sizes below removes any sign extension.
@@ -293,17 +293,17 @@ namespace LANLETRA.HDT.Functions.Registers
 
                     // The address write to 0xD08 must come before the data write to 0xD0C, so the
                     // data goes to the right register.
-                    JTagLib.Current.HDT_Write(m_CpuMask, (byte) REG_CLASS.SYS,
+                    JTagLib.Current.HDT_Write(m_CpuMask, (byte) REG_CLASS.SRB,
                                             0xD08, 32, address); // write address to register
                     UInt64 writeData = Value;
                     int byteShift = (int)(Address % 4) * 8;
                     if (ValueSizeInBits < 32)
                     {
                         UInt64 mask = ((1UL << ValueSizeInBits) - 1) << byteShift;
-                        UInt64 current = JTagLib.Current.HDT_Read(m_CpuMask, (byte)REG_CLASS.SYS, 0xD0C, 32);
+                        UInt64 current = JTagLib.Current.HDT_Read(m_CpuMask, (byte)REG_CLASS.SRB, 0xD0C, 32);
                         writeData = (current & ~mask & 0xFFFFFFFF) | ((Value << byteShift) & mask);
                     }
-                    JTagLib.Current.HDT_Write(m_CpuMask, (byte) REG_CLASS.SYS,
+                    JTagLib.Current.HDT_Write(m_CpuMask, (byte) REG_CLASS.SRB,
                                               0xD0C, 32, writeData); // write value to register
                 }
             }

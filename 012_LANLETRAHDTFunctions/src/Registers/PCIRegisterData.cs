@@ -72,12 +72,12 @@ namespace LANLETRA.HDT.Functions.Registers
 					throw new Exception("Invalid BuildPrivilege value");
 				}
 				this.m_buildPrivilege = (BUILD_PRIVILEGE)registerRec.BuildPrivilege;
-				if (registerRec.RegClass >= (byte)REG_CLASS.MAX_CLASS)
+				if (registerRec.RegClass >= (byte)REG_CLASS.MAX)
 				{
 					throw new Exception("Invalid RegClass value");
 				}
 				this.m_registerType = (REG_CLASS)registerRec.RegClass;
-				if (registerRec.RegDependent >= (byte)REG_DEPENDENT.MAX_DEPENDENT)
+				if (registerRec.RegDependent >= (byte)REG_DEPENDENT.MAX)
 				{
 					throw new Exception("Invalid RegDependent value");
 				}
