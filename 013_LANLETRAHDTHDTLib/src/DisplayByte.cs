@@ -102,7 +102,7 @@ namespace LANLETRA.HDT.HDTLib
 
         public ACCESS_RIGHT AccessRight
         {
-            get { return ACCESS_RIGHT.None; }
+            get { return ACCESS_RIGHT.INVALID; }
         }
 
         public string Name

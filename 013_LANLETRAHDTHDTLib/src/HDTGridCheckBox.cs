@@ -127,7 +127,7 @@ namespace LANLETRA.HDT.HDTLib
 			set
 			{
 				// Writes to a read-only field are ignored without any state change.
-				if (m_targetData.AccessRight == ACCESS_RIGHT.READ_ONLY)
+				if (m_targetData.AccessRight == ACCESS_RIGHT.READONLY)
 					return;
 
 				// Only "0" or "1" are stored. Any other value is logged and the previous value is

@@ -78,8 +78,8 @@ namespace LANLETRA.HDT.HDTLib
             m_viewState = VALUE_STATUS.Initial;
             m_viewData = "";
             m_targetName = "";
-            // With no target the cell has no name and ACCESS_RIGHT.None.
-            m_accessPriv = ACCESS_RIGHT.None;
+            // With no target the cell has no name and ACCESS_RIGHT.INVALID.
+            m_accessPriv = ACCESS_RIGHT.INVALID;
             m_targetData = targetData;
             if (m_targetData != null)
             {

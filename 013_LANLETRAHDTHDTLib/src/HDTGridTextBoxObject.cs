@@ -104,7 +104,7 @@ namespace LANLETRA.HDT.HDTLib
             set
             {
                 // Read-only targets silently ignore edits, and state stays unchanged.
-                if (m_targetData != null && m_targetData.AccessRight == ACCESS_RIGHT.Read)
+                if (m_targetData != null && m_targetData.AccessRight == ACCESS_RIGHT.READONLY)
                     return;
                 m_viewData = value;
                 DataState = VALUE_STATUS.Changed;
@@ -130,7 +130,7 @@ namespace LANLETRA.HDT.HDTLib
         {
             // Unlike Data, this checks the cell's own AccessPriv, which may have been changed
             // after construction.
-            if (AccessPriv == ACCESS_RIGHT.Read)
+            if (AccessPriv == ACCESS_RIGHT.READONLY)
                 return;
 
             m_viewData = data;

@@ -521,7 +521,7 @@ FileMode.Create, FileAccess.Write);
                     ACCESS_RIGHT accessRight = gridObject.TargetData.AccessRight;
                     if (fcPCIRegister.WriteAllEnabled == false)
                     {
-                        if (accessRight == ACCESS_RIGHT.READ_WRITE || accessRight == ACCESS_RIGHT.WRITE_ONLY)
+                        if (accessRight == ACCESS_RIGHT.READWRITE || accessRight == ACCESS_RIGHT.WRITEONLY)
                         {
                             fcPCIRegister.WriteAllEnabled = true;
                         }

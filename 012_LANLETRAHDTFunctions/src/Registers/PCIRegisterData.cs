@@ -62,7 +62,7 @@ namespace LANLETRA.HDT.Functions.Registers
 				this.m_address = Convert.ToUInt64(registerRec.Address, 16);
 				// Each byte from the database must be below its enum's MAX value before it is
 				// cast.
-				if (registerRec.AccessRight >= (byte)ACCESS_RIGHT.MAX_ACCESS)
+				if (registerRec.AccessRight >= (byte)ACCESS_RIGHT.MAX)
 				{
 					throw new Exception("Invalid AccessRight value");
 				}
