@@ -859,7 +859,7 @@ namespace LANLETRA.HDT.Features.Breakpoints
                 // breakpoint's new enabled value.
                 foreach (HDTGridObject gridObject in m_swObjects[node][core])
                 {
-                    if (gridObject is HDTGridCheckBoxObject && ((HDTGridCheckBoxObject)gridObject).DataState == VALUE_STATUS.HW_WRITTEN)
+                    if (gridObject is HDTGridCheckBoxObject && ((HDTGridCheckBoxObject)gridObject).DataState == VALUE_STATUS.DIRTY)
                     {
                         ((SWBreakpointEnabled)gridObject.TargetData).StrValue = gridObject.Data;
                     }

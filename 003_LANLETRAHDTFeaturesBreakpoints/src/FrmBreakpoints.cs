@@ -773,7 +773,7 @@ namespace LANLETRA.HDT.Features.Breakpoints {
 			for (int r=1; r <= gcHWBreakpoints.RowCount; r++) {
 				if (gcHWBreakpoints[r, 1].Tag is HDTGridTextBoxObject) {
 					HDTGridTextBoxObject bpObj = gcHWBreakpoints[r, 1].Tag as HDTGridTextBoxObject;
-					if (bpObj.DataState == VALUE_STATUS.DATA_OK) {
+					if (bpObj.DataState == VALUE_STATUS.DIRTY) {
 						if (!m_bpAddresses.Contains(bpObj.Data)) {
 							m_bpAddresses.Add(bpObj.Data);
 						}
@@ -783,7 +783,7 @@ namespace LANLETRA.HDT.Features.Breakpoints {
 			for (int r=1; r <= gcSWBreakpoints.RowCount; r++) {
 				if (gcSWBreakpoints[r, 1].Tag is HDTGridTextBoxObject) {
 					HDTGridTextBoxObject bpObj = gcSWBreakpoints[r, 1].Tag as HDTGridTextBoxObject;
-					if (bpObj.DataState == VALUE_STATUS.DATA_OK) {
+					if (bpObj.DataState == VALUE_STATUS.DIRTY) {
 						if (!m_bpAddresses.Contains(bpObj.Data)) {
 							m_bpAddresses.Add(bpObj.Data);
 						}

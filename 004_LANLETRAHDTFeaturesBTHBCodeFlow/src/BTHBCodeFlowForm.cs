@@ -372,9 +372,9 @@ namespace LANLETRA.HDT.Features.BTHBCodeFlow
                 bool isInList = false;
 
                 if (gridRegisters [index+1, (int) GRID_REGS_COL.TYPE].Text == "User" &&
-                    (gridRegisters [index+1, (int) GRID_REGS_COL.VALUE].Tag as HDTGridTextBoxObject).DataState == VALUE_STATUS.HAS_WRITE_DATA) 
+                    (gridRegisters [index+1, (int) GRID_REGS_COL.VALUE].Tag as HDTGridTextBoxObject).DataState == VALUE_STATUS.DIRTY) 
                 {
-                    (gridRegisters [index+1, (int) GRID_REGS_COL.VALUE].Tag as HDTGridTextBoxObject).DataState = VALUE_STATUS.RAW_DATA;
+                    (gridRegisters [index+1, (int) GRID_REGS_COL.VALUE].Tag as HDTGridTextBoxObject).DataState = VALUE_STATUS.INITIAL;
                     (gridRegisters [index+1, (int) GRID_REGS_COL.VALUE].Tag as HDTGridTextBoxObject).RefreshView ();
 
                     string newValue = gridRegisters [index+1, (int) GRID_REGS_COL.VALUE].Text;

@@ -164,8 +164,8 @@ namespace LANLETRA.HDT.Features.BTHBControl
             // Runs when either base or limit holds a valid value, so the other one may still be
             // unread. Convert.ToUInt64 with base 16 throws on text that is not hex, which stops
             // the write that called this method.
-            if (m_gridObjects[node][core][BTHBBaseIndex].DataState != VALUE_STATUS.Invalid
-                || m_gridObjects[node][core][BTHBLimitIndex].DataState != VALUE_STATUS.Invalid)
+            if (m_gridObjects[node][core][BTHBBaseIndex].DataState != VALUE_STATUS.INITIAL
+                || m_gridObjects[node][core][BTHBLimitIndex].DataState != VALUE_STATUS.INITIAL)
             {
                 ulong baseVal = Convert.ToUInt64(m_gridObjects[node][core][BTHBBaseIndex].Data, 16);
                 ulong limitVal = Convert.ToUInt64(m_gridObjects[node][core][BTHBLimitIndex].Data, 16);

@@ -377,7 +377,7 @@ namespace LANLETRA.HDT.Features.BTHBControl
 
 		private void nodeCoreController_SelectedNodeCoreChanged(object sender, HDTFeatureControllerArgs e)
 		{
-			if(((IHDTCell)m_controller.GridObjects(e.currentNode, e.currentCore)[0]).DataState == Functions.VALUE_STATUS.Invalid)
+			if(((IHDTCell)m_controller.GridObjects(e.currentNode, e.currentCore)[0]).DataState == Functions.VALUE_STATUS.INITIAL)
 			{
 				nodeCoreController.WriteChangeEnabled = false;
 				// auto read

@@ -36,7 +36,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
             // way, index and bank fields are always shown as valid
             if (((displayField.Name == "WAY") || (displayField.Name == "Index") || (displayField.Name == "Bank")))
             {
-                m_gridObject.DataState = VALUE_STATUS.VAL_VALID;
+                m_gridObject.DataState = VALUE_STATUS.REFRESHED;
             }
             else
             {

@@ -391,7 +391,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
 						CAGridObject gridObject = new CAGridObject(m_controller.Data(CurrentNode, CurrentCore, index)[row] as CacheData, field[col]);
 
 						gridObject.GridObject.OnDataChanged += new HDTGridObject.DataChangedDelegate(this.OnDataChanged);
-						if (!nodeCoreController.WriteChangeEnabled && gridObject.GridObject.DataState == VALUE_STATUS.NONCONST)
+						if (!nodeCoreController.WriteChangeEnabled && gridObject.GridObject.DataState == VALUE_STATUS.DIRTY)
 						{
 							nodeCoreController.WriteChangeEnabled = true;
 						}
@@ -473,7 +473,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
 
 						CAGridObject gridObject2 = new CAGridObject(m_controller.Data(CurrentNode, CurrentCore, index)[item] as CacheData, cacheField);
 						gridObject2.GridObject.OnDataChanged += new HDTGridObject.DataChangedDelegate(this.OnDataChanged);
-						if (!nodeCoreController.WriteChangeEnabled && gridObject2.GridObject.DataState == VALUE_STATUS.NONCONST)
+						if (!nodeCoreController.WriteChangeEnabled && gridObject2.GridObject.DataState == VALUE_STATUS.DIRTY)
 						{
 							nodeCoreController.WriteChangeEnabled = true;
 						}

@@ -284,7 +284,7 @@ namespace LANLETRA.HDT.Features.Disassembly
         {
             if (!IsValidInstrIndex(row - 1))
             {
-                return VALUE_STATUS.INVALID;
+                return VALUE_STATUS.UNSUPPORTED_INVALID;
             }
 
             InstructionNode instrNode = (InstructionNode)m_instrNodesList[row - 1];
@@ -293,7 +293,7 @@ namespace LANLETRA.HDT.Features.Disassembly
             byte[] opcodes = instrNode.OpCodeBytes;
             if (opcodes == null)
             {
-                return VALUE_STATUS.INVALID;
+                return VALUE_STATUS.UNSUPPORTED_INVALID;
             }
             for (int j = 0; j < opcodes.Length; j++)
             {

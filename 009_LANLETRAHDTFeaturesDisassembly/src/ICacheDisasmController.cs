@@ -227,7 +227,7 @@ namespace LANLETRA.HDT.Features.Disassembly
 
             // The tag is taken from the start address only, so every following index is matched
             // against that same tag.
-            m_controllerData.m_icd[node][core].ResetValues(address - bankOffset, bankOffset, cacheData, CODE_SIZE.bit64, VALUE_STATUS.valid);
+            m_controllerData.m_icd[node][core].ResetValues(address - bankOffset, bankOffset, cacheData, CODE_SIZE.bit64, VALUE_STATUS.REFRESHED);
             return (cacheData.Count + 7) / 8;
         }
 
@@ -283,7 +283,7 @@ namespace LANLETRA.HDT.Features.Disassembly
 					m_controllerData = value as ICacheDisasmControllerData;
 					for (int p = 0; p < m_controllerData.m_coresPerNode.Length; ++p)
 						for (int c = 0; c < m_controllerData.m_coresPerNode[p]; ++c)
-							m_controllerData.m_icd[p][c].ResetValues(VALUE_STATUS.dirty);
+							m_controllerData.m_icd[p][c].ResetValues(VALUE_STATUS.DIRTY);
 				}
 				else
 					Logger.log.Error("ERROR");

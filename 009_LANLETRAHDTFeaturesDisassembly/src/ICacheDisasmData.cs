@@ -89,7 +89,7 @@ namespace LANLETRA.HDT.Features.Disassembly
 				{
 					for(int j = 0; j < 8; ++j)
 					{
-						if (m_state[i + j] == VALUE_STATUS.dirty)
+						if (m_state[i + j] == VALUE_STATUS.DIRTY)
 						{
 							ulong cmcData = 0;
 							for (int k = 0; k < 8; ++k)
@@ -116,7 +116,7 @@ namespace LANLETRA.HDT.Features.Disassembly
 			bool dirty = false;
 			for(int i = 0; i < m_state.Length && !dirty; ++i)
 			{
-				if (m_state[i] == VALUE_STATUS.dirty)
+				if (m_state[i] == VALUE_STATUS.DIRTY)
 					dirty = true;
 			}
 			return dirty;
@@ -153,7 +153,7 @@ namespace LANLETRA.HDT.Features.Disassembly
 		public override uint SetMemByte(uint offset, byte memByte)
 		{
 			m_data[offset] = memByte;
-			m_state[offset] = VALUE_STATUS.dirty;
+			m_state[offset] = VALUE_STATUS.DIRTY;
 			return (uint)memByte;
 		}
 
@@ -172,8 +172,8 @@ namespace LANLETRA.HDT.Features.Disassembly
 		{
 			for (int i = 0; i < m_state.Length; ++i)
 			{
-				if (m_state[i] == VALUE_STATUS.dirty)
-					m_state[i] = VALUE_STATUS.written;
+				if (m_state[i] == VALUE_STATUS.DIRTY)
+					m_state[i] = VALUE_STATUS.WRITTEN;
 			}
 			return true;
 		}

@@ -22,7 +22,7 @@ namespace LANLETRA.HDT.HDTLib
             }
             set
             {
-                m_dataState = VALUE_STATUS.Changed;
+                m_dataState = VALUE_STATUS.DIRTY;
                 m_hexData = value.ToString("X");
                 if (OnDataChanged != null)
                     OnDataChanged();
@@ -58,7 +58,7 @@ namespace LANLETRA.HDT.HDTLib
             // Any assignment marks the byte Changed, even if the value is the same.
             set 
             {
-                m_dataState = VALUE_STATUS.Changed;
+                m_dataState = VALUE_STATUS.DIRTY;
                 m_hexData = value;
                 if (OnDataChanged != null)
                     OnDataChanged();
@@ -88,13 +88,13 @@ namespace LANLETRA.HDT.HDTLib
         public DisplayByte()
         {
             m_hexData = "";
-            m_dataState = VALUE_STATUS.Initial;
+            m_dataState = VALUE_STATUS.INITIAL;
         }
 
         public DisplayByte(string val)
         {
             m_hexData = val;
-            m_dataState = VALUE_STATUS.Initial;
+            m_dataState = VALUE_STATUS.INITIAL;
         }
 
         #region ITargetValue Members

@@ -198,7 +198,7 @@ namespace LANLETRA.HDT.HDTLib
 			// value.
 			if ( frm.gcRegFields.RowCount > 0 &&
 				frm.ShowDialog() == DialogResult.OK &&
-				frm.m_gridObject.DataState == VALUE_STATUS.CHANGED )
+				frm.m_gridObject.DataState == VALUE_STATUS.DIRTY )
 			{
 				return frm.m_gridObject.Data; 
 			}

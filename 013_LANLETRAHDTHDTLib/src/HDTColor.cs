@@ -17,17 +17,17 @@ namespace LANLETRA.HDT.HDTLib
         {
             Color color = System.Drawing.Color.Black;
 
-            if (state == VALUE_STATUS.INITIALIZED)
+            if (state == VALUE_STATUS.REFRESHED)
             {
                 color = PropertyPage.GetColor("General", "Refreshed Color");
                 if (color == System.Drawing.Color.Empty) color = System.Drawing.Color.Black;
             }
-            else if (state == VALUE_STATUS.WRITE)
+            else if (state == VALUE_STATUS.WRITTEN)
             {
                 color = PropertyPage.GetColor("General", "Written Color");
                 if (color == System.Drawing.Color.Empty) color = Color.Blue;
             }
-            else if (state == VALUE_STATUS.CHANGED)
+            else if (state == VALUE_STATUS.DIRTY)
             {
                 color = PropertyPage.GetColor("General", "Changed Color");
                 if (color == System.Drawing.Color.Empty) color = System.Drawing.Color.Red;

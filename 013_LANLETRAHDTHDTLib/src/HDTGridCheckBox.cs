@@ -138,7 +138,7 @@ namespace LANLETRA.HDT.HDTLib
 					LANLETRA.HDT.Functions.Logger.log.Error(
 						"Attempting to set a value of " + value + " to a bit value");
 
-				DataState = VALUE_STATUS.MODIFIED;
+				DataState = VALUE_STATUS.DIRTY;
 				DataChanged();
 				RefreshView();
 			}

@@ -60,7 +60,7 @@ namespace LANLETRA.HDT.HDTLib
 				// Reapplies the same description while the value is still DEFAULT, so an explicit
 				// pick is marked modified.
 				if (!cbObj.ComboBoxText.Equals(desc) ||
-					cbObj.DataState == VALUE_STATUS.DEFAULT)
+					cbObj.DataState == VALUE_STATUS.INITIAL)
 					cbObj.ComboBoxText = desc;
 
 			}

@@ -80,7 +80,7 @@ namespace LANLETRA.HDT.HDTLib
 				if (m_descKeys.Contains(value))
 				{
 					m_viewData = (string)m_descKeys[value];
-					DataState = VALUE_STATUS.MODIFIED;
+					DataState = VALUE_STATUS.DIRTY;
 					DataChanged();
 					RefreshView();
 				}
@@ -96,7 +96,7 @@ namespace LANLETRA.HDT.HDTLib
 				if (m_hexKeys.Contains(value))
 				{
 					m_viewData = value;
-					DataState = VALUE_STATUS.MODIFIED;
+					DataState = VALUE_STATUS.DIRTY;
 					DataChanged();
 					RefreshView();
 				}

@@ -155,13 +155,13 @@ namespace LANLETRA.HDT.HDTLib
 
                 foreach (DisplayByte dispB in m_displayBytes)
                 {
-                    if (dispB.DataState == VALUE_STATUS.Changed)
+                    if (dispB.DataState == VALUE_STATUS.DIRTY)
                     {
-                        returnVal = VALUE_STATUS.Changed;
+                        returnVal = VALUE_STATUS.DIRTY;
                         break;
                     }
-                    else if (dispB.DataState == VALUE_STATUS.Overwritten)
-                        returnVal = VALUE_STATUS.Overwritten;
+                    else if (dispB.DataState == VALUE_STATUS.WRITTEN)
+                        returnVal = VALUE_STATUS.WRITTEN;
                 }
                 return returnVal;
             }

@@ -75,7 +75,7 @@ namespace LANLETRA.HDT.HDTLib
             // State info shows by default; turning it off makes DataState report Readonly
             // regardless of the stored state.
             m_showStateInfo = true;
-            m_viewState = VALUE_STATUS.Initial;
+            m_viewState = VALUE_STATUS.INITIAL;
             m_viewData = "";
             m_targetName = "";
             // With no target the cell has no name and ACCESS_RIGHT.INVALID.
@@ -278,7 +278,7 @@ namespace LANLETRA.HDT.HDTLib
                         {
                             // Only cells the user edited are written; each write also reads back
                             // and refreshes the view.
-                            if (((HDTGridTextBoxObject)o).DataState == VALUE_STATUS.Changed)
+                            if (((HDTGridTextBoxObject)o).DataState == VALUE_STATUS.DIRTY)
                             {
                                 ((HDTGridTextBoxObject)o).WriteReadTarget();
                             }
@@ -301,7 +301,7 @@ namespace LANLETRA.HDT.HDTLib
                         {
                             // Writes every cell that has been read or edited at least once;
                             // never-loaded cells are left alone.
-                            if (((HDTGridTextBoxObject)o).DataState != VALUE_STATUS.Initial)
+                            if (((HDTGridTextBoxObject)o).DataState != VALUE_STATUS.INITIAL)
                             {
                                 ((HDTGridTextBoxObject)o).WriteReadTarget();
                             }
@@ -331,7 +331,7 @@ namespace LANLETRA.HDT.HDTLib
                                     // Assumes the same cell layout on every core of the node,
                                     // since index g from the target core is used against the
                                     // source core.
-                                    if (((HDTGridTextBoxObject)currentGridObjects[node][core][g]).DataState == VALUE_STATUS.Changed)
+                                    if (((HDTGridTextBoxObject)currentGridObjects[node][core][g]).DataState == VALUE_STATUS.DIRTY)
                                     {
                                         ((HDTGridTextBoxObject)currentGridObjects[node][nodecore][g]).Data = ((HDTGridTextBoxObject)currentGridObjects[node][core][g]).Data;
                                         ((HDTGridTextBoxObject)currentGridObjects[node][nodecore][g]).WriteReadTarget();
@@ -364,7 +364,7 @@ namespace LANLETRA.HDT.HDTLib
                             {
                                 if (currentGridObjects[node][nodecore][g] is HDTGridTextBoxObject)
                                 {
-                                    if (((HDTGridTextBoxObject)currentGridObjects[node][core][g]).DataState != VALUE_STATUS.Initial)
+                                    if (((HDTGridTextBoxObject)currentGridObjects[node][core][g]).DataState != VALUE_STATUS.INITIAL)
                                     {
                                         ((HDTGridTextBoxObject)currentGridObjects[node][nodecore][g]).Data = ((HDTGridTextBoxObject)currentGridObjects[node][core][g]).Data;
                                         ((HDTGridTextBoxObject)currentGridObjects[node][nodecore][g]).WriteReadTarget();
@@ -403,7 +403,7 @@ namespace LANLETRA.HDT.HDTLib
                                     {
                                         if (currentGridObjects[WritenodeIndex][WritecoreIndex][g] is HDTGridTextBoxObject)
                                         {
-                                            if (((HDTGridTextBoxObject)currentGridObjects[node][core][g]).DataState == VALUE_STATUS.Changed)
+                                            if (((HDTGridTextBoxObject)currentGridObjects[node][core][g]).DataState == VALUE_STATUS.DIRTY)
                                             {
                                                 ((HDTGridTextBoxObject)currentGridObjects[WritenodeIndex][WritecoreIndex][g]).Data = ((HDTGridTextBoxObject)currentGridObjects[node][core][g]).Data;
                                                 ((HDTGridTextBoxObject)currentGridObjects[WritenodeIndex][WritecoreIndex][g]).WriteReadTarget();
@@ -424,7 +424,7 @@ namespace LANLETRA.HDT.HDTLib
                                                 && (currentGridObjects[WritenodeIndex][WritecoreIndex][g2].TargetData is Register))
                                             {
                                                 if ((((Register)currentGridObjects[node][core][g].TargetData).ID == ((Register)currentGridObjects[WritenodeIndex][WritecoreIndex][g2].TargetData).ID) &&
-                                                    (((HDTGridTextBoxObject)currentGridObjects[node][core][g]).DataState == VALUE_STATUS.Changed))
+                                                    (((HDTGridTextBoxObject)currentGridObjects[node][core][g]).DataState == VALUE_STATUS.DIRTY))
                                                 {
                                                     ((HDTGridTextBoxObject)currentGridObjects[WritenodeIndex][WritecoreIndex][g2]).Data = ((HDTGridTextBoxObject)currentGridObjects[node][core][g]).Data;
                                                     ((HDTGridTextBoxObject)currentGridObjects[WritenodeIndex][WritecoreIndex][g2]).WriteReadTarget();
@@ -467,7 +467,7 @@ namespace LANLETRA.HDT.HDTLib
                                         {
                                             if (currentGridObjects[WritenodeIndex][WritecoreIndex][g] is HDTGridTextBoxObject)
                                             {
-                                                if (((HDTGridTextBoxObject)currentGridObjects[node][core][g]).DataState != VALUE_STATUS.Initial)
+                                                if (((HDTGridTextBoxObject)currentGridObjects[node][core][g]).DataState != VALUE_STATUS.INITIAL)
                                                 {
                                                     ((HDTGridTextBoxObject)currentGridObjects[WritenodeIndex][WritecoreIndex][g]).Data = ((HDTGridTextBoxObject)currentGridObjects[node][core][g]).Data;
                                                     ((HDTGridTextBoxObject)currentGridObjects[WritenodeIndex][WritecoreIndex][g]).WriteReadTarget();
@@ -485,7 +485,7 @@ namespace LANLETRA.HDT.HDTLib
                                                     && (currentGridObjects[WritenodeIndex][WritecoreIndex][g2].TargetData is Register))
                                                 {
                                                     if ((((Register)currentGridObjects[node][core][g].TargetData).ID == ((Register)currentGridObjects[WritenodeIndex][WritecoreIndex][g2].TargetData).ID) &&
-                                                        (((HDTGridTextBoxObject)currentGridObjects[node][core][g]).DataState != VALUE_STATUS.Initial))
+                                                        (((HDTGridTextBoxObject)currentGridObjects[node][core][g]).DataState != VALUE_STATUS.INITIAL))
                                                     {
                                                         ((HDTGridTextBoxObject)currentGridObjects[WritenodeIndex][WritecoreIndex][g2]).Data = ((HDTGridTextBoxObject)currentGridObjects[node][core][g]).Data;
                                                         ((HDTGridTextBoxObject)currentGridObjects[WritenodeIndex][WritecoreIndex][g2]).WriteReadTarget();
@@ -572,7 +572,7 @@ namespace LANLETRA.HDT.HDTLib
                         {
                             // Only Changed cells are emitted, matching what WriteChanges would
                             // send to the target.
-                            if (o.DataState == VALUE_STATUS.Changed)
+                            if (o.DataState == VALUE_STATUS.DIRTY)
                             {
                                 if (o.TargetData is Register)
                                 {
@@ -693,7 +693,7 @@ namespace LANLETRA.HDT.HDTLib
                     {
                         if (o is HDTGridTextBoxObject)
                         {
-                            if (o.DataState == VALUE_STATUS.Changed)
+                            if (o.DataState == VALUE_STATUS.DIRTY)
                             {
                                 return true;
                             }
@@ -717,7 +717,7 @@ namespace LANLETRA.HDT.HDTLib
                     {
                         if (o is HDTGridTextBoxObject)
                         {
-                            if (o.DataState == VALUE_STATUS.Initial)
+                            if (o.DataState == VALUE_STATUS.INITIAL)
                             {
                                 return true;
                             }

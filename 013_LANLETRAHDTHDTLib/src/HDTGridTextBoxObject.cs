@@ -107,7 +107,7 @@ namespace LANLETRA.HDT.HDTLib
                 if (m_targetData != null && m_targetData.AccessRight == ACCESS_RIGHT.READONLY)
                     return;
                 m_viewData = value;
-                DataState = VALUE_STATUS.Changed;
+                DataState = VALUE_STATUS.DIRTY;
                 DataChanged();
                 RefreshView();
             }
@@ -135,7 +135,7 @@ namespace LANLETRA.HDT.HDTLib
 
             m_viewData = data;
 
-            DataState = VALUE_STATUS.Changed;
+            DataState = VALUE_STATUS.DIRTY;
             DataChanged();
         }
         #endregion

@@ -24,7 +24,7 @@ namespace LANLETRA.HDT.HDTLib
 			get
 			{
 				if(m_memObj == null) {
-					return VALUE_STATUS.INITIALIZED;
+					return VALUE_STATUS.REFRESHED;
 				}
 
 				// The state is asked for a span of one byte starting at this offset.

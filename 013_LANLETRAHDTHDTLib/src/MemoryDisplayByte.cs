@@ -24,7 +24,7 @@ namespace LANLETRA.HDT.HDTLib
 			get
 			{
 				if(m_memBuf == null) {
-					return VALUE_STATUS.INITIALIZED;
+					return VALUE_STATUS.REFRESHED;
 				}
 				return m_memBuf.GetDataState(m_offset);
 			}

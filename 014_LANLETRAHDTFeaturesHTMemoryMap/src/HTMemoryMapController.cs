@@ -262,7 +262,7 @@ namespace LANLETRA.HDT.Features.HTMemoryMap
                     // and the whole count is reported as 0, not a partial count.
                     foreach (HDTGridTextBoxObject data in m_GridObjectsList[i][node])
                     {
-                        if (data != null && data.DataState == VALUE_STATUS.USER_CHANGE)
+                        if (data != null && data.DataState == VALUE_STATUS.DIRTY)
                             count++;
                     }
                 }

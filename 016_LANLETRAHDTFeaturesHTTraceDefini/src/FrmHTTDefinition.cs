@@ -819,7 +819,7 @@ namespace LANLETRA.HDT.Features.HTTraceDefinition
                         new HDTGridObject.DataChangedDelegate(OnDataChanged);
                     if (!dirty)
                     {                        
-                        if (hdtObject.DataState == VALUE_STATUS.RETRIEVE_ALL)
+                        if (hdtObject.DataState == VALUE_STATUS.DIRTY)
                         {                            
                             //there is something to write
                             dirty = true;

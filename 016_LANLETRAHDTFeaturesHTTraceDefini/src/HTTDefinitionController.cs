@@ -439,7 +439,7 @@ namespace LANLETRA.HDT.Features.HTTraceDefinition
             {
                 foreach (HDTGridTextBoxObject obj in this.m_MainRegisterObjects[htNode][0])
                 {
-                    if (obj != null && obj.DataState == VALUE_STATUS.MODIFIED)
+                    if (obj != null && obj.DataState == VALUE_STATUS.DIRTY)
                     {
                         count++;
                     }
@@ -551,7 +551,7 @@ namespace LANLETRA.HDT.Features.HTTraceDefinition
             ulong controlAddress = ((controlRegister.TargetData as PCIRegister) as Register).Address;
             foreach (HDTGridTextBoxObject r in registerList[htNode][0])
             {
-                if (r.DataState == VALUE_STATUS.ORIGINAL)
+                if (r.DataState == VALUE_STATUS.INITIAL)
                 {
                     if (((r.TargetData as PCIRegister) as Register).Address > controlAddress)
                     {
@@ -1042,7 +1042,7 @@ namespace LANLETRA.HDT.Features.HTTraceDefinition
                             dirty = true;
                         }
                         else if (!field.ComboBoxText.Equals("")
-                            && field.DataState != VALUE_STATUS.ORIGINAL)
+                            && field.DataState != VALUE_STATUS.INITIAL)
                         {
                             fieldValue |= Convert.ToUInt64(field.Data, 16);
                         }
@@ -1055,7 +1055,7 @@ namespace LANLETRA.HDT.Features.HTTraceDefinition
                     }
                 }
 
-                dirty = mainObject.DataState != VALUE_STATUS.ORIGINAL || dirty;
+                dirty = mainObject.DataState != VALUE_STATUS.INITIAL || dirty;
 
                 
             }
@@ -1129,7 +1129,7 @@ namespace LANLETRA.HDT.Features.HTTraceDefinition
             {
                 combo = this.m_GridComboBoxes[currentNode][(int)registerIndex][i];
                 combo.ComboBoxText = "";
-                combo.DataState = VALUE_STATUS.ORIGINAL;
+                combo.DataState = VALUE_STATUS.INITIAL;
             }
         }
 
@@ -1158,8 +1158,8 @@ namespace LANLETRA.HDT.Features.HTTraceDefinition
                         }
                     }
                 }
-                retVal = m_MainRegisterObjects[node][0][(int)HTDConstants.REG_INDEX.CONTROL].DataState == VALUE_STATUS.MODIFIED;
-                retVal |= ( this.m_MainRegisterObjects[node][0][(int)state].DataState == VALUE_STATUS.MODIFIED);
+                retVal = m_MainRegisterObjects[node][0][(int)HTDConstants.REG_INDEX.CONTROL].DataState == VALUE_STATUS.DIRTY;
+                retVal |= ( this.m_MainRegisterObjects[node][0][(int)state].DataState == VALUE_STATUS.DIRTY);
             }
 
             return retVal;
@@ -1618,7 +1618,7 @@ namespace LANLETRA.HDT.Features.HTTraceDefinition
                     value = HTPacketInfo.SubfieldToName(description, goodValues);
                     if (value != null)
                     {
-                        if (((subObject.Data != "") && (Convert.ToUInt64(subObject.Data, 16) > 0)) || subObject.DataState == VALUE_STATUS.ORIGINAL)
+                        if (((subObject.Data != "") && (Convert.ToUInt64(subObject.Data, 16) > 0)) || subObject.DataState == VALUE_STATUS.INITIAL)
                         {
                             finalString = finalString + value + ", ";
                         }
@@ -1733,7 +1733,7 @@ namespace LANLETRA.HDT.Features.HTTraceDefinition
             {
                 RegisterField subfield = subObject.TargetData as RegisterField;
                 bool noTarget = subfield == null;
-                if (subObject.DataState == VALUE_STATUS.ORIGINAL && !noTarget)
+                if (subObject.DataState == VALUE_STATUS.INITIAL && !noTarget)
                 {
                     trcCmd = subObject.TargetData.Value;
                 }

@@ -399,7 +399,7 @@ namespace LANLETRA.HDT.Features.JtagFeature
             {
                 HDTGridTextBoxObject obj = this.gcJtag[2, i].Tag as HDTGridTextBoxObject;
                 data[this.gcJtag.ColCount - i] = Convert.ToByte(obj.Data, 16);
-                obj.DataState = VALUE_STATUS.INVALID;
+                obj.DataState = VALUE_STATUS.UNSUPPORTED_INVALID;
                 obj.RefreshView();
             }
             this.m_controller.WriteData(node, inst, data, bits);
@@ -410,7 +410,7 @@ namespace LANLETRA.HDT.Features.JtagFeature
                 {
                     HDTGridTextBoxObject obj = this.gcJtag[2, i].Tag as HDTGridTextBoxObject;
                     obj.Data = Convert.ToString(data[this.gcJtag.ColCount-i], 16);
-                    obj.DataState = VALUE_STATUS.VALID;
+                    obj.DataState = VALUE_STATUS.REFRESHED;
                     obj.RefreshView();
                 }
             }

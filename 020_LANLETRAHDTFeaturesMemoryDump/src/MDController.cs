@@ -276,7 +276,7 @@ namespace LANLETRA.HDT.Features.MemoryDump
             // is UNKNOWN.
             if (data == null)
             {
-                valueStatus         = VALUE_STATUS.UNKNOWN;
+                valueStatus         = VALUE_STATUS.UNSUPPORTED_INVALID;
             }
             else
             {

@@ -194,7 +194,7 @@ namespace LANLETRA.HDT.Features.PCIDeviceSearch
 
         private void hdtGridControl_CurrentCellChanged(object sender, System.EventArgs e)
         {
-            this.hdtGridControl[1,2].TextColor = HDTColor.GetTextColor(VALUE_STATUS.INVALID);
+            this.hdtGridControl[1,2].TextColor = HDTColor.GetTextColor(VALUE_STATUS.UNSUPPORTED_INVALID);
             // An empty cell is set to "0" so the hex parse on OK has digits to read.
             if (this.hdtGridControl[1,2].Text == "")
                 this.hdtGridControl[1,2].Text = "0";

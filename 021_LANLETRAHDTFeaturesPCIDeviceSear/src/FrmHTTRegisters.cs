@@ -265,7 +265,7 @@ namespace LANLETRA.HDT.Features.PCIDeviceSearch
             {
                 o = m_controller.info.view[fcPCIRegister.GetSelectedNode()][0][j];
 
-                if (o.DataState == VALUE_STATUS.CHANGED)
+                if (o.DataState == VALUE_STATUS.DIRTY)
                 {
                     fcPCIRegister.WriteChangeEnabled = true;
                 }
@@ -281,7 +281,7 @@ namespace LANLETRA.HDT.Features.PCIDeviceSearch
 
                     if (o != null)
                     {
-                        if (o.DataState == VALUE_STATUS.CHANGED)
+                        if (o.DataState == VALUE_STATUS.DIRTY)
                         {
                             fcPCIRegister.WriteChangeEnabled = true;
                         }

@@ -510,7 +510,7 @@ FileMode.Create, FileAccess.Write);
                 gcPCIRegister[m_rowIndex, 1].Text = gridObject.Name;
                 gcPCIRegister[m_rowIndex, 2].Text = gridObject.Address;
                 gcPCIRegister.AddHDTGridObject(m_rowIndex, 3, gridObject);
-                if (gridObject.DataState == VALUE_STATUS.NOT_INITIALIZED)
+                if (gridObject.DataState == VALUE_STATUS.INITIAL)
                 {
                     if (readTarget)
                     {
@@ -553,7 +553,7 @@ FileMode.Create, FileAccess.Write);
 
         protected virtual void FrmPCIRegisters_OnDataChanged(HDTGridObject gridObject, EventArgs e)
         {
-            if (gridObject.DataState == VALUE_STATUS.DATACHANGED)
+            if (gridObject.DataState == VALUE_STATUS.DIRTY)
             {
                 fcPCIRegister.WriteChangeEnabled = true;
             }

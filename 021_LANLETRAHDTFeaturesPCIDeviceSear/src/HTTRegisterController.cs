@@ -323,7 +323,7 @@ namespace LANLETRA.HDT.Features.PCIDeviceSearch
                                         {
                                             ulong ctrlVal = 0;
 
-                                            if (hdtReg.DataState == VALUE_STATUS.UNKNOW)
+                                            if (hdtReg.DataState == VALUE_STATUS.INITIAL)
                                                 hdtReg.ReadTarget();
 
                                             ctrlVal = Convert.ToUInt64(hdtReg.Data, 16);

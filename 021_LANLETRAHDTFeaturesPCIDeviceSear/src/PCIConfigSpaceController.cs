@@ -124,7 +124,7 @@ namespace LANLETRA.HDT.Features.PCIDeviceSearch
 				for (int j = i; j < i + 4; j++)
 				{
 					DisplayByte dByte = (DisplayByte)m_PCIDisplayType[j];
-					if (dByte.DataState == VALUE_STATUS.MODIFIED || writeAll)
+					if (dByte.DataState == VALUE_STATUS.DIRTY || writeAll)
 					{
 						bWrite = true;
 					}
@@ -142,7 +142,7 @@ namespace LANLETRA.HDT.Features.PCIDeviceSearch
 						DisplayByte dByte = (DisplayByte)m_PCIDisplayType[j];
 						// The display bytes are refreshed from the cell after its write-read, so
 						// they show what the target holds. They are then marked clean.
-						dByte.SetValueState(cell.HexByteAt(j - i), VALUE_STATUS.CLEAN);
+						dByte.SetValueState(cell.HexByteAt(j - i), VALUE_STATUS.REFRESHED);
 					}
 				}
 			}
@@ -158,7 +158,7 @@ namespace LANLETRA.HDT.Features.PCIDeviceSearch
 			// Each grid object is counted once, however many of its bytes are modified.
 			foreach (HDTGridMultiByteObject obj in m_arrGridObjects)
 			{
-				if (obj.DataState == VALUE_STATUS.MODIFIED)
+				if (obj.DataState == VALUE_STATUS.DIRTY)
 					count++;
 			}
 			return count;

@@ -1411,7 +1411,7 @@ namespace LANLETRA.HDT.Features.Registers
 					HDTGridControl g = (c as HDTGridControl);
 					for (int i = 1; i <= g.RowCount; i++)
 						for (int k = 1; k <= g.ColCount; k++)
-							if (g[i,k].Tag is HDTGridObject && (g[i,k].Tag as HDTGridObject).DataState == VALUE_STATUS.INITIAL_VALUE && (g[i,k].Tag as HDTGridObject).AccessPriv == ACCESS_RIGHT.READWRITE)
+							if (g[i,k].Tag is HDTGridObject && (g[i,k].Tag as HDTGridObject).DataState == VALUE_STATUS.INITIAL && (g[i,k].Tag as HDTGridObject).AccessPriv == ACCESS_RIGHT.READWRITE)
 								return true;
 				}
 			foreach (System.Windows.Forms.Control c in this.panel2.Controls)
@@ -1420,7 +1420,7 @@ namespace LANLETRA.HDT.Features.Registers
 					HDTGridControl g = (c as HDTGridControl);
 					for (int i = 1; i <= g.RowCount; i++)
 						for (int k = 1; k <= g.ColCount; k++)
-							if (g[i,k].Tag is HDTGridObject && (g[i,k].Tag as HDTGridObject).DataState == VALUE_STATUS.INITIAL_VALUE && (g[i,k].Tag as HDTGridObject).AccessPriv == ACCESS_RIGHT.READWRITE)
+							if (g[i,k].Tag is HDTGridObject && (g[i,k].Tag as HDTGridObject).DataState == VALUE_STATUS.INITIAL && (g[i,k].Tag as HDTGridObject).AccessPriv == ACCESS_RIGHT.READWRITE)
 								return true;
 				}
 			foreach (System.Windows.Forms.Control c in this.panel3.Controls)
@@ -1429,7 +1429,7 @@ namespace LANLETRA.HDT.Features.Registers
 					HDTGridControl g = (c as HDTGridControl);
 					for (int i = 1; i <= g.RowCount; i++)
 						for (int k = 1; k <= g.ColCount; k++)
-							if (g[i,k].Tag is HDTGridObject && (g[i,k].Tag as HDTGridObject).DataState == VALUE_STATUS.INITIAL_VALUE && (g[i,k].Tag as HDTGridObject).AccessPriv == ACCESS_RIGHT.READWRITE)
+							if (g[i,k].Tag is HDTGridObject && (g[i,k].Tag as HDTGridObject).DataState == VALUE_STATUS.INITIAL && (g[i,k].Tag as HDTGridObject).AccessPriv == ACCESS_RIGHT.READWRITE)
 								return true;
 				}
 			return false;
@@ -1443,7 +1443,7 @@ namespace LANLETRA.HDT.Features.Registers
 					HDTGridControl g = (c as HDTGridControl);
 					for (int i = 1; i <= g.RowCount; i++)
 						for (int k = 1; k <= g.ColCount; k++)
-							if (g[i,k].Tag is HDTGridObject && (g[i,k].Tag as HDTGridObject).DataState == VALUE_STATUS.DIRTY_VALUE)
+							if (g[i,k].Tag is HDTGridObject && (g[i,k].Tag as HDTGridObject).DataState == VALUE_STATUS.DIRTY)
 								return true;
 				}
 			foreach (System.Windows.Forms.Control c in this.panel2.Controls)
@@ -1452,7 +1452,7 @@ namespace LANLETRA.HDT.Features.Registers
 					HDTGridControl g = (c as HDTGridControl);
 					for (int i = 1; i <= g.RowCount; i++)
 						for (int k = 1; k <= g.ColCount; k++)
-							if (g[i,k].Tag is HDTGridObject && (g[i,k].Tag as HDTGridObject).DataState == VALUE_STATUS.DIRTY_VALUE)
+							if (g[i,k].Tag is HDTGridObject && (g[i,k].Tag as HDTGridObject).DataState == VALUE_STATUS.DIRTY)
 								return true;
 				}
 			foreach (System.Windows.Forms.Control c in this.panel3.Controls)
@@ -1461,7 +1461,7 @@ namespace LANLETRA.HDT.Features.Registers
 					HDTGridControl g = (c as HDTGridControl);
 					for (int i = 1; i <= g.RowCount; i++)
 						for (int k = 1; k <= g.ColCount; k++)
-							if (g[i,k].Tag is HDTGridObject && (g[i,k].Tag as HDTGridObject).DataState == VALUE_STATUS.DIRTY_VALUE)
+							if (g[i,k].Tag is HDTGridObject && (g[i,k].Tag as HDTGridObject).DataState == VALUE_STATUS.DIRTY)
 								return true;
 				}
 			return false;
@@ -1469,7 +1469,7 @@ namespace LANLETRA.HDT.Features.Registers
 
 		private void FrmRegister_OnDataChanged(HDTGridObject gridObject, EventArgs e)
 		{
-			if (gridObject.DataState == VALUE_STATUS.DIRTY_VALUE)
+			if (gridObject.DataState == VALUE_STATUS.DIRTY)
 				hdtFeatureController1.WriteChangeEnabled = true;
 		}
 

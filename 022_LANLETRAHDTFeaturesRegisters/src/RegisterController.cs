@@ -1638,7 +1638,7 @@ namespace LANLETRA.HDT.Features.Registers
                 HDTGridTextBoxObject[][][] hp = (HDTGridTextBoxObject[][][])aRegisters[v];
                 if (hp != null)
                     for (int r = 0; r < hp[n][c].Length; r++)
-                        if (hp[n][c][r] != null && hp[n][c][r].DataState == VALUE_STATUS.STATUS_NEW)
+                        if (hp[n][c][r] != null && hp[n][c][r].DataState == VALUE_STATUS.DIRTY)
                             count++;
             }
             return count;

@@ -494,7 +494,7 @@ namespace LANLETRA.HDT.Features.SingleMSR
 				// Before any register has been chosen, m_RegValueCell is null and there is no
 				// edited value to keep; with no address typed either, the invalid-address
 				// message is shown below.
-				if (m_RegValueCell != null && m_RegValueCell.DataState == VALUE_STATUS.MODIFIED)
+				if (m_RegValueCell != null && m_RegValueCell.DataState == VALUE_STATUS.DIRTY)
 				{
 					// An edited value is read over only if FormUtilities.VerifyRefresh agrees.
 					// Otherwise the edit is kept.
@@ -812,7 +812,7 @@ namespace LANLETRA.HDT.Features.SingleMSR
 		/// </summary>
 		private void m_RegValueCell_OnDataChanged(HDTGridObject gridObject, EventArgs e)
 		{
-			if (gridObject.DataState == VALUE_STATUS.MODIFIED)
+			if (gridObject.DataState == VALUE_STATUS.DIRTY)
 			{
 				hdtFeatureController.WriteChangeEnabled = true;
 			}

@@ -116,7 +116,7 @@ namespace LANLETRA.HDT.HDTLib.HTTrace
             // existing colour alone.
             if (!origText.Equals(ControlText))
             {
-                style.TextColor = HDTColor.GetTextColor (VALUE_STATUS.MODIFIED);
+                style.TextColor = HDTColor.GetTextColor (VALUE_STATUS.DIRTY);
             }
 
         }
