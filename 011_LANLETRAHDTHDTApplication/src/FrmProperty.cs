@@ -397,7 +397,7 @@ namespace LANLETRA.HDT.HDTApplication
                gcProperties.RowCount = gcProperties.RowCount + 1;
                switch (p.GuiType)
                {
-                   case HDTProperties.GuiType.Text:
+                   case HDTProperties.GuiType.TEXTBOX:
                        gcProperties[row, col].Tag = p;
                        gcProperties[row, col].CellType = "Header";
                        gcProperties[row, col].BaseStyle = "Row Header";
@@ -410,7 +410,7 @@ namespace LANLETRA.HDT.HDTApplication
                        gcProperties[row, col].Font.Size = 8;
                        col = 1; row = row + 1;
                        break;
-                   case HDTProperties.GuiType.Numeric:
+                   case HDTProperties.GuiType.INTEGERTEXTBOX:
                        gcProperties[row, col].Tag = p;
                        gcProperties[row, col].CellType = "Header";
                        gcProperties[row, col].BaseStyle = "Row Header";
@@ -439,7 +439,7 @@ namespace LANLETRA.HDT.HDTApplication
                        gcProperties[row, col].Font.Size = 8;
                        col = 1; row = row + 1;
                        break;
-                   case HDTProperties.GuiType.CheckBox:
+                   case HDTProperties.GuiType.CHECKBOX:
                        gcProperties[row, col].Tag = p;
                        gcProperties[row, col].CellType = "Header";
                        gcProperties[row, col].BaseStyle = "Row Header";
@@ -455,7 +455,7 @@ namespace LANLETRA.HDT.HDTApplication
 
                        col = 1; row = row + 1;
                        break;
-                   case HDTProperties.GuiType.ComboBox:
+                   case HDTProperties.GuiType.COMBOBOX:
                        gcProperties[row, col].Tag = p;
                        gcProperties[row, col].CellType = "Header";
                        gcProperties[row, col].BaseStyle = "Row Header";
@@ -473,7 +473,7 @@ namespace LANLETRA.HDT.HDTApplication
                        gcProperties[row, col].ExclusiveChoiceList = true;
                        col = 1; row = row + 1;
                        break;
-                   case HDTProperties.GuiType.Color:
+                   case HDTProperties.GuiType.COLOREDIT:
                        gcProperties[row, col].Tag = p;
                        gcProperties[row, col].CellType = "Header";
                        gcProperties[row, col].BaseStyle = "Row Header";
@@ -492,7 +492,7 @@ namespace LANLETRA.HDT.HDTApplication
                // instead.
                if (!p.Enable)
                {
-                   if (p.GuiType != HDTProperties.GuiType.Numeric)
+                   if (p.GuiType != HDTProperties.GuiType.INTEGERTEXTBOX)
                    {
                        gcProperties[row - 1, col + 1].Enabled = false;
                    }
