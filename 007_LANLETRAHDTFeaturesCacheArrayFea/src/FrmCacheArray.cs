@@ -1001,7 +1001,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
     /// </summary>
     private void OnDBReadyAssertedAll(DBReadyState state)
     {
-      if( state == DBReadyState.Asserted && m_controller.MaxIndex != 0 )
+      if( state == DBReadyState.ALL_HIGH && m_controller.MaxIndex != 0 )
       {
         // Create mask for start index and index count
         string mask = "";

@@ -458,7 +458,7 @@ namespace LANLETRA.HDT.Features.Disassembly
         /// </summary>
         protected override void JTagOperation_OnDBReadyAssertedAll(LANLETRA.HDT.Functions.JTAG.DBReadyState state)
         {
-            if(state == LANLETRA.HDT.Functions.JTAG.DBReadyState.StartForegroundCountDown || 
+            if(state == LANLETRA.HDT.Functions.JTAG.DBReadyState.ALL_HIGH || 
                 (m_controller != null && m_controller.core != null && m_controller.core.DBReadyState)) {
                 m_controller.RemoveTempHwBp();
                 AutoRefresh(m_controller, "200000000E1", "10000000009");

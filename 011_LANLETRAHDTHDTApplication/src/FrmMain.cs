@@ -2482,7 +2482,7 @@ namespace LANLETRA.HDT.HDTApplication
 			}
 			
 			//Fire progress meter only when it's ready
-			if (pollDBReady && dbReadyState == DBReadyState.ASSERTED)
+			if (pollDBReady && dbReadyState == DBReadyState.ALL_HIGH)
 			{
 				Application.DoEvents();
 				JTagOperation.RemoveDBReadyChangedDelegate(m_OnDBReadyAssertedAll);
@@ -2703,7 +2703,7 @@ namespace LANLETRA.HDT.HDTApplication
 			biPollDBReady.Checked = ! biPollDBReady.Checked;
 			if (biPollDBReady.Checked && ! JTagOperation.IsDBReadyAssertedAll())
 			{
-				OnDBReadyAssertedAll(DBReadyState.ASSERTED);
+				OnDBReadyAssertedAll(DBReadyState.ALL_HIGH);
 			}
 		}
 

@@ -864,8 +864,8 @@ namespace LANLETRA.HDT.Features.HTTraceDefinition
             // Monitor HDT sync for disabled setting
             bool enabled_off = PropertyPage.GetBool(m_featureName, "Refresh sync with HDT Off");
 
-            if ((enabled_on && state.Equals(DBReadyState.AllEntered)) ||
-                (enabled_off && state.Equals(DBReadyState.AllExited)))
+            if ((enabled_on && state.Equals(DBReadyState.ALL_HIGH)) ||
+                (enabled_off && state.Equals(DBReadyState.ALL_LOW)))
             {
                 m_controller.Read(NodeNumber, hdtFeatureController.GetSelectedNode());
                 RefreshGridControl();

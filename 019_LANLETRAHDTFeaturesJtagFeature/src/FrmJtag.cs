@@ -493,12 +493,12 @@ namespace LANLETRA.HDT.Features.JtagFeature
 
         private void JTagOperation_OnDBReadyAssertedAll(DBReadyState state)
         {
-            if (state == DBReadyState.Warning)
+            if (state == DBReadyState.ALL_HIGH)
             {
                 this.laWarning.Visible = true;
                 this.nodeController.ButtonsEnabled = false;
             }
-            else if (state == DBReadyState.OK)
+            else if (state == DBReadyState.ALL_LOW)
             {
                 this.laWarning.Visible = false;
                 this.nodeController.ButtonsEnabled = true;

@@ -962,7 +962,7 @@ namespace LANLETRA.HDT.Features.MemoryDump
 
 		protected virtual void JTagOperation_OnDBReadyAssertedAll(DBReadyState state)
 		{
-			if ((DBReadyState.ASSERT == state) || ((m_controller != null) && (m_controller.core != null) && (m_controller.core.DBReadyState)))
+			if ((DBReadyState.ALL_HIGH == state) || ((m_controller != null) && (m_controller.core != null) && (m_controller.core.DBReadyState)))
 			{
 				AutoRefresh(m_controller, "200000000E2", "10000000004");	// CS, EIP
 			}

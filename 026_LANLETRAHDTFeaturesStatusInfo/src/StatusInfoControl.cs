@@ -400,7 +400,7 @@ namespace LANLETRA.HDT.Features.StatusInfo
             }
 
             // DBRdy is set to 1 for all rows before the advanced fields are refreshed.
-            if (state == DBReadyState.AllCoresHalted)
+            if (state == DBReadyState.ALL_HIGH)
 			{
                 for (int row = 1; row <= statusGrid.RowCount; row++)
 				{
@@ -428,7 +428,7 @@ namespace LANLETRA.HDT.Features.StatusInfo
 
             // This runs after the auto-refresh or blanking step, so "n/a" overwrites whatever that
             // step wrote when no core is ready.
-            if (state == DBReadyState.AllCoresNotReady)
+            if (state == DBReadyState.ALL_LOW)
 			{
                 for (int row = 1; row <= statusGrid.RowCount; row++)
 				{
@@ -444,7 +444,7 @@ namespace LANLETRA.HDT.Features.StatusInfo
 
             // Ready rows keep the advanced text written above. Only rows for cores not ready are
             // reset to "n/a".
-            if (state == DBReadyState.SomeCoresReady)
+            if (state == DBReadyState.MIXED)
             {
                 int[] cpuCount = Platform.Current.CoresPerNode;
                 int core = 1;

@@ -232,7 +232,7 @@ namespace LANLETRA.HDT.Tests
 			m_app.Click("biPollDBReady_Click");
 			Assert.True(m_app.Main.PollDBReadyButtonChecked);
 			// DBRdy asserted: the polling dialog returns at once
-			Invoke("OnDBReadyAssertedAll", DBReadyState.ASSERTED);
+			Invoke("OnDBReadyAssertedAll", DBReadyState.ALL_HIGH);
 			Assert.True(m_app.Main.PollDBReadyButtonChecked);
 			m_app.Click("biPollDBReady_Click");
 			Assert.False(m_app.Main.PollDBReadyButtonChecked);

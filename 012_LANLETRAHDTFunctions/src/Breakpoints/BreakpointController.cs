@@ -53,7 +53,7 @@ namespace LANLETRA.HDT.Functions.Breakpoints
 
             // The cached status is only cleared on ASSERTED or MIXED, so the next read of BPStatus
             // recomputes it.
-            if( (state == JTAG.DBReadyState.ASSERTED) || (state == JTAG.DBReadyState.MIXED ) )
+            if( (state == JTAG.DBReadyState.ALL_HIGH) || (state == JTAG.DBReadyState.MIXED ) )
             {
                 // need to determine status every time
                 m_bpStatus = null;

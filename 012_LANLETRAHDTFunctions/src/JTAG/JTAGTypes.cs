@@ -36,11 +36,7 @@ namespace LANLETRA.HDT.Functions.JTAG
   {
     ALL_HIGH = 0,
     ALL_LOW,
-    MIXED,
-    ASSERTED = ALL_HIGH, Asserted = ALL_HIGH,
-    AllCoresHalted = ALL_HIGH, AllCoresNotReady = ALL_LOW, SomeCoresReady = MIXED, Warning = ALL_HIGH, OK = ALL_LOW,
-    ASSERT = ALL_HIGH, StartForegroundCountDown = ALL_HIGH,
-    AllEntered = ALL_HIGH, AllExited = ALL_LOW
+    MIXED
   };
 
   /// <summary>
