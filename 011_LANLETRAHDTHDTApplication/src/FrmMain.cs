@@ -140,7 +140,7 @@ namespace LANLETRA.HDT.HDTApplication
             tabbedMDIManager.UseIconsInTabs = false;
 
             //When using USB1.1, warn user about performance.
-            if (JTagLib.Current.GetDeviceType() == DEVTYPE.Possum_USB_1_1)
+            if (JTagLib.Current.GetDeviceType() == DEVTYPE.POSSUM_USB_1)
             {
                 MessageBox.Show("HDT is currently using USB 1.1.  While HDT was designed to work with USB 1.1, performance will be significantly increased by using USB 2.0.  If you find performance to be too slow, please use USB 2.0.", "USB 1.1 Detected", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
@@ -231,7 +231,7 @@ namespace LANLETRA.HDT.HDTApplication
                 return false;
             }
 
-            if ((devType == DEVTYPE.Possum_USB_1_1) || (devType == DEVTYPE.Possum_New))
+            if ((devType == DEVTYPE.POSSUM_USB_1) || (devType == DEVTYPE.POSUM_USB_2))
             {
                 try
                 {
@@ -244,7 +244,7 @@ namespace LANLETRA.HDT.HDTApplication
 
                         firmwareUpdated = true;
                         int timeOut = 12000;
-                        if (devType == DEVTYPE.Possum_USB_1_1)
+                        if (devType == DEVTYPE.POSSUM_USB_1)
                             timeOut = 30000;
 
                         m_progressBar = new SmartProgressController(timeOut, 1, new WorkDelegate(ShowProgress), null);
@@ -1357,7 +1357,7 @@ namespace LANLETRA.HDT.HDTApplication
                 {
                     continueApp = false;
                 }
-                else if (Platform.Current.Status == PlatformStatus.CommnError)
+                else if (Platform.Current.Status == PlatformStatus.COMMUNICATION_ERROR)
                 {
 
                     if (MessageBox.Show("Communication error between HDT and target computer.  Do you want to continue with invalid data?",
@@ -1367,7 +1367,7 @@ namespace LANLETRA.HDT.HDTApplication
                         continueApp = false;
                     }
                 }
-                else if (Platform.Current.Status == PlatformStatus.UnknownCPU)
+                else if (Platform.Current.Status == PlatformStatus.UNKNOWN_CPU)
                 {
                     if (MessageBox.Show("Unknown CPU on target computer (Please report to HDT Team).  Do you want to continue?",
                         "HDT Unknown CPU Error",

@@ -69,8 +69,7 @@ namespace LANLETRA.HDT.Functions.JTAG
     POSSUM_USB_1,
     POSUM_USB_2,
     SPROCKET,
-    UNKNOWN,
-    Possum_USB_1_1 = POSSUM_USB_1, Possum_New = POSUM_USB_2
+    UNKNOWN
   };
 
   /// <summary>

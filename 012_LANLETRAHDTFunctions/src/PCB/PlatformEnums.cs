@@ -12,7 +12,6 @@ namespace LANLETRA.HDT.Functions.PCB
     SUCCESS = 0             // 
     , COMMUNICATION_ERROR    // Communication error
     , UNKNOWN_CPU            // Protocol level has not been determined
-    , CommnError = COMMUNICATION_ERROR, UnknownCPU = UNKNOWN_CPU
   }; 
 
   /// <summary>
