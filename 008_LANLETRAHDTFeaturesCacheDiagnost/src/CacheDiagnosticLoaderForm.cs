@@ -374,7 +374,7 @@ namespace LANLETRA.HDT.Features.CacheDiagnosticLoader {
             }
             m_firstRun = false;
             // The execution command is issued to all CPUs, not only the selected core.
-            JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.PC);
+            JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.RESUME_IP);
             // The timer must start before ShowDialog, because ShowDialog blocks. The timer tick is
             // what closes the dialog once every core reports DB ready.
             timer.Start();

@@ -875,7 +875,7 @@ namespace LANLETRA.HDT.Features.Disassembly
         }
         protected bool ExitHDT()
         {
-            return JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.EXIT_DEBUGGER);
+            return JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.RESUME_IP);
         }
 
         public bool StepOver()

@@ -747,7 +747,7 @@ namespace LANLETRA.HDT.Features.EventsTrigger {
 
 			SetExitPreCondition(preCondStr);
 
-			return JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.ExitRip);
+			return JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.RESUME_IP);
 
 		}
 
@@ -764,13 +764,13 @@ namespace LANLETRA.HDT.Features.EventsTrigger {
 					Register.SetBits(core.RegisterArray.RegByID("10000000008"), 0x00010000UL);
 				}
 			}
-			return JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.ExitRip);
+			return JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.RESUME_IP);
 		}
 
 		public bool ExitHDTAll(string preCondStr){
 			SetExitPreCondition(preCondStr);
 
-			return JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.ExitHDT);
+			return JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.RESUME_IP);
 		}
 
 		/// <summary>
@@ -780,7 +780,7 @@ namespace LANLETRA.HDT.Features.EventsTrigger {
 		/// <param name="nCore">The core index in 0 based index</param>    
 		public bool SingleStep(int nNode, int nCore) {
 			Core core = GetCore(nNode, nCore);
-			return ((null != core) && JTagOperation.MiscFunction(core.CoreMask, MISC_FUNCTION.SingleStep));
+			return ((null != core) && JTagOperation.MiscFunction(core.CoreMask, MISC_FUNCTION.SINGLE_STEP));
 		}
 
 

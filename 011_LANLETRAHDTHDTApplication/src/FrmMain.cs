@@ -2521,12 +2521,12 @@ namespace LANLETRA.HDT.HDTApplication
 
 		private void biHDTOff_Click(object sender, System.EventArgs e)
 		{	
-			JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.HDTOFF);
+			JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.RESUME_IP);
 		}
 
 		private void biExitrIP_Click(object sender, System.EventArgs e)
 		{
-			JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.EXITrIP);
+			JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.RESUME_IP);
 		}
 
 		private void biExitHDTResume_Click(object sender, System.EventArgs e)
@@ -2543,7 +2543,7 @@ namespace LANLETRA.HDT.HDTApplication
 				}
 			}
 
-			JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.EXITrIP);
+			JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.RESUME_IP);
 		}
 
 		private void biHDTReset_Click(object sender, System.EventArgs e)
@@ -2552,7 +2552,7 @@ namespace LANLETRA.HDT.HDTApplication
 				"HDT Reset Confirmation",
 				MessageBoxButtons.OKCancel) == DialogResult.OK)
 			{
-				JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.HDTRST);
+				JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.RESUME_RESET);
 			}
 		}
 		
@@ -2562,7 +2562,7 @@ namespace LANLETRA.HDT.HDTApplication
 				"HDT Init Confirmation",
 				MessageBoxButtons.OKCancel) == DialogResult.OK)
 			{
-				JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.HDTINIT);
+				JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.RESUME_INIT);
 			}
 		}
 
@@ -2572,7 +2572,7 @@ namespace LANLETRA.HDT.HDTApplication
 				"HDT SMI Confirmation",
 				MessageBoxButtons.OKCancel) == DialogResult.OK)
 			{
-				JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.HDTSMI);
+				JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.RESUME_SMI);
 			}
 		}
 
@@ -2582,7 +2582,7 @@ namespace LANLETRA.HDT.HDTApplication
 				"HDT RSM Confirmation",
 				MessageBoxButtons.OKCancel) == DialogResult.OK)
 			{
-				JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.HDTRSM);
+				JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.RESUME_RSM);
 			}
 		}
 	
@@ -2607,7 +2607,7 @@ namespace LANLETRA.HDT.HDTApplication
 
 		private void biSingleStep_Click(object sender, System.EventArgs e)
 		{
-			JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.SINGLESTEP);
+			JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.SINGLE_STEP);
 		}
 
         private void SingleStepCoreClick(object sender, System.EventArgs e)
@@ -2618,11 +2618,11 @@ namespace LANLETRA.HDT.HDTApplication
 				{
                     if (core_bi.Tag is Core )
                     {
-                        JTagOperation.MiscFunction((core_bi.Tag as Core).CoreMask, MISC_FUNCTION.SINGLESTEP);
+                        JTagOperation.MiscFunction((core_bi.Tag as Core).CoreMask, MISC_FUNCTION.SINGLE_STEP);
                     }
                     else
                     {
-                        JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.SINGLESTEP);
+                        JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.SINGLE_STEP);
                     }
                     
 				}
@@ -2654,12 +2654,12 @@ namespace LANLETRA.HDT.HDTApplication
 					Register.SetBits(core.RegisterArray.RegByID("300C001100A"), 1);
 				}
 			}
-			JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.SINGLESTEP);
+			JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.SINGLE_STEP);
 		}
 
         private void biFlushCache_Click(object sender, System.EventArgs e)
 		{	
-			JTagOperation.MiscFunction( JTagLib.Current.AllCPUs, MISC_FUNCTION.FLUSHCACHE);		
+			JTagOperation.MiscFunction( JTagLib.Current.AllCPUs, MISC_FUNCTION.WBINVD);		
 		}
 
 		private void biFlushTLB_Click(object sender, System.EventArgs e)

@@ -606,7 +606,7 @@ namespace LANLETRA.HDT.Features.HTTraceDefinition
             // if we are in reader mode, this function will do nothing
             return this.m_readerMode
                 || !exitHDTMode
-                || JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.HDTOUT);
+                || JTagOperation.MiscFunction(JTagLib.Current.AllCPUs, MISC_FUNCTION.RESUME_IP);
         }
 
         /// <summary>

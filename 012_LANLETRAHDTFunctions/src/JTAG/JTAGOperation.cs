@@ -61,7 +61,7 @@ namespace LANLETRA.HDT.Functions.JTAG
 			bool result = false;
 			try
 			{
-				if ( (subFunction == MISC_FUNCTION.RESUME) || (subFunction == MISC_FUNCTION.IN_CIRCUIT_EMULATION)
+				if ( (subFunction == MISC_FUNCTION.RESUME) || (subFunction == MISC_FUNCTION.RESUME_IP)
 					|| (subFunction == MISC_FUNCTION.RESUME_RESET) || (subFunction == MISC_FUNCTION.RESUME_INIT)
 					|| (subFunction == MISC_FUNCTION.RESUME_SMI) || (subFunction == MISC_FUNCTION.RESUME_RSM) )
 				{
