@@ -59,7 +59,7 @@ namespace LANLETRA.HDT.Features.AddressTranslator
                 m_opModeType = opMode.TypeOpMode;
                 opMode.GetPageInfo(out m_pageSize, out m_physAddrLen);
 
-                if (addrType != ADDRESS_TYPE.Linear)
+                if (addrType != ADDRESS_TYPE.LINEAR)
                 {
                     // A fresh list for each logical translation; SegmentBase reads element 0 of it
                     // as the segment base.

@@ -126,7 +126,7 @@ namespace LANLETRA.HDT.Features.AddressTranslator {
 			ClearLabels();
 			// Labels were already cleared and the grids are hidden, so results from an earlier
 			// read do not stay on screen next to this message.
-			if (memoryAddressInput.AddrType == ADDRESS_TYPE.Physical) {
+			if (memoryAddressInput.AddrType == ADDRESS_TYPE.PHYSICAL) {
                 ShowGridControls(false);
                 MessageBox.Show("Physical to Linear Translation currently not supported.", "Not supported",
 					MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -366,7 +366,7 @@ namespace LANLETRA.HDT.Features.AddressTranslator {
             // 
             // memoryAddressInput
             // 
-            this.memoryAddressInput.AddrType = LANLETRA.HDT.Functions.Memory.ADDRESS_TYPE.Linear_48;
+            this.memoryAddressInput.AddrType = LANLETRA.HDT.Functions.Memory.ADDRESS_TYPE.LINEAR;
             this.memoryAddressInput.AutoPhysType = false;
             this.memoryAddressInput.BackColor = System.Drawing.SystemColors.ControlLight;
             this.memoryAddressInput.ContextMenu = this.cmAddressTranslator;

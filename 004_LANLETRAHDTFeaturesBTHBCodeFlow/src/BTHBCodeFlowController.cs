@@ -209,7 +209,7 @@ namespace LANLETRA.HDT.Features.BTHBCodeFlow
 				}
 
 				// A failed dump returns null, which ends the instruction chain in the caller.
-				if (memObj.Create(m_core, selector, segOffset, ADDRESS_TYPE.ADDR_VIRTUAL, DEFAULT_NUM_BYTES, true, 0, 0))
+				if (memObj.Create(m_core, selector, segOffset, ADDRESS_TYPE.LOGICAL, DEFAULT_NUM_BYTES, true, 0, 0))
 				{
 					memObj.ReadTarget() ;
 					m_memObjsList.Add(memObj) ;
@@ -1141,7 +1141,7 @@ namespace LANLETRA.HDT.Features.BTHBCodeFlow
 			
 			// Get Address
 			info = "Cursor Addr = " + GetAddrStr(row) ;
-			if (memObj.AddressType != ADDRESS_TYPE.ADDR_PHYSICAL)
+			if (memObj.AddressType != ADDRESS_TYPE.PHYSICAL)
 			{
 				info += " = " + String.Format("{0:X16}", physAddress) + " (Phys)\n" ;
 			}

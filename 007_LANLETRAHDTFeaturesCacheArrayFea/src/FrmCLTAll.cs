@@ -76,7 +76,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
 			// 
 			// memoryAddressInput
 			// 
-			this.memoryAddressInput.AddrType = LANLETRA.HDT.Functions.Memory.ADDRESS_TYPE.ADDR_LINEAR;
+			this.memoryAddressInput.AddrType = LANLETRA.HDT.Functions.Memory.ADDRESS_TYPE.LINEAR;
 			this.memoryAddressInput.AutoPhysType = false;
 			this.memoryAddressInput.core = null;
 			this.memoryAddressInput.DisplaySize = LANLETRA.HDT.HDTLib.DataDisplayType.DWORD;
@@ -214,7 +214,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
 
 			try
 			{
-				if (memoryAddressInput.AddrType != ADDRESS_TYPE.ADDR_PHYSICAL && memoryAddressInput.AddrType != ADDRESS_TYPE.ADDR_LINEAR)
+				if (memoryAddressInput.AddrType != ADDRESS_TYPE.PHYSICAL && memoryAddressInput.AddrType != ADDRESS_TYPE.LINEAR)
 				{
 					// A logical address is segment plus offset and is turned into a linear address;
 					// a physical or linear address is taken as the linear address.

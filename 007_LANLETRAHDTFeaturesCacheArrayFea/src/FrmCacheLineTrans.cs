@@ -150,7 +150,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
             // 
             // memoryAddressInput
             // 
-            this.memoryAddressInput.AddrType = LANLETRA.HDT.Functions.Memory.ADDRESS_TYPE.ADDR_BOTH;
+            this.memoryAddressInput.AddrType = LANLETRA.HDT.Functions.Memory.ADDRESS_TYPE.LINEAR;
             this.memoryAddressInput.AutoPhysType = false;
             this.memoryAddressInput.core = null;
             this.memoryAddressInput.DisplaySize = LANLETRA.HDT.HDTLib.DataDisplayType.Doubleword;
@@ -513,8 +513,8 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
          try
          {
 
-            if (memoryAddressInput.AddrType != Memory.ADDRESS_TYPE.ADDR_PHYSICAL
-                && memoryAddressInput.AddrType != Memory.ADDRESS_TYPE.ADDR_LINEAR)
+            if (memoryAddressInput.AddrType != Memory.ADDRESS_TYPE.PHYSICAL
+                && memoryAddressInput.AddrType != Memory.ADDRESS_TYPE.LINEAR)
             {
                converted = opMode.LogicalToLinear(memoryAddressInput.SegValue,
                                                   memoryAddressInput.SegOffsetValue,

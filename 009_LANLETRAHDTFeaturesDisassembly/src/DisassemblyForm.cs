@@ -485,7 +485,7 @@ namespace LANLETRA.HDT.Features.Disassembly
             bool isEnabled = false;
             // With physical addresses, all breakpoint, step-over and run-to-cursor items are
             // disabled. Only Step Into and Jump rIP follow the auto-track checkbox.
-            if(ADDRESS_TYPE.PHYSICAL_ADDRESS == m_controller.AddressType) {
+            if(ADDRESS_TYPE.PHYSICAL == m_controller.AddressType) {
                 this.m_miInsertHWBP.Enabled = false;
                 this.m_miEnableHWBP.Enabled = false;
                 this.m_miInsertSWBP.Enabled = false;

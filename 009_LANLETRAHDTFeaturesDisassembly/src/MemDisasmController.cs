@@ -211,7 +211,7 @@ namespace LANLETRA.HDT.Features.Disassembly
             string segAddr = "";
             // A segment prefix is added only for Virtual and the address types ordered after it in
             // ADDRESS_TYPE.
-            if ((uint) (obj.AddressType) >= (uint) (ADDRESS_TYPE.Virtual))
+            if ((uint) (obj.AddressType) >= (uint) (ADDRESS_TYPE.LOGICAL))
                 segAddr = HDTMaskEdit.MaskData(Convert.ToString((long) obj.Segment, 16), SegmentMask);
             ulong physAddr = obj.StartAddress + GetOffsetAtObjCell(row, col, -1); // if virtual, this is the linear address, otherwise, it is the physical address
             addr = HDTMaskEdit.MaskData(Convert.ToString((long) physAddr, 16), PhysAddrMask);
@@ -252,7 +252,7 @@ namespace LANLETRA.HDT.Features.Disassembly
             ulong startingAddr, endingAddr;
             // Both ends of the shown range come from the first and last rows, in the same address
             // space as csripAddr.
-            if (csripAddrType == ADDRESS_TYPE.Physical)
+            if (csripAddrType == ADDRESS_TYPE.PHYSICAL)
             {
                 startingAddr = (m_instrNodesList[0] as InstructionNode).PhysicalAddress;
                 endingAddr = (m_instrNodesList[m_instrNodesList.Count - 1] as InstructionNode).PhysicalAddress;
@@ -265,8 +265,8 @@ namespace LANLETRA.HDT.Features.Disassembly
             // if any of the value is different, then refresh is required
             if (obj.core != this.core ||
                 obj.AddressType != this.AddressType ||
-                ((AddressType == ADDRESS_TYPE.Virtual ||
-                  AddressType == ADDRESS_TYPE.SegmentOffset) &&
+                ((AddressType == ADDRESS_TYPE.LOGICAL ||
+                  AddressType == ADDRESS_TYPE.LOGICAL) &&
                  (obj.Segment != this.SegmentValue)) ||
                 this.SegmentOffsetValue < obj.StartAddress ||
                 this.SegmentOffsetValue >= obj.StartAddress + obj.NumOfBytes ||
@@ -315,7 +315,7 @@ namespace LANLETRA.HDT.Features.Disassembly
                 ulong address;
                 // Linear, SegmentOffset and Virtual match on the linear address; all other types
                 // match on the physical address.
-                if (AddressType == ADDRESS_TYPE.Linear || AddressType == ADDRESS_TYPE.SegmentOffset || AddressType == ADDRESS_TYPE.Virtual)
+                if (AddressType == ADDRESS_TYPE.LINEAR || AddressType == ADDRESS_TYPE.LOGICAL || AddressType == ADDRESS_TYPE.LOGICAL)
                     address = node.LinearAddress;
                 else
                     address = node.PhysicalAddress;

@@ -383,7 +383,7 @@ namespace LANLETRA.HDT.Features.MemoryDump
             ulong               physAddress         = m_memObj.PhysicalAddress(offset);
             m_memObj.GetPageInfo(out pageSize, out numOfBits);
             string              tmpStr              = "Cursor Addr = " + addrStr;
-            if (m_memObj.AddressType != ADDRESS_TYPE.Physical)
+            if (m_memObj.AddressType != ADDRESS_TYPE.PHYSICAL)
             {
                 // For any address type other than physical, the translated physical address is
                 // shown as 16 hex digits.
@@ -496,11 +496,11 @@ namespace LANLETRA.HDT.Features.MemoryDump
             {
                 return  context;
             }
-            if (ADDRESS_TYPE.Linear == addrType || ADDRESS_TYPE.Logical == addrType || ADDRESS_TYPE.Virtual == addrType)
+            if (ADDRESS_TYPE.LINEAR == addrType || ADDRESS_TYPE.LOGICAL == addrType || ADDRESS_TYPE.LOGICAL == addrType)
             {
                 core.OperatingMode.LogicalToLinear(segVal, offsVal, ref context);
             }
-            else if (ADDRESS_TYPE.Physical == addrType)
+            else if (ADDRESS_TYPE.PHYSICAL == addrType)
             {
                 core.OperatingMode.LogicalToPhysical(segVal, offsVal, ref context);
             }

@@ -473,7 +473,7 @@ namespace LANLETRA.HDT.Features.MemoryDump
 				UpdateInputAttributes();
 				UInt64 refType = MDController.GetIndexRegAddress(controller.core, controller.AddressType, segRegId, offsRegId, ref segValue, ref offsValue);
 
-				if ((controller.AddressType == ADDRESS_TYPE.V86) || (controller.AddressType == ADDRESS_TYPE.FARMODE))
+				if ((controller.AddressType == ADDRESS_TYPE.LOGICAL) || (controller.AddressType == ADDRESS_TYPE.LOGICAL))
 				{
 					controller.SegmentValue = segValue;
 					controller.SegmentOffsetValue = offsValue;
@@ -667,7 +667,7 @@ namespace LANLETRA.HDT.Features.MemoryDump
             // 
             // MemAddrInput
             // 
-            this.MemAddrInput.AddrType = LANLETRA.HDT.Functions.Memory.ADDRESS_TYPE.FARMODE;
+            this.MemAddrInput.AddrType = LANLETRA.HDT.Functions.Memory.ADDRESS_TYPE.LOGICAL;
             this.MemAddrInput.AutoPhysType = false;
             this.MemAddrInput.ContextMenu = this.contextMenu1;
             this.MemAddrInput.core = null;

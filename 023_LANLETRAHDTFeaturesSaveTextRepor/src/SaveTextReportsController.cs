@@ -437,7 +437,7 @@ namespace LANLETRA.HDT.Features.SaveTextReportsFeature
 					// ADDRESS_32REAL adds a 4-digit segment prefix, for example
 					// 1234:0000000000000010.
 					startAddr = String.Format("{0:x16}", MemObject.StartAddress + (ulong)loopIndex).ToUpper();
-					if (MemObject.AddressType == ADDRESS_TYPE.ADDRESS_32REAL)
+					if (MemObject.AddressType == ADDRESS_TYPE.LOGICAL)
 					{
 						startAddr = String.Format("{0:x4}", MemObject.Segment).ToUpper() + ":" + startAddr;
 					}

@@ -133,7 +133,7 @@ namespace LANLETRA.HDT.Features.TargetMemorySearch {
 			// 
 			// MemAddrInput
 			// 
-			this.MemAddrInput.AddrType = LANLETRA.HDT.Functions.Memory.ADDRESS_TYPE.VirtualAddress;
+			this.MemAddrInput.AddrType = LANLETRA.HDT.Functions.Memory.ADDRESS_TYPE.LOGICAL;
 			this.MemAddrInput.AutoPhysType = false;
 			this.MemAddrInput.ContextMenu = this.m_cmMemAddrInput;
 			this.MemAddrInput.core = null;

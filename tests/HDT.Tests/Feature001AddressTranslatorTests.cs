@@ -52,7 +52,7 @@ namespace LANLETRA.HDT.Tests
 				AddrTranslatorController ctrl = new AddrTranslatorController();
 				using (FrmAddrTranslator frm = new FrmAddrTranslator("Address Translator", ctrl))
 				{
-					Input(frm).AddrType = ADDRESS_TYPE.Linear;
+					Input(frm).AddrType = ADDRESS_TYPE.LINEAR;
 					Input(frm).SegOffsetValue = 0x401234;
 					Read(frm);
 					Assert.Null(ctrl.ErrorMessage);
@@ -92,7 +92,7 @@ namespace LANLETRA.HDT.Tests
 				AddrTranslatorController ctrl = new AddrTranslatorController();
 				using (FrmAddrTranslator frm = new FrmAddrTranslator("Address Translator", ctrl))
 				{
-					Input(frm).AddrType = ADDRESS_TYPE.Linear;
+					Input(frm).AddrType = ADDRESS_TYPE.LINEAR;
 					Input(frm).SegOffsetValue = 0x201234;
 					Read(frm);
 					Assert.Null(ctrl.ErrorMessage);
@@ -125,7 +125,7 @@ namespace LANLETRA.HDT.Tests
 				AddrTranslatorController ctrl = new AddrTranslatorController();
 				using (FrmAddrTranslator frm = new FrmAddrTranslator("Address Translator", ctrl))
 				{
-					Input(frm).AddrType = ADDRESS_TYPE.Linear;
+					Input(frm).AddrType = ADDRESS_TYPE.LINEAR;
 					Input(frm).SegOffsetValue = 0x401234;
 					Assert.Null(Feature022RegistersTests.MessageOf(() => Read(frm)));
 					Assert.Equal("Compatible 32-bit Mode", Platform.Current[0, 0].OperatingMode.NameOpMode);
@@ -148,7 +148,7 @@ namespace LANLETRA.HDT.Tests
 			AddrTranslatorController ctrl = new AddrTranslatorController();
 			using (FrmAddrTranslator frm = new FrmAddrTranslator("Address Translator", ctrl))
 			{
-				Input(frm).AddrType = ADDRESS_TYPE.Physical;
+				Input(frm).AddrType = ADDRESS_TYPE.PHYSICAL;
 				Assert.Equal("Physical to Linear Translation currently not supported.", Feature022RegistersTests.MessageOf(() => Read(frm)));
 			}
 		}

@@ -45,7 +45,7 @@ namespace LANLETRA.HDT.Tests
 			using (FrmBinaryFileDownload frm = new FrmBinaryFileDownload("Binary File Loader", new BinaryFileDownloadController()))
 			{
 				BFDMemoryInputControl input = Field<BFDMemoryInputControl>(frm, "memoryAddressInput1");
-				input.AddrType = ADDRESS_TYPE.Physical;
+				input.AddrType = ADDRESS_TYPE.PHYSICAL;
 				input.SegOffsetValue = 0x20000;
 				input.NumOfBytes = 8;
 				Assert.Null(Execute(frm, 0, path));

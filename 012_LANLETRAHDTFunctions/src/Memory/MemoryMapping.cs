@@ -653,7 +653,7 @@ namespace LANLETRA.HDT.Functions.Memory
                 memMap = new SMM_TSEG();
             }
             //4th check whether this is PAT memory (Only >=Fam10h could suppor this)
-            else if (0 < (RegCpuIdExtFeatures.Value & FIXEDMTRR64K_INV) && ADDRESS_TYPE.ADDRESS_PHYSICAL != originalAddrType && 0 < RegCR0_MSR.GetFieldValue("CR0_PG"))
+            else if (0 < (RegCpuIdExtFeatures.Value & FIXEDMTRR64K_INV) && ADDRESS_TYPE.PHYSICAL != originalAddrType && 0 < RegCR0_MSR.GetFieldValue("CR0_PG"))
             {
                 memMap = new PAT4MemType();
             }

@@ -387,7 +387,7 @@ namespace LANLETRA.HDT.HDTLib.TraceAddressControls
             {
                 byte[] tcb = HTTraceUtilities.ReadTCB(NodeNumber, device);
                 MemDisasmObj m = new MemDisasmObj();
-                m.Create(Platform.Current[0, 0], 0, 0, ADDRESS_TYPE.PhysicalAddress, (uint)tcb.Length, true, 64, 0);
+                m.Create(Platform.Current[0, 0], 0, 0, ADDRESS_TYPE.PHYSICAL, (uint)tcb.Length, true, 64, 0);
                 m.SetMemBytes(0, tcb, false);
                 memObjs.Add(m);
             }
@@ -461,7 +461,7 @@ namespace LANLETRA.HDT.HDTLib.TraceAddressControls
                     size = stopVal - startVal; 
 
                     stAddress = startVal;
-                    m.Create(Platform.Current[0, 0], 0, startVal, ADDRESS_TYPE.PhysicalAddress, (uint)size, false, 64, 0);
+                    m.Create(Platform.Current[0, 0], 0, startVal, ADDRESS_TYPE.PHYSICAL, (uint)size, false, 64, 0);
                     success = true;
                 }
                 else
@@ -488,13 +488,13 @@ namespace LANLETRA.HDT.HDTLib.TraceAddressControls
                     // inclusive, hence the +1.
                     size = limitVal - startVal + 1;
                     stAddress = startVal;
-                    m.Create(Platform.Current[0, 0], 0, startVal, ADDRESS_TYPE.PhysicalAddress, (uint)size, false, 64, 0);
+                    m.Create(Platform.Current[0, 0], 0, startVal, ADDRESS_TYPE.PHYSICAL, (uint)size, false, 64, 0);
 
                     m2 = new SPBMemDisasmObj();
                     if (m2 != null)
                     {
                         size = stopVal - baseVal;  
-                        m2.Create(Platform.Current[0, 0], 0, baseVal, ADDRESS_TYPE.PhysicalAddress, (uint)size, false, 64, 0);
+                        m2.Create(Platform.Current[0, 0], 0, baseVal, ADDRESS_TYPE.PHYSICAL, (uint)size, false, 64, 0);
                         success = true;
                     }
                 }
