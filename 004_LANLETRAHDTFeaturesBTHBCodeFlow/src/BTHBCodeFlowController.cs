@@ -35,7 +35,7 @@ namespace LANLETRA.HDT.Features.BTHBCodeFlow
 		/// <summary>Index of the current memory object</summary>
 		private int m_currMemObjIdx = 0 ;
 		/// <summary>CODE_SIZE</summary>
-		private CODE_SIZE m_codeSize = CODE_SIZE.CODE_SIZE_UNKNOWN ;
+		private CODE_SIZE m_codeSize = CODE_SIZE.INVALID ;
 		/// <summary>Core instance</summary>
 		private Core m_core ;
 		/// <summary>Index of the instruction list where a loop starts</summary>
@@ -1095,7 +1095,7 @@ namespace LANLETRA.HDT.Features.BTHBCodeFlow
 		protected void SetCodeSize(BTHBTraceEntry entry)
 		{
 			// After the first code size is known, runstamp entries never change it.
-			if (entry == null || (((int)BTHBTraceEntry.TAG_ENTRY.TAG_RUNSTAMP == entry.Tag) && (m_codeSize != CODE_SIZE.CODE_SIZE_UNKNOWN)))
+			if (entry == null || (((int)BTHBTraceEntry.TAG_ENTRY.TAG_RUNSTAMP == entry.Tag) && (m_codeSize != CODE_SIZE.INVALID)))
 			{
 				return ;
 			}
@@ -1108,16 +1108,16 @@ namespace LANLETRA.HDT.Features.BTHBCodeFlow
 			{
 				if (l_val == 1)
 				{
-					m_codeSize = CODE_SIZE.CODE_SIZE_64 ;
+					m_codeSize = CODE_SIZE.CODESIZE_64 ;
 				}
 				else
 				{
-					m_codeSize = CODE_SIZE.CODE_SIZE_16 ;
+					m_codeSize = CODE_SIZE.CODESIZE_16 ;
 				}
 			}
 			else
 			{
-				m_codeSize = CODE_SIZE.CODE_SIZE_32 ;
+				m_codeSize = CODE_SIZE.CODESIZE_32 ;
 			}
 		}
 

@@ -220,15 +220,15 @@ namespace LANLETRA.HDT.Features.Disassembly
         {
             if (16 == m_disasmDataObj.core.OperatingMode.MaxLinearAddrWidthInBits)
             {
-                return CODE_SIZE.SIZE16;
+                return CODE_SIZE.CODESIZE_16;
             }
             else if (64 == m_disasmDataObj.core.OperatingMode.MaxLinearAddrWidthInBits)
             {
-                return CODE_SIZE.SIZE64;
+                return CODE_SIZE.CODESIZE_64;
             }
             else
             {
-               return CODE_SIZE.SIZE32;
+               return CODE_SIZE.CODESIZE_32;
             }
         }
 
@@ -351,9 +351,9 @@ namespace LANLETRA.HDT.Features.Disassembly
         public StringCollection GetCodeSizeList()
         {
             StringCollection sCollection = new StringCollection();
-            sCollection.Add(((int)CODE_SIZE.SIZE16).ToString());
-            sCollection.Add(((int)CODE_SIZE.SIZE32).ToString());
-            sCollection.Add(((int)CODE_SIZE.SIZE64).ToString());
+            sCollection.Add(((int)CODE_SIZE.CODESIZE_16).ToString());
+            sCollection.Add(((int)CODE_SIZE.CODESIZE_32).ToString());
+            sCollection.Add(((int)CODE_SIZE.CODESIZE_64).ToString());
             return sCollection;
         }
 

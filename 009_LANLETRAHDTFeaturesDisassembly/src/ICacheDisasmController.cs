@@ -109,7 +109,7 @@ namespace LANLETRA.HDT.Features.Disassembly
 		{
 			// With nothing disassembled yet, 64-bit is reported; otherwise the first instruction's
 			// code size stands for the whole view.
-			CODE_SIZE codeSize = CODE_SIZE.bit64;
+			CODE_SIZE codeSize = CODE_SIZE.CODESIZE_64;
 			if (m_controllerData.m_icd[node][core].DisasmInstrList.Count > 0)
 				codeSize = ((InstructionNode)m_controllerData.m_icd[node][core].DisasmInstrList[0]).CodeSize;
 
@@ -227,7 +227,7 @@ namespace LANLETRA.HDT.Features.Disassembly
 
             // The tag is taken from the start address only, so every following index is matched
             // against that same tag.
-            m_controllerData.m_icd[node][core].ResetValues(address - bankOffset, bankOffset, cacheData, CODE_SIZE.bit64, VALUE_STATUS.REFRESHED);
+            m_controllerData.m_icd[node][core].ResetValues(address - bankOffset, bankOffset, cacheData, CODE_SIZE.CODESIZE_64, VALUE_STATUS.REFRESHED);
             return (cacheData.Count + 7) / 8;
         }
 

@@ -34,7 +34,7 @@ namespace LANLETRA.HDT.Features.Disassembly
 			this.m_state = new VALUE_STATUS[0];
 			this.m_disasmInstrList = new ArrayList();
 			this.m_num_bytes = 0;
-			this.m_codeSize = CODE_SIZE.bit64;
+			this.m_codeSize = CODE_SIZE.CODESIZE_64;
 		}
 		public void ResetValues(ulong address, ulong offset, ArrayList cacheData, CODE_SIZE codeSize, VALUE_STATUS state)
 		{

@@ -39,9 +39,7 @@ namespace LANLETRA.HDT.Functions.Memory
     CODESIZE_16 = 16, // Code segment size 16 bits
     CODESIZE_32 = 32, // Code segment size 32 bits
     CODESIZE_64 = 64, // Code segment size 64 bits
-    INVALID = -1,
-    SIZE16 = CODESIZE_16, SIZE32 = CODESIZE_32, SIZE64 = CODESIZE_64, bit64 = CODESIZE_64,
-    CODE_SIZE_UNKNOWN = INVALID, CODE_SIZE_16 = CODESIZE_16, CODE_SIZE_32 = CODESIZE_32, CODE_SIZE_64 = CODESIZE_64
+    INVALID = -1
   }
 
   /// <summary>
