@@ -357,8 +357,8 @@ namespace LANLETRA.HDT.Features.BTHBCodeFlow
 
 				switch (instrType)
 				{
-					case INSTRUCTION_TYPE.INSTRUCTION_TYPE_BRANCH_CONDITIONAL:
-					case INSTRUCTION_TYPE.INSTRUCTION_TYPE_BRANCH_CONDITIONAL_CALL:
+					case INSTRUCTION_TYPE.COND_BRANCH:
+					case INSTRUCTION_TYPE.LOOP:
 						// For conditional branch, offset is the selector field if branch is taken.  Otherwise, it is the current instruction's
 						if (condBranchTaken == true)
 						{
@@ -380,14 +380,14 @@ namespace LANLETRA.HDT.Features.BTHBCodeFlow
 
 					// These instrucitons will generate calls intermediate function calls, even if it is an indirect jump.
 					// We will follow the trace.
-					case INSTRUCTION_TYPE.INSTRUCTION_TYPE_OTHER:
-					case INSTRUCTION_TYPE.INSTRUCTION_TYPE_JUMP_ABSOLUTE:
-					case INSTRUCTION_TYPE.INSTRUCTION_TYPE_RET:
-					case INSTRUCTION_TYPE.INSTRUCTION_TYPE_INT:
-					case INSTRUCTION_TYPE.INSTRUCTION_TYPE_CALL_FAR_GATE:
-					case INSTRUCTION_TYPE.INSTRUCTION_TYPE_CALL_FAR_ABSOLUTE:
-					case INSTRUCTION_TYPE.INSTRUCTION_TYPE_JUMP_ABSOLUTE_FAR_OFFSET:
-					case INSTRUCTION_TYPE.INSTRUCTION_TYPE_JUMP_FAR_CALL_GATE:
+					case INSTRUCTION_TYPE.IRET:
+					case INSTRUCTION_TYPE.JMP_INDIR:
+					case INSTRUCTION_TYPE.RET:
+					case INSTRUCTION_TYPE.SYSCALL:
+					case INSTRUCTION_TYPE.CALL_INDIR:
+					case INSTRUCTION_TYPE.CALL_FAR_DIR:
+					case INSTRUCTION_TYPE.JMP_FAR_DIR:
+					case INSTRUCTION_TYPE.SYSRET:
 						// Indirect-type instructions take their destination from the trace entry
 						// fields, not from the decoded bytes.
 						nextOffset = addrFieldVal ;
@@ -407,8 +407,8 @@ namespace LANLETRA.HDT.Features.BTHBCodeFlow
 						followTrace = true ;
 						break ;
 
-					case INSTRUCTION_TYPE.INSTRUCTION_TYPE_CALL:
-					case INSTRUCTION_TYPE.INSTRUCTION_TYPE_JUMP_RELATIVE:
+					case INSTRUCTION_TYPE.CALL_NEAR_REL:
+					case INSTRUCTION_TYPE.JMP_NEAR_REL:
 						nextOffset = currFirstOffset + currInstr.GetJumpDisplacement() ;
 						break ;
 				}
@@ -467,8 +467,8 @@ namespace LANLETRA.HDT.Features.BTHBCodeFlow
 				//
 				// Process the branch loop
 				// first conditional branch loop
-				if (((instrType == INSTRUCTION_TYPE.INSTRUCTION_TYPE_BRANCH_CONDITIONAL) &&	(condBranchTaken == true)) ||
-					(instrType == INSTRUCTION_TYPE.INSTRUCTION_TYPE_BRANCH_CONDITIONAL_CALL))
+				if (((instrType == INSTRUCTION_TYPE.COND_BRANCH) &&	(condBranchTaken == true)) ||
+					(instrType == INSTRUCTION_TYPE.LOOP))
 				{
 					// A taken branch to the same target as the last one counts as one more loop
 					// pass. The first repeat records the end index, and later passes are replayed
@@ -724,8 +724,8 @@ namespace LANLETRA.HDT.Features.BTHBCodeFlow
 						{
 							m_instrsList.Add(instr) ;
 						}
-					}while ((instr != null) && (bDone == false) && (instr.InstructionType() != INSTRUCTION_TYPE.INSTRUCTION_TYPE_BRANCH_CONDITIONAL) &&
-						(instr.InstructionType() != INSTRUCTION_TYPE.INSTRUCTION_TYPE_BRANCH_CONDITIONAL_CALL)) ;
+					}while ((instr != null) && (bDone == false) && (instr.InstructionType() != INSTRUCTION_TYPE.COND_BRANCH) &&
+						(instr.InstructionType() != INSTRUCTION_TYPE.LOOP)) ;
 				}
 			}
 

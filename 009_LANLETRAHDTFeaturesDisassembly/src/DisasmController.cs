@@ -892,8 +892,8 @@ namespace LANLETRA.HDT.Features.Disassembly
             }
 
             INSTRUCTION_TYPE instrType = instrCurr.InstructionType();
-            if ((instrType == INSTRUCTION_TYPE.COND_BRANCH) || (instrType == INSTRUCTION_TYPE.UNCOND_BRANCH) ||
-                (instrType == INSTRUCTION_TYPE.CALL_REL) || (instrType == INSTRUCTION_TYPE.RET))
+            if ((instrType == INSTRUCTION_TYPE.COND_BRANCH) || (instrType == INSTRUCTION_TYPE.JMP_NEAR_REL) ||
+                (instrType == INSTRUCTION_TYPE.CALL_NEAR_REL) || (instrType == INSTRUCTION_TYPE.RET))
             {
                 UInt64 jmpDistance = instrCurr.GetJumpDisplacement();
                 // The target is the end of the current instruction plus the displacement. Example:
