@@ -248,7 +248,7 @@ namespace LANLETRA.HDT.Features.AddressTranslator
                 string retVal = "";
                 // Unknown mode means no translation was attempted, so the address line is left
                 // blank.
-                if (m_opModeType != OP_MODE_TYPE.Unknown)
+                if (m_opModeType != OP_MODE_TYPE.INVALID)
                 {
                     retVal = string.Format("{0:X16} (Linear) = ", m_linearAddress);
                     retVal += string.Format("{0:X16} (Physical)", m_physicalAddress);
@@ -266,11 +266,11 @@ namespace LANLETRA.HDT.Features.AddressTranslator
                 {
                     // Only long mode reports the segment base; real mode and unknown mode also
                     // omit the physical address width.
-                    if (m_opModeType == OP_MODE_TYPE.LongModeOp)
+                    if (m_opModeType == OP_MODE_TYPE.LONG_64)
                     {
                         strTranslationInfo = string.Format("Segment Base Address = {0:X16}, ", SegmentBase);
                     }
-                    if ((m_opModeType != OP_MODE_TYPE.RealModeOp) && (m_opModeType != OP_MODE_TYPE.Unknown))
+                    if ((m_opModeType != OP_MODE_TYPE.LEGACY_16) && (m_opModeType != OP_MODE_TYPE.INVALID))
                     {
                         strTranslationInfo += "Phys Addr Len = " + m_physAddrLen.ToString() + " bits";
                     }

@@ -726,17 +726,17 @@ namespace LANLETRA.HDT.Features.SaveTextReportsFeature
 				// AUTO always reads node 0, core 0, whatever node is being reported.
 				OpMode mode32 = Platform.Current[0, 0].OperatingMode;
 
-				if ((mode32.TypeOpMode == OP_MODE_TYPE.UNREAL) || (mode32.TypeOpMode == OP_MODE_TYPE.REALMODE))
+				if ((mode32.TypeOpMode == OP_MODE_TYPE.COMPATIBLE_16) || (mode32.TypeOpMode == OP_MODE_TYPE.LEGACY_16))
 				{
 					modeString = "16 Bit";
 					disasmMode = 16;
 				}
-				else if ((mode32.TypeOpMode == OP_MODE_TYPE.PROTECTED) || (mode32.TypeOpMode == OP_MODE_TYPE.VM86))
+				else if ((mode32.TypeOpMode == OP_MODE_TYPE.LEGACY_32) || (mode32.TypeOpMode == OP_MODE_TYPE.COMPATIBLE_32))
 				{
 					modeString = "32 Bit";
 					disasmMode = 32;
 				}
-				else if ((mode32.TypeOpMode == OP_MODE_TYPE.LONGMODE))
+				else if ((mode32.TypeOpMode == OP_MODE_TYPE.LONG_64))
 				{
 					modeString = "64 Bit";
 					disasmMode = 64;

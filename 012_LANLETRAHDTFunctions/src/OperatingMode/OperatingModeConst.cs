@@ -15,9 +15,7 @@ namespace LANLETRA.HDT.Functions.OperatingMode
     LEGACY_32,
     COMPATIBLE_32,
     LONG_64,
-    NUM_ITEMS,
-    Unknown = INVALID, LongModeOp = LONG_64, RealModeOp = LEGACY_16,
-    REALMODE = LEGACY_16, UNREAL = COMPATIBLE_16, PROTECTED = LEGACY_32, VM86 = COMPATIBLE_32, LONGMODE = LONG_64
+    NUM_ITEMS
   }; 
   
   /// <summary>
