@@ -573,10 +573,10 @@ namespace LANLETRA.HDT.Features.Breakpoints {
                 if (o is ControllerData) {
                     m_controller.ControllerData = o as ControllerData;
                     if (m_controller.ReaderMode) {
-                        this.gcHWBreakpoints.SetViewState(HDTGridState.FormReadOnly);
-                        this.gcAdvanced.SetViewState(HDTGridState.FormReadOnly);
-                        this.gcSettings.SetViewState(HDTGridState.FormReadOnly);
-                        this.gcSWBreakpoints.SetViewState(HDTGridState.FormReadOnly);
+                        this.gcHWBreakpoints.SetViewState(HDTGridState.READONLY);
+                        this.gcAdvanced.SetViewState(HDTGridState.READONLY);
+                        this.gcSettings.SetViewState(HDTGridState.READONLY);
+                        this.gcSWBreakpoints.SetViewState(HDTGridState.READONLY);
                         nodeCoreController.InitializeNodeCore(m_controller.CoresPerNode);
                         nodeCoreController.ButtonsEnabled = false;
 
@@ -750,12 +750,12 @@ namespace LANLETRA.HDT.Features.Breakpoints {
 
 			// refresh views
 			gcHWBreakpoints.DisplayType = gcHWBreakpoints.DisplayType;
-			gcHWBreakpoints.SetViewState(HDTGridState.FormEdit);
+			gcHWBreakpoints.SetViewState(HDTGridState.NORMAL);
 			if (gcHWBreakpoints.ColWidths[1] < 140) {
 				gcHWBreakpoints.ColWidths[1] = 140;
 			}
 			gcAdvanced.DisplayType = gcAdvanced.DisplayType;
-			gcAdvanced.SetViewState(HDTGridState.FormEdit);
+			gcAdvanced.SetViewState(HDTGridState.NORMAL);
 			if (gcAdvanced.ColWidths[2] < 140) {
 				gcAdvanced.ColWidths[2] = 140;
 			}
@@ -763,7 +763,7 @@ namespace LANLETRA.HDT.Features.Breakpoints {
 				gcAdvanced.ColWidths[4] = 80;
 			}
 			gcConditional.DisplayType = gcAdvanced.DisplayType;
-			gcConditional.SetViewState(HDTGridState.FormEdit);
+			gcConditional.SetViewState(HDTGridState.NORMAL);
 			gcConditional.ColWidths[1] = 150;
 			gcConditional.ColWidths[2] = 150;
 			gcConditional.RowHeights.ResizeToFit(GridRangeInfo.Cols(1, 2));
@@ -813,9 +813,9 @@ namespace LANLETRA.HDT.Features.Breakpoints {
 
 		private void nodeCoreController_AllNodesCoresSelected(object sender, HDTFeatureControllerArgs e) {
 			buBreakSMM.Enabled = false;
-			gcHWBreakpoints.SetViewState(HDTGridState.FormDisabled);
-			gcAdvanced.SetViewState(HDTGridState.FormDisabled);
-			gcConditional.SetViewState(HDTGridState.FormDisabled);
+			gcHWBreakpoints.SetViewState(HDTGridState.NOT_APPLICABLE);
+			gcAdvanced.SetViewState(HDTGridState.NOT_APPLICABLE);
+			gcConditional.SetViewState(HDTGridState.NOT_APPLICABLE);
 		}
 
 		private void nodeCoreController_AllCoresWriteClick(object sender, LANLETRA.HDT.HDTLib.HDTFeatureControllerArgs e) {

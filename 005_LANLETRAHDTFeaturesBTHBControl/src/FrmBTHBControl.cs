@@ -361,13 +361,13 @@ namespace LANLETRA.HDT.Features.BTHBControl
 					m_controller.ControllerData = bd.ControllerData as BTHBControlController.BTHBControllerData;
 					if(m_controller.ReaderMode==true)
 					{
-						gcBTHB.SetViewState(HDTGridState.Grid);
+						gcBTHB.SetViewState(HDTGridState.READONLY);
 						nodeCoreController.InitializeNodeCore(m_controller.CoresPerNode);
 						nodeCoreController.ButtonsEnabled = false;
 					}
 					else
 					{
-						gcBTHB.SetViewState(HDTGridState.Editable);
+						gcBTHB.SetViewState(HDTGridState.NORMAL);
 					}
 				}
 			}
@@ -437,7 +437,7 @@ namespace LANLETRA.HDT.Features.BTHBControl
 				gcBTHB.ColWidths[2] = 75;
 			}
 			gcBTHB.RowHeights.ResizeToFit(GridRangeInfo.Cols(1,2));
-			gcBTHB.SetViewState(HDTGridState.Editable);
+			gcBTHB.SetViewState(HDTGridState.NORMAL);
 		}
 		private void AddBlank(int row)
 		{
@@ -518,7 +518,7 @@ namespace LANLETRA.HDT.Features.BTHBControl
 
 		private void nodeCoreController_AllNodesOrCoresSelected(object sender, HDTFeatureControllerArgs e)
 		{
-			gcBTHB.SetViewState(HDTGridState.Disabled);
+			gcBTHB.SetViewState(HDTGridState.NOT_APPLICABLE);
 		}
 
 		private void miLoad_Click(object sender, EventArgs e)

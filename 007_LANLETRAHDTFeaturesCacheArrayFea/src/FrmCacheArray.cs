@@ -724,7 +724,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
             // If the form is in reader mode just show the form data
             if( m_controller.ReaderMode == true )
             {
-              gcCacheArray.SetViewState( HDTGridState.Reader );
+              gcCacheArray.SetViewState( HDTGridState.READONLY );
               nodeCoreController.InitializeNodeCore( m_controller.CoresPerNode );
               nodeCoreController.ButtonsEnabled = false;
             }
@@ -856,7 +856,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
       if( !m_controller.ReaderMode )
       {
         // Default reader state
-        gcCacheArray.SetViewState( HDTGridState.Default );
+        gcCacheArray.SetViewState( HDTGridState.NORMAL );
 
         // Enable or disable write all based on if the node is dirty
         if( Controller.Data(CurrentNode, CurrentCore).Count > 0 )
@@ -1180,7 +1180,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
     {
       // Ignore this event for ReaderMode
       if( !m_controller.ReaderMode )
-        gcCacheArray.SetViewState( HDTGridState.Readonly );
+        gcCacheArray.SetViewState( HDTGridState.NOT_APPLICABLE );
     }
 
     /// <summary>

@@ -377,7 +377,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
 
 		private void FillRows(HDTGridControl gridControl, int index)
 		{
-			gridControl.SetViewState(HDTGridState.Normal);
+			gridControl.SetViewState(HDTGridState.NORMAL);
 
 			for (int row = 0; row < gridControl.RowCount - 1; row++)
 			{
@@ -436,7 +436,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
 
 		private void FillBankRows(HDTGridControl gridControl, int index)
 		{
-			gridControl.SetViewState(HDTGridState.Normal);
+			gridControl.SetViewState(HDTGridState.NORMAL);
 
 			CacheDisplayField cacheField = null;
 			foreach (CacheDisplayField field in m_controller.Fields[index])
@@ -605,7 +605,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
 			{
 				foreach (HDTGridControl gridControl in m_gridControls)
 				{
-					gridControl.SetViewState(HDTGridState.Disabled);
+					gridControl.SetViewState(HDTGridState.NOT_APPLICABLE);
 				}
 			}
 		}
@@ -673,7 +673,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
                     {
                        foreach (HDTGridControl gridControl in m_gridControls)
                        {
-                          gridControl.SetViewState(HDTGridState.ReadOnly);
+                          gridControl.SetViewState(HDTGridState.READONLY);
                        }
 
                        nodeCoreController.InitializeNodeCore(m_controller.CoresPerNode);

@@ -394,7 +394,7 @@ namespace LANLETRA.HDT.Features.Disassembly
         {
             if (m_controller.ReaderMode)
             {
-                GridMemData.SetViewState(HDTGridState.Read);
+                GridMemData.SetViewState(HDTGridState.READONLY);
                 hdtFeatureController1.ButtonsEnabled = false;
             }
             GridMemData.SetBufferSize(BufferDisplaySize, m_gridBufferDelegate);

@@ -11,12 +11,7 @@ namespace LANLETRA.HDT.HDTLib
     /// <summary>
     /// Display state of a grid cell, separate from the data status in IHDTCell.DataState.
     /// </summary>
-    public enum HDTGridState { NORMAL, NOT_APPLICABLE, READONLY, Normal = NORMAL, View = NOT_APPLICABLE,
-        Default = NORMAL, Disabled = NOT_APPLICABLE, Readonly = NOT_APPLICABLE, Reader = READONLY, ReadOnly = READONLY,
-        VSViewOnly = READONLY, Read = READONLY, ViewOnly = READONLY,
-        FormReadOnly = READONLY, FormEdit = NORMAL, FormDisabled = NOT_APPLICABLE, Grid = READONLY, Editable = NORMAL,
-        READ = READONLY, AllNodesAllCores = READONLY, NormalNodeCore = NORMAL, AllNodesNormalCore = NORMAL
- }
+    public enum HDTGridState { NORMAL, NOT_APPLICABLE, READONLY }
     /// <summary>
     /// IHDTCell Singletone Component (Data, Name, State, GridState, ... etc.)
     /// </summary>

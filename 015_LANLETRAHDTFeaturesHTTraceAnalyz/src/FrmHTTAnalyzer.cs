@@ -627,7 +627,7 @@ namespace LANLETRA.HDT.Features.HTTraceAnalyzer
                     if (m_controller.ReaderMode)
                     {
                         hdtFeatureController.InitializeNodeCore(m_controller.CoresPerNode);
-                        dataGridControl.SetViewState(HDTGridState.READ);
+                        dataGridControl.SetViewState(HDTGridState.READONLY);
                     }
                     dataGridControl.HideCols[(int)COL.TSC] = true;
                     AddEntriesToGrid();

@@ -667,7 +667,7 @@ namespace LANLETRA.HDT.Features.HTTraceDefinition
                     if (this.m_controller.ReaderMode)
                     {
                         this.hdtFeatureController.InitializeNodeCore(this.m_controller.CoresPerNode);
-                        this.regGridControl.SetViewState(HDTGridState.AllNodesAllCores);
+                        this.regGridControl.SetViewState(HDTGridState.READONLY);
                     }
                     AddHdtObjToGrid(hdtFeatureController.GetSelectedNode());
                     RefreshRegisters(this.hdtFeatureController.GetSelectedNode(), HTDConstants.REG_INDEX.START);
@@ -729,7 +729,7 @@ namespace LANLETRA.HDT.Features.HTTraceDefinition
         {
             if (!m_controller.ReaderMode)
             {
-                this.regGridControl.SetViewState(HDTGridState.NormalNodeCore);
+                this.regGridControl.SetViewState(HDTGridState.NORMAL);
             }
             else
             {
@@ -783,7 +783,7 @@ namespace LANLETRA.HDT.Features.HTTraceDefinition
 
         private void hdtFeatureController_AllNodesSelected(object sender, HDTFeatureControllerArgs e)
         {
-            this.regGridControl.SetViewState(HDTGridState.AllNodesNormalCore);
+            this.regGridControl.SetViewState(HDTGridState.NORMAL);
             this.addressControl.SetAllNodes();
 
             //Refresh the cell display value, since it was locked

@@ -191,7 +191,7 @@ namespace LANLETRA.HDT.Features.MemoryDump
 			hdtFeatureController1.NodeCoreEnabled = false;
 			MemAddrInput.Enabled = false;
 			buttonFillMem_Breakpoints.Enabled = false;
-			GridMemData.SetViewState(HDTGridState.VSViewOnly);
+			GridMemData.SetViewState(HDTGridState.READONLY);
 		}
 
 		protected virtual void SetFullMode()

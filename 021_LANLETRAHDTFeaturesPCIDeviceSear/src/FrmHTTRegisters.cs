@@ -316,7 +316,7 @@ namespace LANLETRA.HDT.Features.PCIDeviceSearch
 
             if (!m_controller.ReaderMode)
             {
-                gcPCIRegister.SetViewState(HDTGridState.Normal);
+                gcPCIRegister.SetViewState(HDTGridState.NORMAL);
             }
 
             if (notLoading)
@@ -422,7 +422,7 @@ namespace LANLETRA.HDT.Features.PCIDeviceSearch
 
 		private void fcPCIRegister_AllNodesSelected(object sender, HDTFeatureControllerArgs e)
 		{
-			gcPCIRegister.SetViewState(HDTGridState.View);
+			gcPCIRegister.SetViewState(HDTGridState.NOT_APPLICABLE);
 			menuItem_ViewAddressPointer.Enabled = false;
 		}
 

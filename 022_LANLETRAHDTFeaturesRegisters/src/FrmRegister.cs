@@ -901,9 +901,9 @@ namespace LANLETRA.HDT.Features.Registers
 
 			if (registerController.readerMode)
 			{
-				hdtGridControl1.SetViewState(HDTGridState.ViewOnly);
-				hdtGridControl2.SetViewState(HDTGridState.ViewOnly);
-				hdtGridControl3.SetViewState(HDTGridState.ViewOnly);
+				hdtGridControl1.SetViewState(HDTGridState.READONLY);
+				hdtGridControl2.SetViewState(HDTGridState.READONLY);
+				hdtGridControl3.SetViewState(HDTGridState.READONLY);
 			}
 
 			if (hdtGridControl1 != null && registerController.groupsInfo1 != null && registerController.groupsInfo1.sortable)
@@ -1089,9 +1089,9 @@ namespace LANLETRA.HDT.Features.Registers
 							hdtFeatureController1.ButtonsEnabled = false;
 							Init(data.feature, registerController);
 							hdtFeatureController1.InitializeNodeCore(registerController.CoresPerNode);
-							hdtGridControl1.SetViewState(HDTGridState.ViewOnly);
-							hdtGridControl2.SetViewState(HDTGridState.ViewOnly);
-							hdtGridControl3.SetViewState(HDTGridState.ViewOnly);
+							hdtGridControl1.SetViewState(HDTGridState.READONLY);
+							hdtGridControl2.SetViewState(HDTGridState.READONLY);
+							hdtGridControl3.SetViewState(HDTGridState.READONLY);
 						}
 				}
 				}
