@@ -743,7 +743,7 @@ namespace LANLETRA.HDT.Features.BTHBCodeFlow
             this.BTHBAddressControl.Location = new System.Drawing.Point(0, 0);
             this.BTHBAddressControl.Name = "BTHBAddressControl";
             this.BTHBAddressControl.Size = new System.Drawing.Size(280, 112);
-            this.BTHBAddressControl.StopAddressType = LANLETRA.HDT.HDTLib.TraceAddressControls.TRACE_ADDRESS_TYPE.PHYSICAL_SYSADDR;
+            this.BTHBAddressControl.StopAddressType = LANLETRA.HDT.HDTLib.TraceAddressControls.TRACE_ADDRESS_TYPE.STOPADDRESS_TYPE_PHYSICAL;
             this.BTHBAddressControl.TabIndex = 0;
             // 
             // panel2

@@ -602,7 +602,7 @@ namespace LANLETRA.HDT.Features.BTHBTraceEntry
       this.bthbTraceAddressControl1.Location = new System.Drawing.Point(8, 8);
       this.bthbTraceAddressControl1.Name = "bthbTraceAddressControl1";
       this.bthbTraceAddressControl1.Size = new System.Drawing.Size(280, 72);
-      this.bthbTraceAddressControl1.StopAddressType = LANLETRA.HDT.HDTLib.TraceAddressControls.TRACE_ADDRESS_TYPE.NONE;
+      this.bthbTraceAddressControl1.StopAddressType = LANLETRA.HDT.HDTLib.TraceAddressControls.TRACE_ADDRESS_TYPE.USER_DEFINED;
       this.bthbTraceAddressControl1.TabIndex = 6;
       // 
       // gbFilters
@@ -1067,7 +1067,7 @@ namespace LANLETRA.HDT.Features.BTHBTraceEntry
 
           if (bthbTraceAddressControl1.StopAddress != stopAddress)
           {
-            bthbTraceAddressControl1.StopAddressType = TRACE_ADDRESS_TYPE.NONE;
+            bthbTraceAddressControl1.StopAddressType = TRACE_ADDRESS_TYPE.USER_DEFINED;
           }
           bthbTraceAddressControl1.UpdateAddressFields(m_Controller.dumpedTraceEntries);
           return;

@@ -771,7 +771,7 @@ namespace LANLETRA.HDT.Features.HTTraceAnalyzer
             ArrayList memorySpaceList = new ArrayList();
             this.dataGridControl.CurrentCell.MoveTo(1, 1);
             bool node_all_core_all = hdtFeatureController.AllNodesOrCoresSelected;
-            bool libra_trace_trigger_start_addr = (addressControl.StartAddressType == HTTraceAddressControl.TRACE_ADDRESS_TYPE.LIBRA_TRACE_TRIGGER);
+            bool libra_trace_trigger_start_addr = (addressControl.StartAddressType == HTTraceAddressControl.TRACE_ADDRESS_TYPE.TRACE_CACHE_BUFFER);
             if (!node_all_core_all)
             {
                 goodTraceBuffer = addressControl.CreateMemoryObject(ref memorySpaceList, ref m_startAddress[(uint)e.currentNode], ref m_baseAddress[(uint)e.currentNode], ref m_limitAddress[(uint)e.currentNode]);

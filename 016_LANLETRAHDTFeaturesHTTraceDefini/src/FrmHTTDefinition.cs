@@ -252,7 +252,7 @@ namespace LANLETRA.HDT.Features.HTTraceDefinition
             this.addressControl.Name = "addressControl";
             this.addressControl.Size = new System.Drawing.Size(296, 97);
             this.addressControl.StartTypeString = "User Defined";
-            this.addressControl.StopAddressType = LANLETRA.HDT.HDTLib.TraceAddressControls.TRACE_ADDRESS_TYPE.STOPADDRESS_USER_DEFINED;
+            this.addressControl.StopAddressType = LANLETRA.HDT.HDTLib.TraceAddressControls.TRACE_ADDRESS_TYPE.USER_DEFINED;
             this.addressControl.StopTypeString = "User Defined";
             this.addressControl.TabIndex = 3;
             // 

@@ -27,8 +27,7 @@ namespace LANLETRA.HDT.HDTLib.TraceAddressControls
             TRACE_BUFFER_PLUS = 4,
             TRACE_BUFFER_MINUS = 5,
             TRACE_CACHE_BUFFER = 6,
-            INVALID = -1,
-            LIBRA_TRACE_TRIGGER = TRACE_CACHE_BUFFER
+            INVALID = -1
         }
 
         private Register	m_regControl = null;
