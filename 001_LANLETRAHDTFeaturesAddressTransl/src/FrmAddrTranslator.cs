@@ -371,7 +371,7 @@ namespace LANLETRA.HDT.Features.AddressTranslator {
             this.memoryAddressInput.BackColor = System.Drawing.SystemColors.ControlLight;
             this.memoryAddressInput.ContextMenu = this.cmAddressTranslator;
             this.memoryAddressInput.core = null;
-            this.memoryAddressInput.DisplaySize = LANLETRA.HDT.HDTLib.DataDisplayType.Hexadecimal;
+            this.memoryAddressInput.DisplaySize = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.memoryAddressInput.Dock = System.Windows.Forms.DockStyle.Fill;
             this.memoryAddressInput.Location = new System.Drawing.Point(0, 0);
             this.memoryAddressInput.Name = "memoryAddressInput";
@@ -410,7 +410,7 @@ namespace LANLETRA.HDT.Features.AddressTranslator {
             this.hdtGridControl.ContextMenu = this.cmAddressTranslator;
             this.hdtGridControl.Data = ((Syncfusion.Windows.Forms.Grid.GridData)(resources.GetObject("hdtGridControl.Data")));
             this.hdtGridControl.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.None;
-            this.hdtGridControl.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.Hex;
+            this.hdtGridControl.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.hdtGridControl.Dock = System.Windows.Forms.DockStyle.Fill;
             this.hdtGridControl.Location = new System.Drawing.Point(0, 56);
             this.hdtGridControl.Name = "hdtGridControl";
@@ -426,7 +426,7 @@ namespace LANLETRA.HDT.Features.AddressTranslator {
             this.bitGridControl.ColCount = 4;
             this.bitGridControl.Data = ((Syncfusion.Windows.Forms.Grid.GridData)(resources.GetObject("bitGridControl.Data")));
             this.bitGridControl.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.None;
-            this.bitGridControl.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.Hex;
+            this.bitGridControl.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.bitGridControl.Dock = System.Windows.Forms.DockStyle.Top;
             this.bitGridControl.Location = new System.Drawing.Point(0, 24);
             this.bitGridControl.Name = "bitGridControl";

@@ -119,7 +119,7 @@ namespace LANLETRA.HDT.Features.BinaryFileDownload
             this.hdtGridControl1.ColWidths = ((Syncfusion.Windows.Forms.Grid.GridModelRowColSizeIndexer)(resources.GetObject("hdtGridControl1.ColWidths")));
             this.hdtGridControl1.Data = ((Syncfusion.Windows.Forms.Grid.GridData)(resources.GetObject("hdtGridControl1.Data")));
             this.hdtGridControl1.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.Solid;
-            this.hdtGridControl1.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.Hex;
+            this.hdtGridControl1.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.hdtGridControl1.Font = new System.Drawing.Font("Courier New", 9F);
             this.hdtGridControl1.Location = new System.Drawing.Point(40, 48);
             this.hdtGridControl1.Name = "hdtGridControl1";
@@ -170,7 +170,7 @@ namespace LANLETRA.HDT.Features.BinaryFileDownload
             this.memoryAddressInput1.AddrType = LANLETRA.HDT.Functions.Memory.ADDRESS_TYPE.PHYSICAL;
             this.memoryAddressInput1.AutoPhysType = false;
             this.memoryAddressInput1.core = null;
-            this.memoryAddressInput1.DisplaySize = LANLETRA.HDT.HDTLib.DataDisplayType.QWORD;
+            this.memoryAddressInput1.DisplaySize = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_64BIT;
             this.memoryAddressInput1.Location = new System.Drawing.Point(40, 48);
             this.memoryAddressInput1.Name = "memoryAddressInput1";
             this.memoryAddressInput1.Size = new System.Drawing.Size(538, 59);

@@ -277,7 +277,7 @@ namespace LANLETRA.HDT.Features.Breakpoints {
             this.gcSWBreakpoints.ColWidths = ((Syncfusion.Windows.Forms.Grid.GridModelRowColSizeIndexer)(resources.GetObject("gcSWBreakpoints.ColWidths")));
             this.gcSWBreakpoints.ContextMenu = this.cmBreakpoints;
             this.gcSWBreakpoints.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.Office2003;
-            this.gcSWBreakpoints.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.Hex;
+            this.gcSWBreakpoints.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.gcSWBreakpoints.HScrollBehavior = Syncfusion.Windows.Forms.Grid.GridScrollbarMode.Automatic | Syncfusion.Windows.Forms.Grid.GridScrollbarMode.DetectIfShared;
             this.gcSWBreakpoints.Location = new System.Drawing.Point(120, 400);
             this.gcSWBreakpoints.Name = "gcSWBreakpoints";
@@ -336,7 +336,7 @@ namespace LANLETRA.HDT.Features.Breakpoints {
             this.gcConditional.ActivateCurrentCellBehavior = Syncfusion.Windows.Forms.Grid.GridCellActivateAction.ActivateAndEnterEdit;
             this.gcConditional.ContextMenu = this.cmBreakpoints;
             this.gcConditional.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.Office2003;
-            this.gcConditional.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.Hex;
+            this.gcConditional.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.gcConditional.Location = new System.Drawing.Point(8, 152);
             this.gcConditional.Name = "gcConditional";
             this.gcConditional.SelectCellsMouseButtonsMask = System.Windows.Forms.MouseButtons.Left | System.Windows.Forms.MouseButtons.Right;
@@ -357,7 +357,7 @@ namespace LANLETRA.HDT.Features.Breakpoints {
             this.gcSettings.ActivateCurrentCellBehavior = Syncfusion.Windows.Forms.Grid.GridCellActivateAction.ActivateAndEnterEdit;
             this.gcSettings.ColCount = 1;
             this.gcSettings.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.Office2003;
-            this.gcSettings.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.Hex;
+            this.gcSettings.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.gcSettings.Location = new System.Drawing.Point(8, 120);
             this.gcSettings.Name = "gcSettings";
             this.gcSettings.RowCount = 2;
@@ -371,7 +371,7 @@ namespace LANLETRA.HDT.Features.Breakpoints {
             this.gcAdvanced.ActivateCurrentCellBehavior = Syncfusion.Windows.Forms.Grid.GridCellActivateAction.ActivateAndEnterEdit;
             this.gcAdvanced.ContextMenu = this.cmBreakpoints;
             this.gcAdvanced.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.Office2003;
-            this.gcAdvanced.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.Hex;
+            this.gcAdvanced.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.gcAdvanced.Location = new System.Drawing.Point(8, 154);
             this.gcAdvanced.Name = "gcAdvanced";
             this.gcAdvanced.SelectCellsMouseButtonsMask = System.Windows.Forms.MouseButtons.Left | System.Windows.Forms.MouseButtons.Right;
@@ -411,7 +411,7 @@ namespace LANLETRA.HDT.Features.Breakpoints {
             this.gcHWBreakpoints.ActivateCurrentCellBehavior = Syncfusion.Windows.Forms.Grid.GridCellActivateAction.ActivateAndEnterEdit;
             this.gcHWBreakpoints.ContextMenu = this.cmBreakpoints;
             this.gcHWBreakpoints.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.Office2003;
-            this.gcHWBreakpoints.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.Hex;
+            this.gcHWBreakpoints.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.gcHWBreakpoints.HScrollBehavior = Syncfusion.Windows.Forms.Grid.GridScrollbarMode.Disabled;
             this.gcHWBreakpoints.Location = new System.Drawing.Point(8, 16);
             this.gcHWBreakpoints.Name = "gcHWBreakpoints";

@@ -674,7 +674,7 @@ namespace LANLETRA.HDT.Features.BTHBCodeFlow
             this.gridColors.AllowDrop = true;
             this.gridColors.ContextMenu = this.contextMenu1;
             this.gridColors.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.Dash;
-            this.gridColors.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.Octal;
+            this.gridColors.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.gridColors.Location = new System.Drawing.Point(560, 0);
             this.gridColors.Name = "gridColors";
             this.gridColors.SelectCellsMouseButtonsMask = ((System.Windows.Forms.MouseButtons)((System.Windows.Forms.MouseButtons.Left | System.Windows.Forms.MouseButtons.Middle)));
@@ -724,7 +724,7 @@ namespace LANLETRA.HDT.Features.BTHBCodeFlow
             this.gridRegisters.ContextMenu = this.contextMenu1;
             this.gridRegisters.Data = ((Syncfusion.Windows.Forms.Grid.GridData)(resources.GetObject("gridRegisters.Data")));
             this.gridRegisters.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.Dash;
-            this.gridRegisters.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.Octal;
+            this.gridRegisters.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.gridRegisters.Location = new System.Drawing.Point(288, 0);
             this.gridRegisters.Name = "gridRegisters";
             this.gridRegisters.Properties.ColHeaders = false;
@@ -762,7 +762,7 @@ namespace LANLETRA.HDT.Features.BTHBCodeFlow
             this.gridCodeFlow.AllowDrop = true;
             this.gridCodeFlow.ContextMenu = this.contextMenu1;
             this.gridCodeFlow.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.Dash;
-            this.gridCodeFlow.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.Octal;
+            this.gridCodeFlow.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.gridCodeFlow.Dock = System.Windows.Forms.DockStyle.Fill;
             this.gridCodeFlow.Location = new System.Drawing.Point(0, 0);
             this.gridCodeFlow.Name = "gridCodeFlow";

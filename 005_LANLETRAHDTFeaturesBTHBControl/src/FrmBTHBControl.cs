@@ -125,7 +125,7 @@ namespace LANLETRA.HDT.Features.BTHBControl
 			this.gcBTHB.ActivateCurrentCellBehavior = Syncfusion.Windows.Forms.Grid.GridCellActivateAction.DblClickOnCell;
 			this.gcBTHB.ContextMenu = this.cmBTHB;
 			this.gcBTHB.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.Solid;
-			this.gcBTHB.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.Binary;
+			this.gcBTHB.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
 			this.gcBTHB.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.gcBTHB.Location = new System.Drawing.Point(0, 0);
 			this.gcBTHB.Name = "gcBTHB";

@@ -424,7 +424,7 @@ namespace LANLETRA.HDT.Features.BTHBTraceEntry
                                                                                                       Syncfusion.Windows.Forms.Grid.GridRangeInfo.Cells(2, 6, 3, 6)});
       this.hdtGridControl1.Data = ((Syncfusion.Windows.Forms.Grid.GridData)(resources.GetObject("hdtGridControl1.Data")));
       this.hdtGridControl1.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.FlatTrack;
-      this.hdtGridControl1.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.BranchTraceData;
+      this.hdtGridControl1.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_96BIT;
       this.hdtGridControl1.Dock = System.Windows.Forms.DockStyle.Fill;
       this.hdtGridControl1.Font = new System.Drawing.Font("Courier New", 8F);
       this.hdtGridControl1.Location = new System.Drawing.Point(0, 0);

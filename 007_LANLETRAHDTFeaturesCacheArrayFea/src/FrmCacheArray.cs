@@ -375,7 +375,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
       this.gcCacheArray.Data = ((Syncfusion.Windows.Forms.Grid.GridData)(resources.GetObject("gcCacheArray.Data")));
       this.gcCacheArray.DefaultColWidth = 100;
       this.gcCacheArray.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.Custom;
-      this.gcCacheArray.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.AllLabels;
+      this.gcCacheArray.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
       this.gcCacheArray.Font = new System.Drawing.Font("Courier New", 9F);
       this.gcCacheArray.HideCols = ((Syncfusion.Windows.Forms.Grid.GridModelHideRowColsIndexer)(resources.GetObject("gcCacheArray.HideCols")));
       this.gcCacheArray.Location = new System.Drawing.Point(0, 0);
@@ -480,7 +480,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
       this.gcIndexCount.ColCount = 1;
       this.gcIndexCount.Data = ((Syncfusion.Windows.Forms.Grid.GridData)(resources.GetObject("gcIndexCount.Data")));
       this.gcIndexCount.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.Custom;
-      this.gcIndexCount.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.AllLabels;
+      this.gcIndexCount.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
       this.gcIndexCount.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F);
       this.gcIndexCount.Location = new System.Drawing.Point(248, 224);
       this.gcIndexCount.Name = "gcIndexCount";
@@ -509,7 +509,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
       this.gcStartIndex.ColCount = 1;
       this.gcStartIndex.Data = ((Syncfusion.Windows.Forms.Grid.GridData)(resources.GetObject("gcStartIndex.Data")));
       this.gcStartIndex.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.Custom;
-      this.gcStartIndex.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.AllLabels;
+      this.gcStartIndex.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
       this.gcStartIndex.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F);
       this.gcStartIndex.Location = new System.Drawing.Point(72, 224);
       this.gcStartIndex.Name = "gcStartIndex";

@@ -153,7 +153,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
             this.memoryAddressInput.AddrType = LANLETRA.HDT.Functions.Memory.ADDRESS_TYPE.LINEAR;
             this.memoryAddressInput.AutoPhysType = false;
             this.memoryAddressInput.core = null;
-            this.memoryAddressInput.DisplaySize = LANLETRA.HDT.HDTLib.DataDisplayType.Doubleword;
+            this.memoryAddressInput.DisplaySize = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_32BIT;
             this.memoryAddressInput.Dock = System.Windows.Forms.DockStyle.Top;
             this.memoryAddressInput.Location = new System.Drawing.Point(0, 0);
             this.memoryAddressInput.Name = "memoryAddressInput";

@@ -2080,7 +2080,7 @@ namespace LANLETRA.HDT.Features.EventsTrigger
             this.gridIf.ColWidths = ((Syncfusion.Windows.Forms.Grid.GridModelRowColSizeIndexer)(resources.GetObject("gridIf.ColWidths")));
             this.gridIf.ContextMenu = this.contextMenu2;
             this.gridIf.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.FlatTrackBar;
-            this.gridIf.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.CPU_REG;
+            this.gridIf.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.gridIf.Dock = System.Windows.Forms.DockStyle.Fill;
             this.gridIf.Location = new System.Drawing.Point(0, 24);
             this.gridIf.Name = "gridIf";
@@ -2128,7 +2128,7 @@ namespace LANLETRA.HDT.Features.EventsTrigger
             this.gridThen.ActivateCurrentCellBehavior = Syncfusion.Windows.Forms.Grid.GridCellActivateAction.DblClickOnCell;
             this.gridThen.ContextMenu = this.contextMenu2;
             this.gridThen.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.FlatTrackBar;
-            this.gridThen.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.CPU_REG;
+            this.gridThen.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.gridThen.Dock = System.Windows.Forms.DockStyle.Fill;
             this.gridThen.Location = new System.Drawing.Point(0, 24);
             this.gridThen.Name = "gridThen";

@@ -850,7 +850,7 @@ namespace LANLETRA.HDT.Features.EventsTrigger
       this.gridCounters.ColCount = 4;
       this.gridCounters.ColWidths = ((Syncfusion.Windows.Forms.Grid.GridModelRowColSizeIndexer)(resources.GetObject("gridCounters.ColWidths")));
       this.gridCounters.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.None;
-      this.gridCounters.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.Hex;
+      this.gridCounters.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
       this.gridCounters.HideCols = ((Syncfusion.Windows.Forms.Grid.GridModelHideRowColsIndexer)(resources.GetObject("gridCounters.HideCols")));
       this.gridCounters.Location = new System.Drawing.Point(0, 40);
       this.gridCounters.Name = "gridCounters";
@@ -886,7 +886,7 @@ namespace LANLETRA.HDT.Features.EventsTrigger
       this.gridStates.ActivateCurrentCellBehavior = Syncfusion.Windows.Forms.Grid.GridCellActivateAction.DblClickOnCell;
       this.gridStates.ContextMenu = this.contextMenu1;
       this.gridStates.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.None;
-      this.gridStates.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.Hex;
+      this.gridStates.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
       this.gridStates.Dock = System.Windows.Forms.DockStyle.Fill;
       this.gridStates.Location = new System.Drawing.Point(0, 0);
       this.gridStates.Name = "gridStates";

@@ -56,13 +56,6 @@ namespace LANLETRA.HDT.HDTLib
         DISP_80BIT=80,
         DISP_96BIT=96,
         DISP_128BIT=128,
-        DISP_NORMAL=129,
-        ExcludeCondense=DISP_NORMAL, A = DISP_NORMAL, Horizontal = DISP_NORMAL, HexaDecimal = DISP_NORMAL, ExtraLarge = DISP_NORMAL, Register = DISP_NORMAL,
-        DWORD = DISP_32BIT, Doubleword = DISP_32BIT, AllLabels = DISP_NORMAL, Default = DISP_NORMAL, Hex = DISP_NORMAL, Dec = DISP_NORMAL, Bin = DISP_NORMAL, Ascii = DISP_NORMAL,
-        Byte = DISP_8BIT, Dword = DISP_32BIT, DQword = DISP_128BIT, Descriptor = DISP_NORMAL,
-        Hexadecimal = DISP_NORMAL, QWORD = DISP_64BIT, Octal = DISP_NORMAL,
-        DataAndState=DISP_NORMAL, RequiresPublicID=DISP_NORMAL, ANY_MSR=DISP_NORMAL,
-        Binary = DISP_NORMAL, BranchTraceData = DISP_96BIT,
-        GridLineBold3d = DISP_NORMAL, HTTRACE = DISP_NORMAL, TEXT = DISP_NORMAL, ROW_BASED = DISP_NORMAL, BIT = DISP_NORMAL, CPU_REG = DISP_NORMAL
+        DISP_NORMAL=129
     }
 }

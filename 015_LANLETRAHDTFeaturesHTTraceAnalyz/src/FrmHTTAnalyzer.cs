@@ -221,7 +221,7 @@ namespace LANLETRA.HDT.Features.HTTraceAnalyzer
             this.filterGrid.ColWidths = ((Syncfusion.Windows.Forms.Grid.GridModelRowColSizeIndexer)(resources.GetObject("filterGrid.ColWidths")));
             this.filterGrid.Data = ((Syncfusion.Windows.Forms.Grid.GridData)(resources.GetObject("filterGrid.Data")));
             this.filterGrid.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.WindowsXPThemed;
-            this.filterGrid.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.TEXT;
+            this.filterGrid.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.filterGrid.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F);
             this.filterGrid.Location = new System.Drawing.Point(232, 16);
             this.filterGrid.Name = "filterGrid";
@@ -304,7 +304,7 @@ namespace LANLETRA.HDT.Features.HTTraceAnalyzer
             this.dataGridControl.ContextMenu = this.contextMenu;
             this.dataGridControl.Data = ((Syncfusion.Windows.Forms.Grid.GridData)(resources.GetObject("dataGridControl.Data")));
             this.dataGridControl.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.WindowsXPThemed;
-            this.dataGridControl.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.TEXT;
+            this.dataGridControl.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.dataGridControl.Dock = System.Windows.Forms.DockStyle.Fill;
             this.dataGridControl.Location = new System.Drawing.Point(0, 0);
             this.dataGridControl.Name = "dataGridControl";

@@ -120,7 +120,7 @@ namespace LANLETRA.HDT.Features.HTTraceDefinition {
 			this.ifGridControl.ColCount = 8;
 			this.ifGridControl.Data = ((Syncfusion.Windows.Forms.Grid.GridData)(resources.GetObject("ifGridControl.Data")));
 			this.ifGridControl.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.Standard;
-			this.ifGridControl.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.GridLineBold3d;
+			this.ifGridControl.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
 			this.ifGridControl.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.ifGridControl.Location = new System.Drawing.Point(0, 24);
 			this.ifGridControl.Name = "ifGridControl";
@@ -172,7 +172,7 @@ namespace LANLETRA.HDT.Features.HTTraceDefinition {
 			this.thenGridControl.ColCount = 8;
 			this.thenGridControl.Data = ((Syncfusion.Windows.Forms.Grid.GridData)(resources.GetObject("thenGridControl.Data")));
 			this.thenGridControl.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.Standard;
-			this.thenGridControl.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.GridLineBold3d;
+			this.thenGridControl.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
 			this.thenGridControl.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.thenGridControl.Location = new System.Drawing.Point(0, 24);
 			this.thenGridControl.Name = "thenGridControl";

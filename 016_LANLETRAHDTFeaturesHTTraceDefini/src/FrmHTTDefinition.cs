@@ -167,7 +167,7 @@ namespace LANLETRA.HDT.Features.HTTraceDefinition
             this.regGridControl.ContextMenu = this.contextMenu;
             this.regGridControl.Data = (Syncfusion.Windows.Forms.Grid.GridData)resources.GetObject("regGridControl.Data");
             this.regGridControl.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.ExcelDouble;
-            this.regGridControl.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.HTTRACE;
+            this.regGridControl.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.regGridControl.Dock = System.Windows.Forms.DockStyle.Fill;
             this.regGridControl.HScrollBehavior = Syncfusion.Windows.Forms.Grid.GridScrollbarMode.Automatic;
             this.regGridControl.Location = new System.Drawing.Point(0, 0);

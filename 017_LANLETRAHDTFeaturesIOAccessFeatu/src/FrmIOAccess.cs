@@ -123,7 +123,7 @@ namespace LANLETRA.HDT.Features.IOAccessFeature
             this.gcIOHistory.ContextMenu = this.ctxIOAccess;
             this.gcIOHistory.Data = ((Syncfusion.Windows.Forms.Grid.GridData)(resources.GetObject("gcIOHistory.Data")));
             this.gcIOHistory.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.Custom;
-            this.gcIOHistory.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.Default;
+            this.gcIOHistory.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.gcIOHistory.Dock = System.Windows.Forms.DockStyle.Fill;
             this.gcIOHistory.Location = new System.Drawing.Point(0, 80);
             this.gcIOHistory.Name = "gcIOHistory";
@@ -156,7 +156,7 @@ namespace LANLETRA.HDT.Features.IOAccessFeature
             this.gcInputValues.ColCount = 2;
             this.gcInputValues.Data = ((Syncfusion.Windows.Forms.Grid.GridData)(resources.GetObject("gcInputValues.Data")));
             this.gcInputValues.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.Custom;
-            this.gcInputValues.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.Default;
+            this.gcInputValues.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.gcInputValues.Location = new System.Drawing.Point(8, 16);
             this.gcInputValues.Name = "gcInputValues";
             this.gcInputValues.Properties.ColHeaders = false;

@@ -250,7 +250,7 @@ namespace LANLETRA.HDT.Features.IOApicFeature
 			this.gcAPICLocator.Data = ((Syncfusion.Windows.Forms.Grid.GridData)(resources.GetObject("gcAPICLocator.Data")));
 			this.gcAPICLocator.DefaultColWidth = 90;
 			this.gcAPICLocator.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.Solid;
-			this.gcAPICLocator.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.Hex;
+			this.gcAPICLocator.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
 			this.gcAPICLocator.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.gcAPICLocator.Location = new System.Drawing.Point(0, 0);
 			this.gcAPICLocator.Name = "gcAPICLocator";

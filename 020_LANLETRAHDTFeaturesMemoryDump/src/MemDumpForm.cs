@@ -671,7 +671,7 @@ namespace LANLETRA.HDT.Features.MemoryDump
             this.MemAddrInput.AutoPhysType = false;
             this.MemAddrInput.ContextMenu = this.contextMenu1;
             this.MemAddrInput.core = null;
-            this.MemAddrInput.DisplaySize = LANLETRA.HDT.HDTLib.DataDisplayType.Byte;
+            this.MemAddrInput.DisplaySize = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_8BIT;
             this.MemAddrInput.Dock = System.Windows.Forms.DockStyle.Fill;
             this.MemAddrInput.Location = new System.Drawing.Point(0, 0);
             this.MemAddrInput.Name = "MemAddrInput";
@@ -774,7 +774,7 @@ namespace LANLETRA.HDT.Features.MemoryDump
             this.GridMemData.ColCount = 100;
             this.GridMemData.ContextMenu = this.contextMenu1;
             this.GridMemData.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.DashDotDot;
-            this.GridMemData.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.Descriptor;
+            this.GridMemData.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.GridMemData.Dock = System.Windows.Forms.DockStyle.Fill;
             this.GridMemData.Location = new System.Drawing.Point(0, 0);
             this.GridMemData.Name = "GridMemData";

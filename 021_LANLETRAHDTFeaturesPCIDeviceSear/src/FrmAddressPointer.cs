@@ -94,7 +94,7 @@ namespace LANLETRA.HDT.Features.PCIDeviceSearch
             this.hdtGridControl.ColWidths = ((Syncfusion.Windows.Forms.Grid.GridModelRowColSizeIndexer)(res_man.GetObject("hdtGridControl.ColWidths")));
             this.hdtGridControl.Data = ((Syncfusion.Windows.Forms.Grid.GridData)(res_man.GetObject("hdtGridControl.Data")));
             this.hdtGridControl.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.FlatTrim;
-            this.hdtGridControl.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.A;
+            this.hdtGridControl.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.hdtGridControl.Dock = System.Windows.Forms.DockStyle.Fill;
             this.hdtGridControl.Location = new System.Drawing.Point(0, 0);
             this.hdtGridControl.Name = "hdtGridControl";

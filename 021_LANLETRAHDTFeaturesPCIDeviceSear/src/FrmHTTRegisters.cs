@@ -130,7 +130,7 @@ namespace LANLETRA.HDT.Features.PCIDeviceSearch
 
                 this.gcExtraGrid.Name = "gcExtraGrid";
                 this.gcExtraGrid.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.Office2003;
-                this.gcExtraGrid.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.Horizontal;
+                this.gcExtraGrid.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
                 this.gcExtraGrid.Properties.RowHeaders = false;
                 this.gcExtraGrid.Properties.ColHeaders = true;
                 this.gcExtraGrid.Properties.BackgroundColor = System.Drawing.SystemColors.ControlLight;

@@ -372,7 +372,7 @@ namespace LANLETRA.HDT.Features.PCIDeviceSearch
             this.gcConfigSpace.ContextMenu = this.ctxtPCIConfigSpace;
             this.gcConfigSpace.Data = ((Syncfusion.Windows.Forms.Grid.GridData)(resources.GetObject("gcConfigSpace.Data")));
             this.gcConfigSpace.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.FlatThin;
-            this.gcConfigSpace.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.HexaDecimal;
+            this.gcConfigSpace.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.gcConfigSpace.Dock = System.Windows.Forms.DockStyle.Fill;
             this.gcConfigSpace.HScrollBehavior = Syncfusion.Windows.Forms.Grid.GridScrollbarMode.Disabled;
             this.gcConfigSpace.Location = new System.Drawing.Point(0, 0);

@@ -173,7 +173,7 @@ namespace LANLETRA.HDT.Features.PCIDeviceSearch
 			this.gcPCISearch.Data = ((Syncfusion.Windows.Forms.Grid.GridData)(resources.GetObject("gcPCISearch.Data")));
 			this.gcPCISearch.DefaultColWidth = 90;
 			this.gcPCISearch.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.Flat;
-			this.gcPCISearch.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.ExtraLarge;
+			this.gcPCISearch.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
 			this.gcPCISearch.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.gcPCISearch.Location = new System.Drawing.Point(0, 0);
 			this.gcPCISearch.Name = "gcPCISearch";

@@ -251,7 +251,7 @@ namespace LANLETRA.HDT.Features.PCIDeviceSearch
             this.gcPCIRegister.ContextMenu = this.ctxtPCIRegisters;
             this.gcPCIRegister.Data = ((Syncfusion.Windows.Forms.Grid.GridData)(resources.GetObject("gcPCIRegister.Data")));
             this.gcPCIRegister.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.Extended;
-            this.gcPCIRegister.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.Register;
+            this.gcPCIRegister.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.gcPCIRegister.Dock = System.Windows.Forms.DockStyle.Fill;
             this.gcPCIRegister.Location = new System.Drawing.Point(0, 24);
             this.gcPCIRegister.Name = "gcPCIRegister";

@@ -432,7 +432,7 @@ namespace LANLETRA.HDT.Features.Registers
 			this.hdtGridControl1.ActivateCurrentCellBehavior = Syncfusion.Windows.Forms.Grid.GridCellActivateAction.ActivateCellDifferentColRowOrMode;
 			this.hdtGridControl1.ContextMenu = this.contextMenuGrid;
 			this.hdtGridControl1.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.Custom3D;
-			this.hdtGridControl1.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DataAndState;
+			this.hdtGridControl1.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
 			this.hdtGridControl1.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.hdtGridControl1.Location = new System.Drawing.Point(0, 16);
 			this.hdtGridControl1.Name = "hdtGridControl1";
@@ -462,7 +462,7 @@ namespace LANLETRA.HDT.Features.Registers
 			this.hdtGridControl2.ActivateCurrentCellBehavior = Syncfusion.Windows.Forms.Grid.GridCellActivateAction.ActivateCellDifferentColRowOrMode;
 			this.hdtGridControl2.ContextMenu = this.contextMenuGrid;
 			this.hdtGridControl2.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.Custom3D;
-			this.hdtGridControl2.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DataAndState;
+			this.hdtGridControl2.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
 			this.hdtGridControl2.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.hdtGridControl2.Location = new System.Drawing.Point(0, 24);
 			this.hdtGridControl2.Name = "hdtGridControl2";
@@ -492,7 +492,7 @@ namespace LANLETRA.HDT.Features.Registers
 			this.hdtGridControl3.ActivateCurrentCellBehavior = Syncfusion.Windows.Forms.Grid.GridCellActivateAction.ActivateCellDifferentColRowOrMode;
 			this.hdtGridControl3.ContextMenu = this.contextMenuGrid;
 			this.hdtGridControl3.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.Custom3D;
-			this.hdtGridControl3.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DataAndState;
+			this.hdtGridControl3.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
 			this.hdtGridControl3.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.hdtGridControl3.Location = new System.Drawing.Point(0, 24);
 			this.hdtGridControl3.Name = "hdtGridControl3";
@@ -528,7 +528,7 @@ namespace LANLETRA.HDT.Features.Registers
 			// 
 			this.hdtGridControlInput.ActivateCurrentCellBehavior = Syncfusion.Windows.Forms.Grid.GridCellActivateAction.ActivateCellDifferentColRowOrMode;
 			this.hdtGridControlInput.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.Custom3D;
-			this.hdtGridControlInput.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DataAndState;
+			this.hdtGridControlInput.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
 			this.hdtGridControlInput.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.hdtGridControlInput.Location = new System.Drawing.Point(0, 0);
 			this.hdtGridControlInput.Name = "hdtGridControlInput";

@@ -139,7 +139,7 @@ namespace LANLETRA.HDT.Features.SaveTextReportsFeature
             this.saveTextGrid.CoveredRanges.Add(Syncfusion.Windows.Forms.Grid.GridRangeInfo.Cells(8, 6, 8, 7));
             this.saveTextGrid.Data = ((Syncfusion.Windows.Forms.Grid.GridData)(resources.GetObject("saveTextGrid.Data")));
             this.saveTextGrid.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.None;
-            this.saveTextGrid.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.ROW_BASED;
+            this.saveTextGrid.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.saveTextGrid.HScrollBehavior = Syncfusion.Windows.Forms.Grid.GridScrollbarMode.Disabled;
             this.saveTextGrid.Location = new System.Drawing.Point(8, 7);
             this.saveTextGrid.Name = "saveTextGrid";
@@ -201,7 +201,7 @@ namespace LANLETRA.HDT.Features.SaveTextReportsFeature
             this.memAddressInputDump.AddrType = LANLETRA.HDT.Functions.Memory.ADDRESS_TYPE.LINEAR;
             this.memAddressInputDump.AutoPhysType = false;
             this.memAddressInputDump.core = null;
-            this.memAddressInputDump.DisplaySize = LANLETRA.HDT.HDTLib.DataDisplayType.BIT;
+            this.memAddressInputDump.DisplaySize = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.memAddressInputDump.Location = new System.Drawing.Point(12, 47);
             this.memAddressInputDump.Name = "memAddressInputDump";
             this.memAddressInputDump.Size = new System.Drawing.Size(538, 59);
@@ -282,7 +282,7 @@ namespace LANLETRA.HDT.Features.SaveTextReportsFeature
             this.memAddressInputDisassembly.AddrType = LANLETRA.HDT.Functions.Memory.ADDRESS_TYPE.LINEAR;
             this.memAddressInputDisassembly.AutoPhysType = false;
             this.memAddressInputDisassembly.core = null;
-            this.memAddressInputDisassembly.DisplaySize = LANLETRA.HDT.HDTLib.DataDisplayType.BIT;
+            this.memAddressInputDisassembly.DisplaySize = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.memAddressInputDisassembly.Location = new System.Drawing.Point(12, 140);
             this.memAddressInputDisassembly.Name = "memAddressInputDisassembly";
             this.memAddressInputDisassembly.Size = new System.Drawing.Size(538, 59);

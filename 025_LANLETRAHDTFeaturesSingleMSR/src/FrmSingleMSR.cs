@@ -179,7 +179,7 @@ namespace LANLETRA.HDT.Features.SingleMSR
 			this.singleMSRGrid.CoveredRanges.Add(Syncfusion.Windows.Forms.Grid.GridRangeInfo.Cells(2, 2, 2, 3));
 			this.singleMSRGrid.Data = ((Syncfusion.Windows.Forms.Grid.GridData)(resources.GetObject("singleMSRGrid.Data")));
 			this.singleMSRGrid.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.WhiteWithBlackBorder;
-			this.singleMSRGrid.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.RequiresPublicID;
+			this.singleMSRGrid.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
 			this.singleMSRGrid.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.singleMSRGrid.Location = new System.Drawing.Point(0, 0);
 			this.singleMSRGrid.Name = "singleMSRGrid";

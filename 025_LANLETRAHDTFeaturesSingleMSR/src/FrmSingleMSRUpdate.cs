@@ -138,7 +138,7 @@ namespace LANLETRA.HDT.Features.SingleMSR
             this.singleMSRGrid.ColWidths = ((Syncfusion.Windows.Forms.Grid.GridModelRowColSizeIndexer)(resources.GetObject("singleMSRGrid.ColWidths")));
             this.singleMSRGrid.Data = ((Syncfusion.Windows.Forms.Grid.GridData)(resources.GetObject("singleMSRGrid.Data")));
             this.singleMSRGrid.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.WithBorder;
-            this.singleMSRGrid.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.ANY_MSR;
+            this.singleMSRGrid.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.singleMSRGrid.HScrollBehavior = Syncfusion.Windows.Forms.Grid.GridScrollbarMode.Disabled;
             this.singleMSRGrid.Location = new System.Drawing.Point(0, 0);
             this.singleMSRGrid.Name = "singleMSRGrid";

@@ -326,7 +326,7 @@ namespace LANLETRA.HDT.Features.StatusInfo
             this.statusGrid.ColWidths = ((Syncfusion.Windows.Forms.Grid.GridModelRowColSizeIndexer)(resources.GetObject("statusGrid.ColWidths")));
             this.statusGrid.Data = ((Syncfusion.Windows.Forms.Grid.GridData)(resources.GetObject("statusGrid.Data")));
             this.statusGrid.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.HelpClient;
-            this.statusGrid.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.ExcludeCondense;
+            this.statusGrid.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.statusGrid.HScrollBehavior = Syncfusion.Windows.Forms.Grid.GridScrollbarMode.Disabled;
             this.statusGrid.Location = new System.Drawing.Point(0, 0);
             this.statusGrid.Name = "statusGrid";

@@ -68,7 +68,7 @@ namespace LANLETRA.HDT.Features.TargetMemorySearch {
 			m_currentNode = 0;
 			m_currentCore = 0;
 			m_searchBy = SEARCHBY.OPCODE;
-			m_dispType = DataDisplayType.Dword;
+			m_dispType = DataDisplayType.DISP_32BIT;
 			Init(featureName, (TargetMemorySearchController) c);
 		}
 
@@ -137,7 +137,7 @@ namespace LANLETRA.HDT.Features.TargetMemorySearch {
 			this.MemAddrInput.AutoPhysType = false;
 			this.MemAddrInput.ContextMenu = this.m_cmMemAddrInput;
 			this.MemAddrInput.core = null;
-			this.MemAddrInput.DisplaySize = LANLETRA.HDT.HDTLib.DataDisplayType.Byte;
+			this.MemAddrInput.DisplaySize = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_8BIT;
 			this.MemAddrInput.Dock = System.Windows.Forms.DockStyle.Left;
 			this.MemAddrInput.Location = new System.Drawing.Point(0, 0);
 			this.MemAddrInput.Name = "MemAddrInput";
@@ -172,7 +172,7 @@ namespace LANLETRA.HDT.Features.TargetMemorySearch {
 			this.gcSearchResult.ColCount = 2;
 			this.gcSearchResult.ContextMenu = this.m_cmMemAddrInput;
 			this.gcSearchResult.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.Custom;
-			this.gcSearchResult.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DQword;
+			this.gcSearchResult.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_128BIT;
 			this.gcSearchResult.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.gcSearchResult.Location = new System.Drawing.Point(0, 173);
 			this.gcSearchResult.Name = "gcSearchResult";
@@ -450,7 +450,7 @@ namespace LANLETRA.HDT.Features.TargetMemorySearch {
 				newData = data;
 			} else {
 				 // first modifies data in byte unit
-				string modifiedData = ModifyData(datas, DataDisplayType.Byte);
+				string modifiedData = ModifyData(datas, DataDisplayType.DISP_8BIT);
 				if (modifiedData == string.Empty)
 					return;
 
