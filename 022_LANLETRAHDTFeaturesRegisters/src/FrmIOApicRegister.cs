@@ -152,7 +152,7 @@ namespace LANLETRA.HDT.Features.Registers
 						// populated row uses ten views but only one row.
 						r++;
 						HDTGridTextBoxObject field = m_controller.GetHDTView(node, core, i - 1, 2) as HDTGridTextBoxObject;
-						if (m_controller.groupsInfo2.type == REG_VIEW_TYPE.VIEW_GRID)
+						if (m_controller.groupsInfo2.type == REG_VIEW_TYPE.VIEW_TABLE)
 						{
 							if (field == null)
 							{

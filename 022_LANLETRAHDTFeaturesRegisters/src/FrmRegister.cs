@@ -152,7 +152,7 @@ namespace LANLETRA.HDT.Features.Registers
 						}
 					}
 				}
-				else if (registerController.groupsInfo1.type == REG_VIEW_TYPE.VIEW_GENERIC)
+				else if (registerController.groupsInfo1.type == REG_VIEW_TYPE.VIEW_TABLE)
 				{
 					this.hdtGridControl1.RowCount = registerController.groupsInfo1.rowHeaders.Length;
 					this.hdtGridControl1.ColCount = registerController.groupsInfo1.colHeaders.Length;
@@ -205,7 +205,7 @@ namespace LANLETRA.HDT.Features.Registers
 						{}
 					}
 				}
-				else if (registerController.groupsInfo2.type == REG_VIEW_TYPE.VIEW_GENERIC)
+				else if (registerController.groupsInfo2.type == REG_VIEW_TYPE.VIEW_TABLE)
 				{
 					this.hdtGridControl2.RowCount = registerController.groupsInfo2.rowHeaders.Length;
 					this.hdtGridControl2.ColCount = registerController.groupsInfo2.colHeaders.Length;
@@ -259,7 +259,7 @@ namespace LANLETRA.HDT.Features.Registers
 						{}
 					}
 				}
-				else if (registerController.groupsInfo3.type == REG_VIEW_TYPE.VIEW_GENERIC)
+				else if (registerController.groupsInfo3.type == REG_VIEW_TYPE.VIEW_TABLE)
 				{
 				
 					this.hdtGridControl3.RowCount = registerController.groupsInfo3.rowHeaders.Length;
@@ -665,7 +665,7 @@ namespace LANLETRA.HDT.Features.Registers
 							hdtGridControl1.AddHDTGridObject(i,3, gridObj);
 						}					
 					}
-					else if (registerController.groupsInfo1.type == REG_VIEW_TYPE.VIEW_GENERIC)
+					else if (registerController.groupsInfo1.type == REG_VIEW_TYPE.VIEW_TABLE)
 					{
 						
 						int j2 = (i-1) % this.hdtGridControl1.RowCount + 1;
@@ -723,7 +723,7 @@ namespace LANLETRA.HDT.Features.Registers
 							hdtGridControl2.AddHDTGridObject(i,3, gridObj);
 						}					
 					}
-					else if (registerController.groupsInfo2.type == REG_VIEW_TYPE.VIEW_GENERIC)
+					else if (registerController.groupsInfo2.type == REG_VIEW_TYPE.VIEW_TABLE)
 					{
 						int j2 = (i-1) % this.hdtGridControl2.RowCount + 1;
 						int i2 = (i-1) / this.hdtGridControl2.RowCount + 1;
@@ -779,7 +779,7 @@ namespace LANLETRA.HDT.Features.Registers
 							hdtGridControl3.AddHDTGridObject(i,3, gridObj);
 						}					
 					}
-					else if (registerController.groupsInfo3.type == REG_VIEW_TYPE.VIEW_GENERIC)
+					else if (registerController.groupsInfo3.type == REG_VIEW_TYPE.VIEW_TABLE)
 					{
 						int j2 = (i-1) % this.hdtGridControl3.RowCount + 1;
 						int i2 = (i-1) / this.hdtGridControl3.RowCount + 1;

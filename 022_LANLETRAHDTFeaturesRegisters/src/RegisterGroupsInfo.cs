@@ -9,7 +9,7 @@ namespace LANLETRA.HDT.Features.Registers
     /// Choose the layout: a table with column headers, or a plain list.
     /// </summary>
     [Serializable]
-    public enum REG_VIEW_TYPE : int { VIEW_TABLE, VIEW_LIST, VIEW_GENERIC = VIEW_TABLE, VIEW_GRID = VIEW_TABLE };
+    public enum REG_VIEW_TYPE : int { VIEW_TABLE, VIEW_LIST };
 
     /// <summary>
     /// Describes one named group of registers for the grid: its objects, layout, headers, and a
