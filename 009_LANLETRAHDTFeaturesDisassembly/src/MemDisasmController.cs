@@ -265,8 +265,7 @@ namespace LANLETRA.HDT.Features.Disassembly
             // if any of the value is different, then refresh is required
             if (obj.core != this.core ||
                 obj.AddressType != this.AddressType ||
-                ((AddressType == ADDRESS_TYPE.LOGICAL ||
-                  AddressType == ADDRESS_TYPE.LOGICAL) &&
+                ((AddressType == ADDRESS_TYPE.LOGICAL) &&
                  (obj.Segment != this.SegmentValue)) ||
                 this.SegmentOffsetValue < obj.StartAddress ||
                 this.SegmentOffsetValue >= obj.StartAddress + obj.NumOfBytes ||
@@ -315,7 +314,7 @@ namespace LANLETRA.HDT.Features.Disassembly
                 ulong address;
                 // Linear, SegmentOffset and Virtual match on the linear address; all other types
                 // match on the physical address.
-                if (AddressType == ADDRESS_TYPE.LINEAR || AddressType == ADDRESS_TYPE.LOGICAL || AddressType == ADDRESS_TYPE.LOGICAL)
+                if (AddressType == ADDRESS_TYPE.LINEAR || AddressType == ADDRESS_TYPE.LOGICAL)
                     address = node.LinearAddress;
                 else
                     address = node.PhysicalAddress;

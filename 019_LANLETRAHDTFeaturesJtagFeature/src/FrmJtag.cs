@@ -150,9 +150,7 @@ namespace LANLETRA.HDT.Features.JtagFeature
             this.gcJtag.ActivateCurrentCellBehavior = Syncfusion.Windows.Forms.Grid.GridCellActivateAction.DblClickOnCell;
             this.gcJtag.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right)));
             this.gcJtag.DefaultGridBorderStyle = Syncfusion.Windows.Forms.Grid.GridBorderStyle.Solid;
-            this.gcJtag.DisplayType = ((LANLETRA.HDT.HDTLib.DataDisplayType)((((LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL | LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL) 
-            | LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL) 
-            | LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL)));
+            this.gcJtag.DisplayType = LANLETRA.HDT.HDTLib.DataDisplayType.DISP_NORMAL;
             this.gcJtag.Location = new System.Drawing.Point(0, 32);
             this.gcJtag.Name = "gcJtag";
             this.gcJtag.SelectCellsMouseButtonsMask = System.Windows.Forms.MouseButtons.Left | System.Windows.Forms.MouseButtons.Middle;

@@ -496,7 +496,7 @@ namespace LANLETRA.HDT.Features.MemoryDump
             {
                 return  context;
             }
-            if (ADDRESS_TYPE.LINEAR == addrType || ADDRESS_TYPE.LOGICAL == addrType || ADDRESS_TYPE.LOGICAL == addrType)
+            if (ADDRESS_TYPE.LINEAR == addrType || ADDRESS_TYPE.LOGICAL == addrType)
             {
                 core.OperatingMode.LogicalToLinear(segVal, offsVal, ref context);
             }

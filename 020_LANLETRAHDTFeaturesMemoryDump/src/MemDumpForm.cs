@@ -473,7 +473,7 @@ namespace LANLETRA.HDT.Features.MemoryDump
 				UpdateInputAttributes();
 				UInt64 refType = MDController.GetIndexRegAddress(controller.core, controller.AddressType, segRegId, offsRegId, ref segValue, ref offsValue);
 
-				if ((controller.AddressType == ADDRESS_TYPE.LOGICAL) || (controller.AddressType == ADDRESS_TYPE.LOGICAL))
+				if (controller.AddressType == ADDRESS_TYPE.LOGICAL)
 				{
 					controller.SegmentValue = segValue;
 					controller.SegmentOffsetValue = offsValue;
