@@ -330,16 +330,7 @@ namespace LANLETRA.HDT.Features.SingleMSR
 															this.hdtFeatureController.GetSelectedNode(),
 															this.hdtFeatureController.GetSelectedCore());
 
-						this.m_RegValueCell = new HDTGridTextBoxObject(reg);
-						singleMSRGrid[6, 2].MaskEdit.Mask = null;
-						this.singleMSRGrid.AddHDTGridObject(6, 2, m_RegValueCell);
-
-						if (this.m_RegValueCell.TargetData.ValueSizeInBits == 64)
-						{
-							singleMSRGrid[6,2].MaskEdit.Mask = "HHHHHHHH_HHHHHHHH";
-						}
-					
-						this.m_RegValueCell.OnDataChanged += new HDTGridObject.DataChangedDelegate(m_RegValueCell_OnDataChanged);
+						BindValueCell(reg);
 					}
 
 					try
@@ -439,19 +430,7 @@ namespace LANLETRA.HDT.Features.SingleMSR
 					singleMSRGrid[4, 2].Text = reg.AccessRight.ToString();
 					singleMSRGrid[5, 2].Text = reg.ValueSizeInBits.ToString();
 
-					m_RegValueCell = new HDTGridTextBoxObject(reg);
-					singleMSRGrid[6, 2].MaskEdit.Mask = null;
-					this.singleMSRGrid.AddHDTGridObject(6, 2, m_RegValueCell);
-
-					if (this.m_RegValueCell.TargetData.ValueSizeInBits == 64)
-					{
-						// A 64-bit value is edited as two groups of eight hex digits joined by
-						// "_".
-						singleMSRGrid[6,2].MaskEdit.Mask = "HHHHHHHH_HHHHHHHH";
-					}
-					
-					this.m_RegValueCell.OnDataChanged +=
-						new HDTGridObject.DataChangedDelegate(m_RegValueCell_OnDataChanged);
+					BindValueCell(reg);
 
 					// Both branches lock description, access and size, so a register picked from
 					// the list cannot be edited in place.
@@ -637,17 +616,7 @@ namespace LANLETRA.HDT.Features.SingleMSR
 				singleMSRGrid[4, 2].Text = reg.AccessRight.ToString();
 				singleMSRGrid[5, 2].Text = reg.ValueSizeInBits.ToString();
 
-				m_RegValueCell = new HDTGridTextBoxObject(reg);
-				singleMSRGrid[6, 2].MaskEdit.Mask = null;
-				this.singleMSRGrid.AddHDTGridObject(6, 2, m_RegValueCell);
-
-				if (this.m_RegValueCell.TargetData.ValueSizeInBits == 64)
-				{
-					singleMSRGrid[6,2].MaskEdit.Mask = "HHHHHHHH_HHHHHHHH";
-				}
-					
-				this.m_RegValueCell.OnDataChanged +=
-					new HDTGridObject.DataChangedDelegate(m_RegValueCell_OnDataChanged);
+				BindValueCell(reg);
 
 				m_RegValueCell.ReloadData();
 			}
@@ -706,16 +675,7 @@ namespace LANLETRA.HDT.Features.SingleMSR
 							singleMSRGrid[4, 2].Text = reg.AccessRight.ToString();
 							singleMSRGrid[5, 2].Text = reg.ValueSizeInBits.ToString();
 
-							m_RegValueCell = new HDTGridTextBoxObject(reg);
-							singleMSRGrid[6, 2].MaskEdit.Mask = null;
-							this.singleMSRGrid.AddHDTGridObject(6, 2, m_RegValueCell);
-
-							if (this.m_RegValueCell.TargetData.ValueSizeInBits == 64)
-							{
-								singleMSRGrid[6,2].MaskEdit.Mask = "HHHHHHHH_HHHHHHHH";
-							}
-					
-							this.m_RegValueCell.OnDataChanged += new HDTGridObject.DataChangedDelegate(m_RegValueCell_OnDataChanged);
+							BindValueCell(reg);
 
 							found = true;
 							this.buInsertMSR.Enabled = false;
@@ -886,14 +846,7 @@ namespace LANLETRA.HDT.Features.SingleMSR
 						msrList = m_Controller.GetMSRRegisters(this.hdtFeatureController.GetSelectedNode(),this.hdtFeatureController.GetSelectedCore());
 						Init();
 						DisplayRegisterOnGui(n_reg);
-						m_RegValueCell = new HDTGridTextBoxObject(n_reg);
-						singleMSRGrid[6, 2].MaskEdit.Mask = null;
-						this.singleMSRGrid.AddHDTGridObject(6, 2, m_RegValueCell);
-						if (this.m_RegValueCell.TargetData.ValueSizeInBits == 64)
-						{
-							singleMSRGrid[6,2].MaskEdit.Mask = "HHHHHHHH_HHHHHHHH";
-						}
-						this.m_RegValueCell.OnDataChanged += new HDTGridObject.DataChangedDelegate(m_RegValueCell_OnDataChanged);
+						BindValueCell(n_reg);
 						this.m_nodeCoreRegisters[this.hdtFeatureController.GetSelectedNode(),this.hdtFeatureController.GetSelectedCore()] = n_reg;
 						break;
 					}
@@ -901,6 +854,23 @@ namespace LANLETRA.HDT.Features.SingleMSR
 			}
 		}
 
+
+		/// <summary>
+		/// Binds row 6 to a new value object for reg. The mask is cleared first, so that a 64-bit
+		/// mask left from a previous register does not apply to a 32-bit one; a 64-bit value is
+		/// edited as two groups of eight hex digits joined by "_".
+		/// </summary>
+		private void BindValueCell(Register reg)
+		{
+			m_RegValueCell = new HDTGridTextBoxObject(reg);
+			singleMSRGrid[6, 2].MaskEdit.Mask = null;
+			this.singleMSRGrid.AddHDTGridObject(6, 2, m_RegValueCell);
+			if (this.m_RegValueCell.TargetData.ValueSizeInBits == 64)
+			{
+				singleMSRGrid[6,2].MaskEdit.Mask = "HHHHHHHH_HHHHHHHH";
+			}
+			this.m_RegValueCell.OnDataChanged += new HDTGridObject.DataChangedDelegate(m_RegValueCell_OnDataChanged);
+		}
 
 		/// <summary>
 		/// Fills only the descriptive fields. The value cell in row 6 is not rebound.
