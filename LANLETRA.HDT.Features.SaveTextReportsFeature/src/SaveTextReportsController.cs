@@ -313,16 +313,8 @@ namespace LANLETRA.HDT.Features.SaveTextReportsFeature
 			{
 				// The compact GPR section opens the file itself. It appends when the caller asked
 				// for it or when an earlier register section has already written to the file.
-				bool header = GPRCompactHeader;
-				GPRCompactHeader = header || (docontinue && !appendToExistingFile);
-				try
-				{
-					WriteGPRCompactToTextFile(filename, appendToExistingFile || docontinue, node, core);
-				}
-				finally
-				{
-					GPRCompactHeader = header;
-				}
+				WriteGPRCompactToTextFile(filename, appendToExistingFile || docontinue,
+					GPRCompactHeader || (docontinue && !appendToExistingFile), node, core);
 				docontinue = true;
 			}
 
@@ -331,7 +323,7 @@ namespace LANLETRA.HDT.Features.SaveTextReportsFeature
 			return docontinue;
 		}
 
-		private void WriteGPRCompactToTextFile(string filename, bool appendToExistingFile, int node, int core)
+		private void WriteGPRCompactToTextFile(string filename, bool appendToExistingFile, bool header, int node, int core)
 		{
 			RegisterController gprc = new RegisterController();
 			// FileMode.Create truncates an existing file. FileMode.Append creates the file if it
@@ -359,7 +351,7 @@ namespace LANLETRA.HDT.Features.SaveTextReportsFeature
 			string tmpString;
 
 			// write out the header if append is not true or the text file doesn't exist yet
-			if (GPRCompactHeader || appendToExistingFile == false || !File.Exists(filename))
+			if (header || appendToExistingFile == false || !File.Exists(filename))
 			{
 				stm.WriteLine("General Register (Compact)");
 				// The view is indexed by node, then core, then register.
