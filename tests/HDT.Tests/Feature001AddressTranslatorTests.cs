@@ -23,6 +23,20 @@ namespace LANLETRA.HDT.Tests
 			reg.WriteTarget();
 		}
 
+		// Writes the registers of core 0.0 in the order given, runs the action, then clears them
+		// again in the reverse order.
+		internal static void WithRegs(Action action, params (string id, ulong value)[] regs)
+		{
+			foreach ((string id, ulong value) in regs)
+				SetReg(id, value);
+			try { action(); }
+			finally
+			{
+				for (int i = regs.Length - 1; i >= 0; i--)
+					SetReg(regs[i].id, 0);
+			}
+		}
+
 		static void Read(FrmAddrTranslator frm)
 		{
 			HDTFeatureControllerArgs e = new HDTFeatureControllerArgs();
@@ -45,9 +59,7 @@ namespace LANLETRA.HDT.Tests
 			// Page directory at 0x10000, page table at 0x11000: 0x00401234 -> page 0x12345000.
 			JTagLib.Current.HDT_Write(core0, 4, 0x10004, 32, 0x11003);
 			JTagLib.Current.HDT_Write(core0, 4, 0x11004, 32, 0x12345003);
-			SetReg("2000000010A", 0x10000);
-			SetReg("20000000000", 0x80000011);
-			try
+			WithRegs(delegate
 			{
 				AddrTranslatorController ctrl = new AddrTranslatorController();
 				using (FrmAddrTranslator frm = new FrmAddrTranslator("Address Translator", ctrl))
@@ -68,12 +80,7 @@ namespace LANLETRA.HDT.Tests
 					Assert.Contains(ctrl.TranslationAddresses, System.Text.Encoding.UTF8.GetString(file.ToArray()));
 					Assert.NotNull(frm.GetPrintDocument());
 				}
-			}
-			finally
-			{
-				SetReg("20000000000", 0);
-				SetReg("2000000010A", 0);
-			}
+			}, ("2000000010A", 0x10000), ("20000000000", 0x80000011));
 		}
 
 		[Fact]
@@ -84,10 +91,7 @@ namespace LANLETRA.HDT.Tests
 			// PDPT at 0x30000, page directory at 0x31000: 0x00201234 -> 2 MB page 0x1_4000_0000.
 			JTagLib.Current.HDT_Write(core0, 4, 0x30000, 64, 0x31001);
 			JTagLib.Current.HDT_Write(core0, 4, 0x31008, 64, 0x140000083);
-			SetReg("2000000010A", 0x30000);
-			SetReg("20000000001", 0x20);
-			SetReg("20000000000", 0x80000011);
-			try
+			WithRegs(delegate
 			{
 				AddrTranslatorController ctrl = new AddrTranslatorController();
 				using (FrmAddrTranslator frm = new FrmAddrTranslator("Address Translator", ctrl))
@@ -98,13 +102,7 @@ namespace LANLETRA.HDT.Tests
 					Assert.Null(ctrl.ErrorMessage);
 					Assert.Equal("0000000000201234 (Linear) = 0000000140001234 (Physical)", ctrl.TranslationAddresses);
 				}
-			}
-			finally
-			{
-				SetReg("20000000000", 0);
-				SetReg("20000000001", 0);
-				SetReg("2000000010A", 0);
-			}
+			}, ("2000000010A", 0x30000), ("20000000001", 0x20), ("20000000000", 0x80000011));
 		}
 
 		[Fact]
@@ -116,11 +114,7 @@ namespace LANLETRA.HDT.Tests
 			JTagLib.Current.HDT_Write(core0, 4, 0x40000, 64, 0x41003);
 			JTagLib.Current.HDT_Write(core0, 4, 0x41000, 64, 0x42003);
 			JTagLib.Current.HDT_Write(core0, 4, 0x42010, 64, 0x600083);
-			SetReg("2000000010A", 0x40000);
-			SetReg("20000000001", 0x20);
-			SetReg("300C0000080", 0x500);
-			SetReg("20000000000", 0x80000011);
-			try
+			WithRegs(delegate
 			{
 				AddrTranslatorController ctrl = new AddrTranslatorController();
 				using (FrmAddrTranslator frm = new FrmAddrTranslator("Address Translator", ctrl))
@@ -131,14 +125,7 @@ namespace LANLETRA.HDT.Tests
 					Assert.Equal("Compatible 32-bit Mode", Platform.Current[0, 0].OperatingMode.NameOpMode);
 					Assert.Equal("0000000000401234 (Linear) = 0000000000601234 (Physical)", ctrl.TranslationAddresses);
 				}
-			}
-			finally
-			{
-				SetReg("20000000000", 0);
-				SetReg("300C0000080", 0);
-				SetReg("20000000001", 0);
-				SetReg("2000000010A", 0);
-			}
+			}, ("2000000010A", 0x40000), ("20000000001", 0x20), ("300C0000080", 0x500), ("20000000000", 0x80000011));
 		}
 
 		[Fact]

@@ -4,8 +4,6 @@ using System.Reflection;
 using LANLETRA.HDT.Features.MemoryDump;
 using LANLETRA.HDT.Functions.JTAG;
 using LANLETRA.HDT.Functions.Memory;
-using LANLETRA.HDT.Functions.PCB;
-using LANLETRA.HDT.Functions.Registers;
 using LANLETRA.HDT.HDTLib;
 using Xunit;
 
@@ -93,13 +91,7 @@ namespace LANLETRA.HDT.Tests
 			ulong core0 = JTagLib.Current.GetCpuMask(0, 0);
 			// Paging on with the page directory at 0x10000; its entry for 0x800000 is not present.
 			JTagLib.Current.HDT_Write(core0, 4, 0x10008, 32, 0);
-			Register cr3 = Platform.Current[0, 0].RegisterArray.RegByID("2000000010A");
-			Register cr0 = Platform.Current[0, 0].RegisterArray.RegByID("20000000000");
-			cr3.Value = 0x10000;
-			cr3.WriteTarget();
-			cr0.Value = 0x80000011;
-			cr0.WriteTarget();
-			try
+			Feature001AddressTranslatorTests.WithRegs(delegate
 			{
 				using (MemDumpForm frm = new MemDumpForm("Memory Dump", new MDController()))
 				{
@@ -112,14 +104,7 @@ namespace LANLETRA.HDT.Tests
 					Assert.Contains("does not exist", shown);
 					Assert.Equal(0, ((HDTGridControl)Field(frm, "GridMemData")).RowCount);
 				}
-			}
-			finally
-			{
-				cr0.Value = 0;
-				cr0.WriteTarget();
-				cr3.Value = 0;
-				cr3.WriteTarget();
-			}
+			}, ("2000000010A", 0x10000), ("20000000000", 0x80000011));
 		}
 
 		[Fact]
