@@ -317,6 +317,7 @@ namespace LANLETRA.HDT.Features.BTHBControl
 					FileStream stream = new FileStream(openFileDialog.FileName, FileMode.Open, FileAccess.Read);
 					// we are loading from a serialized file
 					BinaryFormatter bf = new BinaryFormatter();
+					bf.Binder = new FormDataBinder();
 					try 
 					{
 						obj = bf.Deserialize(stream);

@@ -558,6 +558,7 @@ namespace LANLETRA.HDT.Features.Breakpoints {
                 try {
                     FileStream stream = new FileStream(openFileDialog.FileName, FileMode.Open, FileAccess.Read);
                     BinaryFormatter binFmt = new BinaryFormatter();
+                    binFmt.Binder = new FormDataBinder();
                     try {
                         o = binFmt.Deserialize(stream);
                     } catch (SerializationException) {

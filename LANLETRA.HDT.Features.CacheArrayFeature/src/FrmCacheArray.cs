@@ -823,6 +823,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
 
           // Load the file as a form object
           BinaryFormatter formatter = new BinaryFormatter();
+          formatter.Binder = new FormDataBinder();
           try
           {
             data = formatter.Deserialize(stream);

@@ -753,6 +753,7 @@ namespace LANLETRA.HDT.Features.CacheArrayFeature
 				{
 					FileStream stream = new FileStream(dialog.FileName, FileMode.Open, FileAccess.Read);
 					BinaryFormatter formatter = new BinaryFormatter();
+					formatter.Binder = new FormDataBinder();
 					try
 					{
 						obj = formatter.Deserialize(stream);

@@ -364,6 +364,7 @@ namespace LANLETRA.HDT.Features.Disassembly
                 {
                     FileStream fs = new FileStream(fld.FileName, FileMode.Open, FileAccess.Read);
                     BinaryFormatter bf = new BinaryFormatter();
+                    bf.Binder = new FormDataBinder();
                     try
                     {
                         ld = bf.Deserialize(fs);

@@ -554,6 +554,7 @@ namespace LANLETRA.HDT.Features.HTTraceAnalyzer
                 {
                     Stream stream = new FileStream(openFileDialog.FileName, FileMode.Open, FileAccess.Read);
                     BinaryFormatter bf = new BinaryFormatter();
+                    bf.Binder = new FormDataBinder();
                     try
                     {
                         switch (openFileDialog.FilterIndex)

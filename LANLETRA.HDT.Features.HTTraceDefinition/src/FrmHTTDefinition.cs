@@ -624,6 +624,7 @@ namespace LANLETRA.HDT.Features.HTTraceDefinition
 				{
 					FileStream fileStream = new FileStream(openFileDialog.FileName, FileMode.Open, FileAccess.Read);
 					BinaryFormatter formatter = new BinaryFormatter();
+					formatter.Binder = new FormDataBinder();
 					try
 					{
 						data = formatter.Deserialize(fileStream);

@@ -388,6 +388,7 @@ namespace LANLETRA.HDT.Features.IOAccessFeature
                     // Open the file and create a file stream
                     System.IO.FileStream loadFile = new System.IO.FileStream(loadFDlg.FileName, FileMode.Open, FileAccess.Read);
                     BinaryFormatter loadFormatter = new BinaryFormatter();
+                    loadFormatter.Binder = new FormDataBinder();
                     try
                     {
                         // De-serialize the object from the file

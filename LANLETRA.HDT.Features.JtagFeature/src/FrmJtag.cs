@@ -590,6 +590,7 @@ namespace LANLETRA.HDT.Features.JtagFeature
                 {
                     System.IO.FileStream stream = new System.IO.FileStream(openFileDialog.FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
                     System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                    bf.Binder = new FormDataBinder();
                     try
                     {
                         obj = bf.Deserialize(stream);

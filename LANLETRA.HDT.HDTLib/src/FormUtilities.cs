@@ -137,6 +137,7 @@ namespace LANLETRA.HDT.HDTLib
 				FileStream hFile = new FileStream(fileName, FileMode.Open, FileAccess.Read);
 
 				BinaryFormatter formatter = new BinaryFormatter();
+				formatter.Binder = new FormDataBinder();
 				try 
 				{
 					data = formatter.Deserialize(hFile);
