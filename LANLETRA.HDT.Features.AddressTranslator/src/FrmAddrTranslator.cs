@@ -31,6 +31,8 @@ namespace LANLETRA.HDT.Features.AddressTranslator {
 		public class AddrTransData : FormDataObject {
 			public AddrTransData(Form f)
 				: base(FeatureNames.AddrTranslatorForm, f.Name) { }
+			public AddrTransData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+				: base(info, context) { }
 		}
 
 		private Syncfusion.Windows.Forms.Grid.GridControl GridPrint;

@@ -1017,6 +1017,8 @@ namespace LANLETRA.HDT.Features.Breakpoints {
 		public class BreakpointsData : FormDataObject {
 			public BreakpointsData(Form f) : base("Breakpoints", f.Name) {
 			}
+			public BreakpointsData(SerializationInfo info, StreamingContext context) : base(info, context) {
+			}
 		}
 	}
 }

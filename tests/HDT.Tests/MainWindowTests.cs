@@ -244,6 +244,7 @@ namespace LANLETRA.HDT.Tests
 		{
 			string layout = Path.Combine(Path.GetTempPath(), "HDT test data layout.hdtcfg");
 			Form regs = Open("Program Registers");
+			string breakpoints = Open("Breakpoints").Name;	// its data holds only its names
 			Invoke("SaveLayout", layout, true);
 			string name = regs.Name;
 			m_app.Click("biCloseAllFeatures_Click");
@@ -256,6 +257,7 @@ namespace LANLETRA.HDT.Tests
 			Form reopened = m_app.Main.GetFeatures().Cast<Form>().Single(f => f.Name == name);
 			Assert.True(((IHDTForm)reopened).FormData is FrmRegister.RegisterData);
 			Assert.Equal("Program Registers", ((IHDTForm)reopened).FormData.feature);
+			Assert.Contains(breakpoints, OpenFeatures());
 
 			// a recent layout whose file is gone changes nothing
 			File.Delete(layout);
