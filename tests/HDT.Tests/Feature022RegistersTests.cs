@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
+using System.IO;
 using System.Reflection;
+using System.Text;
 using System.Windows.Forms;
 using LANLETRA.HDT.Features.Registers;
 using LANLETRA.HDT.Functions;
@@ -100,6 +102,24 @@ namespace LANLETRA.HDT.Tests
 				Assert.Equal("Registers must be refreshed before Write All can be used", msg);
 				rbx.ReadTarget();
 				Assert.Equal(0x77ul, rbx.Value);
+			}
+		}
+
+		[Fact]
+		public void LocalAPICRefreshScriptReadsItsRegistersAndWritesNone()
+		{
+			RegisterController ctrl = new RegisterController();
+			using (FrmRegister frm = new FrmRegister(FeatureNames.LocalAPICRegistersForm, ctrl))
+			{
+				MemoryStream file = new MemoryStream();
+				StreamWriter sw = new StreamWriter(file);
+				ctrl.PerlCodeRefresh(0, 0, sw);	// Save As, Perl Refresh File
+				sw.Flush();
+				string script = Encoding.ASCII.GetString(file.ToArray());
+				string read = script.Substring(script.IndexOf("# Begin reading APIC_ID"));
+				read = read.Substring(0, read.IndexOf("# End reading"));
+				Assert.Matches(@"hdtPerl::read_msr32 0x[0-9a-f]{8}, 0x[0-9a-f]{8}, 32, \\\$val_hi, \\\$val_lo;", read);
+				Assert.DoesNotContain("write", read);
 			}
 		}
 

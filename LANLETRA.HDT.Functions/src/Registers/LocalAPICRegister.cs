@@ -132,7 +132,7 @@ namespace LANLETRA.HDT.Functions.Registers
 				lo = (ulong)address & 0xFFFFFFFF;
 		
 				perlCode += "$val_hi=0; $val_lo=0; $retStatus=0;" + Environment.NewLine;
-				perlCode += String.Format("$retStatus = hdtPerl::write_msr32 0x{0:x8}, 0x{1:x8}, {2}, 0x{3:x8}, 0x{4:x8};" + Environment.NewLine, hi, lo, ValueSizeInBits, 0, Address);
+				perlCode += String.Format("$retStatus = hdtPerl::read_msr32 0x{0:x8}, 0x{1:x8}, {2}, \\${3}, \\${4};" + Environment.NewLine, hi, lo, ValueSizeInBits, "val_hi", "val_lo");
 				perlCode += "# End reading " + Name + Environment.NewLine;
 			}
 
