@@ -1,10 +1,12 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using LANLETRA.HDT.Features.BTHBCodeFlow;
+using LANLETRA.HDT.Functions.BTHB;
 using LANLETRA.HDT.Functions.JTAG;
 using LANLETRA.HDT.Functions.PCB;
 using LANLETRA.HDT.HDTLib;
@@ -196,6 +198,22 @@ namespace LANLETRA.HDT.Tests
 				stop = SetUpBuffer(Entry(1, 0xC0000000, 0), Entry(1, 0x80000000, 0));
 				Assert.Equal(new[] { "BTHB Code Flow Warning" }, Generate(frm, 0xA0000, stop));
 				Assert.Equal(0, ctrl.NumInstructions);
+			}
+		}
+
+		[Fact]
+		public void RegisterLoadIndexesPointAtTheirEntriesAfterTimeStampsAreMerged()
+		{
+			ulong stop = SetUpBuffer(Entry(0, 0x00, 0x1000), Entry(10, 0x1234, 0), Entry(8, 0x5000, 0), Entry(2, 0x20, 0x1000));
+			using (BTHBCodeFlowForm frm = new BTHBCodeFlowForm("BTHB Code Flow", new BTHBCodeFlowController()))
+			{
+				BTHBTraceAddressControl addr = (BTHBTraceAddressControl)Field(frm, "BTHBAddressControl");
+				addr.StartAddress = 0xA0000;
+				addr.StopAddress = stop;
+				ArrayList loads = new ArrayList();
+				ArrayList entries = addr.CreateTraceEntries(ref loads);	// as Refresh builds them
+				Assert.Equal(3, entries.Count);	// the time stamp is folded into the trace start
+				Assert.Equal(8, ((BTHBTraceEntry)entries[(int)Assert.Single(loads)]).Tag);
 			}
 		}
 	}

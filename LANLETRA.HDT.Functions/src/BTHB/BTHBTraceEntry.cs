@@ -69,9 +69,13 @@ namespace LANLETRA.HDT.Functions.BTHB
                 return null;
 
             ArrayList entries = BuildTraceEntriesFromMemoryObject( combined, baseAddr, limitAddr, ref regLoadEntryIndexes );
+            ArrayList unmerged = entries;
             // Time stamps are folded in before flags are compared, so flags are compared between
-            // neighbouring entries that are not time stamp entries.
+            // neighbouring entries that are not time stamp entries. The register load indexes
+            // then follow their entries into the merged list.
             entries = SetTimeStamps( entries );
+            for ( int i=0; regLoadEntryIndexes != null && i<regLoadEntryIndexes.Count; i++ )
+                regLoadEntryIndexes[i] = entries.IndexOf( unmerged[(int)regLoadEntryIndexes[i]] );
             for ( int i=1; i<entries.Count; i++ )
             {
                 BTHBTraceEntry curr = entries[i] as BTHBTraceEntry;
