@@ -33,6 +33,7 @@ namespace LANLETRA.HDT.HDTLib
         private UInt32 m_curOffset = 0;
         private CODE_SIZE m_codeSize;
         private bool m_readPhysType = false;
+        private bool m_writeValid = true;
 
         private string m_spbTitle;
 
@@ -226,9 +227,10 @@ namespace LANLETRA.HDT.HDTLib
                                                                 (int)m_spbWriteWorkIncrement,
                                                                 new SmartProgressBar.WorkDelegate(WriteMemChunk), null);
             m_SPBController.ProgressTitle = "Writing memory";
+            m_writeValid = true;
             m_SPBController.StartProgress();
 
-            return true;
+            return m_writeValid;
         }
 
         public void WriteMemChunk(SmartProgressBar.ProgressEventArgs e)
@@ -256,11 +258,13 @@ namespace LANLETRA.HDT.HDTLib
                     m_curOffset += m_spbWriteWorkIncrement;
                     // Completion is taken from the controller's remaining work, not from
                     // m_curOffset.
+                    m_writeValid = valid;
                     e.WorkIsDone = (!valid) || (e.RemainingWork <= 0);
                 }
             }
             catch (Exception aE)
             {
+                m_writeValid = false;
                 e.WorkIsDone = true;
             }
         }
