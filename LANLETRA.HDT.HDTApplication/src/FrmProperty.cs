@@ -405,7 +405,7 @@ namespace LANLETRA.HDT.HDTApplication
                        gcProperties[row, col].Font.Size = 8;
                        col = col + 1;
                        gcProperties[row, col].CellType = "TextBox";
-                       gcProperties[row, col].CellValueType = typeof(Int32);
+                       gcProperties[row, col].CellValueType = typeof(string);
                        gcProperties[row, col].Text = p.Value;
                        gcProperties[row, col].Font.Size = 8;
                        col = 1; row = row + 1;
