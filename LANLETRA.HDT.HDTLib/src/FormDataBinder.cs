@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Runtime.Serialization;
 
 namespace LANLETRA.HDT.HDTLib
@@ -11,7 +10,7 @@ namespace LANLETRA.HDT.HDTLib
 	/// </summary>
 	public class FormDataBinder : SerializationBinder
 	{
-		static readonly string[] m_collections = {
+		static readonly string[] m_plainTypes = {
 			"System.Collections.ArrayList", "System.Collections.Hashtable",
 			"System.Collections.Specialized.StringCollection",
 			"System.Collections.Generic.List`1", "System.Collections.Generic.Dictionary`2",
@@ -43,7 +42,7 @@ namespace LANLETRA.HDT.HDTLib
 			string assembly = type.Assembly.GetName().Name;
 			return assembly.StartsWith("LANLETRA.HDT.") || assembly == "HDTApplication"
 				|| type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal)
-				|| type == typeof(DateTime) || Array.IndexOf(m_collections, type.FullName) >= 0;
+				|| type == typeof(DateTime) || Array.IndexOf(m_plainTypes, type.FullName) >= 0;
 		}
 	}
 }
